@@ -1,0 +1,9 @@
+using System;
+
+namespace Solvalix.Gemini.Breeze
+{
+    public class BreezeData
+    {
+        public DateTime LastResponded { get; set; }
+    }
+}
