@@ -298,7 +298,7 @@ namespace GardeLix
 			//Double check planAction. Also ensure all packages are selected.
 			if (Model.PackageSelection.SelectedPackages.Count == 0)
 			{
-				if (Model.PlannedAction == LaunchAction.Repair || Model.PlannedAction == LaunchAction.Modify)
+				if (planAction == LaunchAction.Repair || planAction == LaunchAction.Modify)
 				{
 					planAction = LaunchAction.Install;
 					Model.PackageSelection.SelectAllPackage();

@@ -68,7 +68,7 @@ namespace GardeLix.Model
 
         public BootstrapperApplication Bootstrapper { get; private set; }
 
-        public Command Command { get { return Bootstrapper.Command; } }
+        public Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Command Command { get { return Bootstrapper.Command; } }
 
         public Display Display { get { return this.Command.Display; } }
 

@@ -928,7 +928,7 @@ namespace GardeLix.ViewModel
         {
             // The previous install folder becomes the default, and an InstallFolder= argument
             // parsed next overrides it.
-            if (this.Model.LastInstallDirectory != null)
+            if (!string.IsNullOrEmpty(this.Model.LastInstallDirectory))
             {
                 this.Model.InstallDirectory = this.Model.LastInstallDirectory;
             }
