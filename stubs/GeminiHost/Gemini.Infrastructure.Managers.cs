@@ -1,0 +1,50 @@
+// Stands in for the Gemini host's API: Solvalix.Gemini.Infrastructure.Managers (the managers the apps work through).
+namespace Solvalix.Gemini.Infrastructure.Managers
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using Solvalix.Gemini.Commons.Dto;
+    using Solvalix.Gemini.Commons.Entity;
+    using Solvalix.Gemini.Contracts.Business;
+    using Solvalix.Gemini.Contracts.Caching;
+
+    /// <summary>
+    /// Reads and searches the host's issues.
+    /// </summary>
+    public partial class IssueManager
+    {
+        protected ICacheContainer Cache;
+        protected UserContext UserContext;
+        protected IGeminiContext GeminiContext;
+
+        public IssueManager(ICacheContainer cache, UserContext userContext, IGeminiContext geminiContext)
+        {
+            Cache = cache;
+            UserContext = userContext;
+            GeminiContext = geminiContext;
+        }
+
+        /// <summary>
+        /// The issues whose key or title holds the term (any case), in id order, at most max of them.
+        /// </summary>
+        public List<IssueDto> GetIssues(string term, bool includeClosed, int max)
+        {
+            term = term ?? string.Empty;
+
+            return GeminiContext.Issues.GetAll().Where(i => includeClosed || !i.Closed.HasValue).Select(ConvertToDto)
+                .Where(d => d.IssueKey.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0 || (d.Title ?? string.Empty).IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Take(max).ToList();
+        }
+
+        /// <summary>
+        /// Wraps the issue with its key (project code and id).
+        /// </summary>
+        public IssueDto ConvertToDto(Issue issue)
+        {
+            var project = GeminiContext.Projects.Get(issue.ProjectId);
+
+            return new IssueDto() { Entity = issue, IssueKey = $"{(project == null ? "?" : project.Code)}-{issue.Id}" };
+        }
+    }
+}

@@ -1,0 +1,39 @@
+-- Stands in for the Gemini host's database: the host's tables the apps read and write, plainest form.
+CREATE TABLE IF NOT EXISTS gemini_projects (
+    projectid int PRIMARY KEY,
+    projectcode text NOT NULL,
+    projectname text NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS gemini_users (
+    userid int PRIMARY KEY,
+    username text NOT NULL,
+    firstname text,
+    surname text,
+    emailaddress text
+);
+
+CREATE TABLE IF NOT EXISTS gemini_issues (
+    issueid int PRIMARY KEY,
+    projectid int NOT NULL REFERENCES gemini_projects (projectid),
+    title text NOT NULL,
+    description text,
+    reportedby int REFERENCES gemini_users (userid),
+    created timestamp NOT NULL DEFAULT now(),
+    revised timestamp NOT NULL DEFAULT now(),
+    closed timestamp
+);
+
+CREATE TABLE IF NOT EXISTS gemini_issuecomments (
+    commentid serial PRIMARY KEY,
+    userid int REFERENCES gemini_users (userid),
+    issueid int NOT NULL REFERENCES gemini_issues (issueid),
+    projectid int NOT NULL REFERENCES gemini_projects (projectid),
+    comment text,
+    username text,
+    isclosing boolean NOT NULL DEFAULT false,
+    visibility int NOT NULL DEFAULT 1,
+    created timestamp NOT NULL DEFAULT now(),
+    originatortype int,
+    originatordata text
+);
