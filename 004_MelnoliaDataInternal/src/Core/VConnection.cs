@@ -759,7 +759,7 @@ namespace Melnolia.Data.Internal.Core
             valueExists = GetOptionalSetting(MelnoliaConnectionStringBuilder.KEY_PREFERRED_ADDRESS_FAMILY, settings, out val);
             // A non-string value becomes null through the as-cast before it is converted.
             PreferredAddressFamily = valueExists ? MelnoliaConnectionStringBuilder.AddressFamilyPreferenceFromString(val as string) :
-                                                    AddressFamilyPreference.IPv4;
+                                                    AddressFamilyPreference.Ipv4;
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Melnolia.Data.Internal.DataEngine
     /// Result of one statement, read from the server either as buffered rows or as a single row
     /// count, with a forward-only cursor over the rows held in memory.
     /// </summary>
-    internal class VResultSet : IRowCountResult
+    internal class VResultSet : IRowCountResult, IResultSet
     {
         /// <summary>
         /// Either message ends the rows of the current result; FetchChunk reads one of them before

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Melnolia.Data.Internal.DotNetDSI.DataEngine;
-using Melnolia.Data.Internal.DotNetDSI.Log;
 using Melnolia.Data.Internal.DotNetDSI.Properties;
 
 namespace Melnolia.Data.Internal.DotNetDSI

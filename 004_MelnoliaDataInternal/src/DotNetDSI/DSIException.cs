@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Melnolia.Data.Internal.DotNetDSI.DataEngine;
-using Melnolia.Data.Internal.DotNetDSI.Log;
 using Melnolia.Data.Internal.DotNetDSI.Properties;
 
 namespace Melnolia.Data.Internal.DotNetDSI

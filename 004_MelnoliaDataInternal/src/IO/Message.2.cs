@@ -2,13 +2,11 @@ using System;
 
 namespace Melnolia.Data.Internal.IO
 {
-    internal abstract class Message
+    internal abstract partial class Message
     {
         public Message()
         {
         }
-
-        public abstract MessageType Type { get; }
 
         /// <summary>
         /// Defaults to true; message types may override it.

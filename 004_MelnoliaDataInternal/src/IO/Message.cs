@@ -6,7 +6,7 @@ namespace Melnolia.Data.Internal.IO
     /// <summary>
     /// This is an internal class and should not be used by applications.
     /// </summary>
-    abstract class Message
+    abstract partial class Message
     {
         /// <summary>
         /// For received messages this is set through the internal setter before buildMessage reads

@@ -98,7 +98,12 @@ namespace Melnolia.Data.Internal.IO
         /// <summary>
         /// Sent by the client; its reply is LoadBalanceResponse, 0x23.
         /// </summary>
-        LoadBalanceRequest = 0x37
+        LoadBalanceRequest = 0x37,
+
+        //
+        // Server message: MD5 password authentication request.
+        //
+        AuthMD5 = 0x38
     }
 
 }

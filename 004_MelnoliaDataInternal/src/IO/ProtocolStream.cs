@@ -724,7 +724,7 @@ namespace Melnolia.Data.Internal.IO
             }
             catch (DSIException e)
             {
-                if (exceptionFlag == ExceptionFlag.ConsumeException)
+                if (exceptionFlag == ExceptionFlag.SuppressExceptions)
                 {
                     LogUtilities.LogInfo(m_log, "Exception on connection health check: " + e.Message);
                     return false;
@@ -1123,6 +1123,9 @@ namespace Melnolia.Data.Internal.IO
         {
             OperatingSystem os = System.Environment.OSVersion;
             String stuff = "Unknown";
+            // kernel32 and Netapi32 exist only on Windows; elsewhere the runtime's values are sent.
+            if (os.Platform != PlatformID.Win32NT && os.Platform != PlatformID.Win32Windows)
+                return os.VersionString + " " + RuntimeInformation.OSArchitecture;
 
             switch (os.Platform)
             {

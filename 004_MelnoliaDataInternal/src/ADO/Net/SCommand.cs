@@ -535,7 +535,7 @@ namespace Melnolia.Data.Internal.ADO.Net
                 // out.
                 foreach (IResult res in executor.Results)
                 {
-                    if (ResultType.Count == res.ResultType)
+                    if (ResultType.RowCount == res.ResultType)
                     {
                         IRowCountResult rowCountRes = (IRowCountResult)res;
                         long addRowCount = rowCountRes.RowCount;
@@ -813,7 +813,7 @@ namespace Melnolia.Data.Internal.ADO.Net
                 GetExecutionContextOutputs(contexts[0], Parameters, m_MetadataToParam);
 
                 // A count result has no value to return.
-                if (ResultType.Count == executor.Results[0].ResultType)
+                if (ResultType.RowCount == executor.Results[0].ResultType)
                 {
                     return null;
                 }

@@ -61,8 +61,8 @@ namespace Melnolia.Data.Internal.ADO.Net
 
             // These unboxing casts need the schema columns to hold Int16 values; a DBNull or any
             // other type throws InvalidCastException.
-            cmdParam.Precision = (short)row[SchemaTableColumn.NumericPrecision];
-            cmdParam.Scale = (short)row[SchemaTableColumn.NumericScale];
+            cmdParam.Precision = (byte)(short)row[SchemaTableColumn.NumericPrecision];
+            cmdParam.Scale = (byte)(short)row[SchemaTableColumn.NumericScale];
 
         }
 

@@ -19,23 +19,23 @@ namespace Melnolia.Data.Internal.ADO.Net
     public class SDataReader : DbDataReader
     {
         private static readonly TypeMetadata s_BitMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Bit, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_SInt8Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt8, true, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_SInt8Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.TinyInt, true, TypeMetadata.SourceType.Application);
         /// <summary>
         /// Unsigned targets reuse the signed SQL type with the signed flag cleared; there is no
         /// separate unsigned SqlType here.
         /// </summary>
-        private static readonly TypeMetadata s_UInt8Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt8, false, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_SInt16Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt16, true, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_UInt16Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt16, false, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_SInt32Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt32, true, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_UInt32Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt32, false, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_SInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt64, true, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_UInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SInt64, false, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_UInt8Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.TinyInt, false, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_SInt16Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SmallInt, true, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_UInt16Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.SmallInt, false, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_SInt32Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Integer, true, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_UInt32Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Integer, false, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_SInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.BigInt, true, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_UInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.BigInt, false, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_FloatMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Float, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_DoubleMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Double, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_DecimalMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Decimal, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_VarCharMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.VarChar, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_TimestampMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Timestamp, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_TimestampMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Type_Timestamp, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_DateTimeOffsetMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.DateTimeOffset, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_GuidMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Guid, TypeMetadata.SourceType.Application);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Melnolia.Data.Internal.DotNetDSI.DataEngine.AutoWrapper;
 
 namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Melnolia.Data.Internal.Utilities;
 using Melnolia.Data.Internal.DotNetDSI;
 using Melnolia.Data.Internal.DotNetDSI.Properties;
 

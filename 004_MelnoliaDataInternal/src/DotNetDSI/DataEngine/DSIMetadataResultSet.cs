@@ -159,7 +159,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         {
             LogUtilities.LogFunctionEntrance(Log, cursorType);
             // Only forward-only cursors are accepted, to match Move.
-            if (CursorType.ForwardOnlyCursor != cursorType)
+            if (CursorType.ForwardOnly != cursorType)
             {
                 LogUtilities.LogError(Log, Properties.Resources.CURSOR_TYPE_NOT_SUPPORTED);
                 throw ExceptionBuilder.CreateException(Properties.Resources.CURSOR_TYPE_NOT_SUPPORTED);

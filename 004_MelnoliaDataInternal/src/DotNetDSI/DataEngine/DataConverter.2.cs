@@ -38,8 +38,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Minute != 0 || src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -77,8 +77,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -148,8 +148,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -292,11 +292,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             {
                 // If Hour is an unsigned type, this unary minus changes the operand's type, and
                 // Convert.ToDecimal only receives a signed value after that promotion.
-                return Convert.ToDecimal(-src.Hour);
+                return System.Convert.ToDecimal(-src.Hour);
             }
             else
             {
-                return Convert.ToDecimal(src.Hour);
+                return System.Convert.ToDecimal(src.Hour);
             }
         }
 
@@ -306,11 +306,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToSByte(-src.Hour);
+                return System.Convert.ToSByte(-src.Hour);
             }
             else
             {
-                return Convert.ToSByte(src.Hour);
+                return System.Convert.ToSByte(src.Hour);
             }
         }
 
@@ -322,11 +322,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             {
                 // Convert.ToByte rejects any negative value, so every nonzero negative hour
                 // interval makes this throw OverflowException rather than wrap.
-                return Convert.ToByte(-src.Hour);
+                return System.Convert.ToByte(-src.Hour);
             }
             else
             {
-                return Convert.ToByte(src.Hour);
+                return System.Convert.ToByte(src.Hour);
             }
         }
 
@@ -336,11 +336,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt16(-src.Hour);
+                return System.Convert.ToInt16(-src.Hour);
             }
             else
             {
-                return Convert.ToInt16(src.Hour);
+                return System.Convert.ToInt16(src.Hour);
             }
         }
 
@@ -350,11 +350,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt16(-src.Hour);
+                return System.Convert.ToUInt16(-src.Hour);
             }
             else
             {
-                return Convert.ToUInt16(src.Hour);
+                return System.Convert.ToUInt16(src.Hour);
             }
         }
 
@@ -364,11 +364,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt32(-src.Hour);
+                return System.Convert.ToInt32(-src.Hour);
             }
             else
             {
-                return Convert.ToInt32(src.Hour);
+                return System.Convert.ToInt32(src.Hour);
             }
         }
 
@@ -378,11 +378,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt32(-src.Hour);
+                return System.Convert.ToUInt32(-src.Hour);
             }
             else
             {
-                return Convert.ToUInt32(src.Hour);
+                return System.Convert.ToUInt32(src.Hour);
             }
         }
 
@@ -392,11 +392,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt64(-src.Hour);
+                return System.Convert.ToInt64(-src.Hour);
             }
             else
             {
-                return Convert.ToInt64(src.Hour);
+                return System.Convert.ToInt64(src.Hour);
             }
         }
 
@@ -406,11 +406,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt64(-src.Hour);
+                return System.Convert.ToUInt64(-src.Hour);
             }
             else
             {
-                return Convert.ToUInt64(src.Hour);
+                return System.Convert.ToUInt64(src.Hour);
             }
         }
 
@@ -427,7 +427,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.Hour % 24 != 0)
             {
-                PostWarningOrError(WarningCode.FractionalTruncNoValue,ErrorCode.FractionalTruncNoValue,sourceMetadata,targetMetadata,warningListener,Resources.FRACTIONAL_TRUNC_NO_VALUE,targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,sourceMetadata,targetMetadata,warningListener,Resources.FRACTIONAL_TRUNC_NO_VALUE,targetMetadata.Type);
             }
 
             return target;
@@ -525,8 +525,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if ((src.Hour % 24 != 0) || (src.Minute != 0))
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -549,8 +549,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.Minute != 0)
             {
-                PostWarningOrError(WarningCode.FractionalTruncNoValue,
-                ErrorCode.FractionalTruncNoValue,
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                 sourceMetadata,
                 targetMetadata,
                 warningListener,
@@ -622,8 +622,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Minute != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -692,8 +692,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if ((src.Hour % 24 != 0) || (src.Minute != 0) || (src.Second != 0) || (src.Fraction != 0))
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -717,8 +717,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Minute != 0 || src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -750,8 +750,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -799,8 +799,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if ((src.Minute != 0) || (src.Second != 0) || (src.Fraction != 0))
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -824,8 +824,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if ((src.Second != 0) || (src.Fraction != 0))
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -876,8 +876,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if (src.Second != 0 || src.Fraction != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -954,11 +954,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToDecimal(-src.Minute);
+                return System.Convert.ToDecimal(-src.Minute);
             }
             else
             {
-                return Convert.ToDecimal(src.Minute);
+                return System.Convert.ToDecimal(src.Minute);
             }
         }
 
@@ -970,11 +970,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // negative-to-unsigned conversions throw OverflowException from Convert.
             if (src.IsNegative)
             {
-                return Convert.ToSByte(-src.Minute);
+                return System.Convert.ToSByte(-src.Minute);
             }
             else
             {
-                return Convert.ToSByte(src.Minute);
+                return System.Convert.ToSByte(src.Minute);
             }
         }
 
@@ -984,11 +984,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToByte(-src.Minute);
+                return System.Convert.ToByte(-src.Minute);
             }
             else
             {
-                return Convert.ToByte(src.Minute);
+                return System.Convert.ToByte(src.Minute);
             }
         }
 
@@ -998,11 +998,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt16(-src.Minute);
+                return System.Convert.ToInt16(-src.Minute);
             }
             else
             {
-                return Convert.ToInt16(src.Minute);
+                return System.Convert.ToInt16(src.Minute);
             }
         }
 
@@ -1012,11 +1012,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt16(-src.Minute);
+                return System.Convert.ToUInt16(-src.Minute);
             }
             else
             {
-                return Convert.ToUInt16(src.Minute);
+                return System.Convert.ToUInt16(src.Minute);
             }
         }
 
@@ -1026,11 +1026,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt32(-src.Minute);
+                return System.Convert.ToInt32(-src.Minute);
             }
             else
             {
-                return Convert.ToInt32(src.Minute);
+                return System.Convert.ToInt32(src.Minute);
             }
         }
 
@@ -1040,11 +1040,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt32(-src.Minute);
+                return System.Convert.ToUInt32(-src.Minute);
             }
             else
             {
-                return Convert.ToUInt32(src.Minute);
+                return System.Convert.ToUInt32(src.Minute);
             }
         }
 
@@ -1054,11 +1054,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToInt64(-src.Minute);
+                return System.Convert.ToInt64(-src.Minute);
             }
             else
             {
-                return Convert.ToInt64(src.Minute);
+                return System.Convert.ToInt64(src.Minute);
             }
         }
 
@@ -1068,11 +1068,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (src.IsNegative)
             {
-                return Convert.ToUInt64(-src.Minute);
+                return System.Convert.ToUInt64(-src.Minute);
             }
             else
             {
-                return Convert.ToUInt64(src.Minute);
+                return System.Convert.ToUInt64(src.Minute);
             }
         }
 
@@ -1089,8 +1089,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((src.Minute % (24 * 60)) != 0)
             {
-                PostWarningOrError(WarningCode.FractionalTruncNoValue,
-                ErrorCode.FractionalTruncNoValue,
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                 sourceMetadata,
                 targetMetadata,
                 warningListener,
@@ -1115,8 +1115,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             if ((src.Minute % 60) != 0)
             {
                 PostWarningOrError(
-                    WarningCode.FractionalTruncNoValue,
-                    ErrorCode.FractionalTruncNoValue,
+                    WarningCode.FRACTIONAL_TRUNC,
+                    ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                     sourceMetadata,
                     targetMetadata,
                     warningListener,
@@ -1162,8 +1162,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((src.Minute % 60) != 0)
             {
-                PostWarningOrError(WarningCode.FractionalTruncNoValue,
-                ErrorCode.FractionalTruncNoValue,
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                 sourceMetadata,
                 targetMetadata,
                 warningListener,

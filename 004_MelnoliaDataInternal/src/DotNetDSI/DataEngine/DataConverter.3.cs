@@ -137,7 +137,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // trigger the warning or error.
             if ((value.Minute % 1440) != 0 || value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -152,7 +152,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Minute % 60) != 0 || value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -167,7 +167,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -206,7 +206,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // Only sub-hour minutes, seconds or fraction are lost.
             if ((value.Minute % 60) != 0 || value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -223,7 +223,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -250,7 +250,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (value.Second != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -325,7 +325,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             {
                 // The fraction is dropped. When this does not throw, only the whole seconds are
                 // converted below.
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT8 : Resources.TYPE_UINT8);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT8 : Resources.TYPE_UINT8);
             }
 
             if (value.IsNegative)
@@ -347,7 +347,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT8 : Resources.TYPE_UINT8);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT8 : Resources.TYPE_UINT8);
             }
 
             if (value.IsNegative)
@@ -360,7 +360,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 }
                 // The source is shown as text in the error message. A null target metadata is
                 // passed because SecondIntervalToString uses only the source metadata.
-                throw ExceptionBuilder.CreateException(ErrorCode.ConversionError, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT8, SecondIntervalToString(source, sourceMetadata, null, warningListener));
+                throw ExceptionBuilder.CreateException(ErrorCode.DIAG_NUM_VAL_OUT_OF_RANGE, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT8, SecondIntervalToString(source, sourceMetadata, null, warningListener));
             }
             else
             {
@@ -375,7 +375,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT16 : Resources.TYPE_UINT16);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT16 : Resources.TYPE_UINT16);
             }
 
             if (value.IsNegative)
@@ -395,7 +395,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT16 : Resources.TYPE_UINT16);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT16 : Resources.TYPE_UINT16);
             }
 
             if (value.IsNegative)
@@ -404,7 +404,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 {
                     return (UInt16) 0;
                 }
-                throw ExceptionBuilder.CreateException(ErrorCode.ConversionError, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT16, SecondIntervalToString(source, sourceMetadata, null, warningListener));
+                throw ExceptionBuilder.CreateException(ErrorCode.DIAG_NUM_VAL_OUT_OF_RANGE, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT16, SecondIntervalToString(source, sourceMetadata, null, warningListener));
             }
             else
             {
@@ -419,7 +419,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT32 : Resources.TYPE_UINT32);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT32 : Resources.TYPE_UINT32);
             }
 
             if (value.IsNegative)
@@ -439,7 +439,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT32 : Resources.TYPE_UINT32);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT32 : Resources.TYPE_UINT32);
             }
 
             if (value.IsNegative)
@@ -448,7 +448,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 {
                     return (UInt32) 0;
                 }
-                throw ExceptionBuilder.CreateException(ErrorCode.ConversionError, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT32, SecondIntervalToString(source, sourceMetadata, null, warningListener));
+                throw ExceptionBuilder.CreateException(ErrorCode.DIAG_NUM_VAL_OUT_OF_RANGE, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT32, SecondIntervalToString(source, sourceMetadata, null, warningListener));
             }
             else
             {
@@ -463,7 +463,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT64 : Resources.TYPE_UINT64);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT64 : Resources.TYPE_UINT64);
             }
 
             if (value.IsNegative)
@@ -485,7 +485,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             //truncation check
             if (value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT64 : Resources.TYPE_UINT64);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.IsSigned ? Resources.TYPE_INT64 : Resources.TYPE_UINT64);
             }
 
             if (value.IsNegative)
@@ -494,7 +494,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 {
                     return (UInt64) 0;
                 }
-                throw ExceptionBuilder.CreateException(ErrorCode.ConversionError, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT64, SecondIntervalToString(source, sourceMetadata, null, warningListener));
+                throw ExceptionBuilder.CreateException(ErrorCode.DIAG_NUM_VAL_OUT_OF_RANGE, Resources.CONVERSION_ERROR, Resources.TYPE_SECOND, Resources.TYPE_UINT64, SecondIntervalToString(source, sourceMetadata, null, warningListener));
             }
             else
             {
@@ -512,7 +512,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Second % 86400) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -530,7 +530,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // whole hour.
             if ((value.Second % 3600) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -546,7 +546,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Second % 60) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -570,7 +570,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Second % 3600) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -585,7 +585,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Second % 60) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;
@@ -609,7 +609,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if ((value.Second % 60) != 0 || value.Fraction != 0)
             {
-                PostWarningOrError(WarningCode.TruncatedNoValue, ErrorCode.FractionalTruncation, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             }
 
             return newValue;

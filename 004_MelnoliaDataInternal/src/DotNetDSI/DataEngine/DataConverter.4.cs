@@ -55,11 +55,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 // between 1 and 2.
                 if (1 > sourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
                     return false;
                 }
 
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
                 return true;
             }
             catch
@@ -82,13 +82,13 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 byte trueValue = 1;
                 // The source is converted twice, once for each comparison. Any exception from
                 // either conversion is swallowed and reported by the throw at the end.
-                if (trueValue.Equals(Convert.ToByte((SourceT)source)))
+                if (trueValue.Equals(System.Convert.ToByte((SourceT)source)))
                 {
                     return true;
                 }
 
                 byte falseValue = 0;
-                if (falseValue.Equals(Convert.ToByte((SourceT)source)))
+                if (falseValue.Equals(System.Convert.ToByte((SourceT)source)))
                 {
                     return false;
                 }
@@ -123,12 +123,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             {
                 // The warning is posted only after the conversion succeeds, so an out-of-range
                 // value raises the overflow error and never a warning.
-                object value = Convert.ToSByte(truncatedSourceNumber);
+                object value = System.Convert.ToSByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
                     // value.GetType().ToString() names the target as "System.SByte", not as a
                     // resource type name.
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -159,10 +159,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             decimal truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToByte(truncatedSourceNumber);
+                object value = System.Convert.ToByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -197,11 +197,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (1 > sourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
                 return false;
             }
 
-            ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+            ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
             return true;
         }
 
@@ -214,10 +214,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToSByte(truncatedSourceNumber);
+                object value = System.Convert.ToSByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -233,10 +233,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToByte(truncatedSourceNumber);
+                object value = System.Convert.ToByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -270,11 +270,11 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             if (1 > sourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
                 return false;
             }
 
-            ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
+            ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_BIT);
             return true;
         }
 
@@ -286,10 +286,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToSByte(truncatedSourceNumber);
+                object value = System.Convert.ToSByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -305,10 +305,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToByte(truncatedSourceNumber);
+                object value = System.Convert.ToByte(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -364,8 +364,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 {
                     // Receives both a warning code and an error code together with the metadata,
                     // so the result is not limited to a warning.
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_INT8);
                 }
@@ -411,8 +411,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                     }
 
                     //We might have lost some precision on the conversion.  Notify the user.
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_UINT8);
                 }
@@ -428,12 +428,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         /// </summary>
         private static object ToSInt8<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToSByte((SourceT)source);
+            return System.Convert.ToSByte((SourceT)source);
         }
 
         private static object ToUInt8<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToByte((SourceT)source);
+            return System.Convert.ToByte((SourceT)source);
         }
         
         //---------------------------------16 bit-------------------------------------------
@@ -455,10 +455,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             decimal truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToInt16(truncatedSourceNumber);
+                object value = System.Convert.ToInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -486,10 +486,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             decimal truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToUInt16(truncatedSourceNumber);
+                object value = System.Convert.ToUInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -505,10 +505,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToInt16(truncatedSourceNumber);
+                object value = System.Convert.ToInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -523,10 +523,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToUInt16(truncatedSourceNumber);
+                object value = System.Convert.ToUInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -544,10 +544,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToInt16(truncatedSourceNumber);
+                object value = System.Convert.ToInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -562,10 +562,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
             try
             {
-                object value = Convert.ToUInt16(truncatedSourceNumber);
+                object value = System.Convert.ToUInt16(truncatedSourceNumber);
                 if (sourceNumber != truncatedSourceNumber)
                 {
-                    ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                    ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
                 }
                 return value;
             }
@@ -613,8 +613,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 //We might have lost some precision on the conversion.  Notify the user.
                 if (sourceNumber != targetNumber)
                 {
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_INT16);
                 }
@@ -657,8 +657,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                     }
 
                     //We might have lost some precision on the conversion.  Notify the user.
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_UINT16);
                 }
@@ -673,12 +673,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         /// </summary>
         private static object ToSInt16<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToInt16((SourceT)source);
+            return System.Convert.ToInt16((SourceT)source);
         }
 
         private static object ToUInt16<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToUInt16((SourceT)source);
+            return System.Convert.ToUInt16((SourceT)source);
         }
 
 
@@ -699,10 +699,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // There is no try/catch in the 32-bit methods, so an out-of-range value surfaces as
             // the library's own OverflowException message. The warning is never posted in that
             // case.
-            object value = Convert.ToInt32(truncatedSourceNumber);
+            object value = System.Convert.ToInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
             
@@ -720,10 +720,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             
             decimal sourceNumber = (decimal)source;
             decimal truncatedSourceNumber = Math.Truncate(sourceNumber);
-            object value = Convert.ToUInt32(truncatedSourceNumber);
+            object value = System.Convert.ToUInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
         }
@@ -734,10 +734,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
             // Convert.ToInt32(double) throws OverflowException for NaN, infinities and
             // out-of-range values. Truncating first means 7.9 gives 7, not 8.
-            object value = Convert.ToInt32(truncatedSourceNumber);
+            object value = System.Convert.ToInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
         }
@@ -745,10 +745,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         {
             double sourceNumber = (double)source;
             double truncatedSourceNumber = Math.Truncate(sourceNumber);
-            object value = Convert.ToUInt32(truncatedSourceNumber);
+            object value = System.Convert.ToUInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
         }
@@ -759,10 +759,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // A float holds only 24 bits of mantissa, so large sources are already whole numbers
             // and give no warning. For example, 16777217 cannot be stored and reads as 16777216.
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
-            object value = Convert.ToInt32(truncatedSourceNumber);
+            object value = System.Convert.ToInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
         }
@@ -770,10 +770,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         {
             float sourceNumber = (float)source;
             float truncatedSourceNumber = (float)Math.Truncate(sourceNumber);
-            object value = Convert.ToUInt32(truncatedSourceNumber);
+            object value = System.Convert.ToUInt32(truncatedSourceNumber);
             if (sourceNumber != truncatedSourceNumber)
             {
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.CONVERSION_FRACTIONAL_TRUNCATION, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, value.GetType().ToString());
             }
             return value;
         }
@@ -816,8 +816,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 //We might have lost some precision on the conversion.  Notify the user.
                 if (sourceNumber != targetNumber)
                 {
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_INT32);
                 }
@@ -861,8 +861,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                     }
 
                     //We might have lost some precision on the conversion.  Notify the user.
-                    PostWarningOrError(WarningCode.CONVERSION_FRACTIONAL_TRUNCATION,
-                                              ErrorCode.CONVERSION_FRACTIONAL_TRUNCATION,
+                    PostWarningOrError(WarningCode.FRACTIONAL_TRUNC,
+                                              ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
                                               sourceMetadata, targetMetadata, warningListener,
                                               Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_UINT32);
                 }
@@ -877,12 +877,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         /// </summary>
         private static object ToSInt32<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToInt32((SourceT)source);
+            return System.Convert.ToInt32((SourceT)source);
         }
 
         private static object ToUInt32<SourceT>(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener) where SourceT : IConvertible
         {
-            return Convert.ToUInt32((SourceT)source);
+            return System.Convert.ToUInt32((SourceT)source);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Data.SqlTypes;
 using System.Globalization;
 using System.Resources;
 using Melnolia.Data.Internal.DotNetDSI;
-using Melnolia.Data.Internal.Utility;
 
 namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 {
@@ -35,7 +34,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
       if (decimalSource != decimalData)
       {
-        ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+        ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
           Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
       }
 
@@ -62,7 +61,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
       if (decimalSource != decimalData)
       {
-        ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+        ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
           Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
       }
 
@@ -90,7 +89,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         // therefore produces only the overflow exception.
         if (doubleSource != dblData)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
         }
         return convertedData;
@@ -119,7 +118,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (doubleSource != dblData)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
         }
         return convertedData;
@@ -148,7 +147,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (singleSource != singleData)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
         }
         return convertedData;
@@ -177,7 +176,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (singleSource != singleData)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC, source, convertedData.GetType().ToString());
         }
         return convertedData;
@@ -228,7 +227,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         // returns without posting anything.
         if (srcValue != trunc)
         {
-          PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.InvalidSQLTypeConversion,
+          PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
             sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_INT64);
         }
@@ -265,7 +264,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             || (0 > srcValue || Double.IsNaN(srcValue) || Double.IsPositiveInfinity(srcValue) || Double.IsNegativeInfinity(srcValue)))
             throw;
 
-          PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.InvalidSQLTypeConversion,
+          PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR,
             sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_UINT64);
         }
@@ -325,7 +324,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -352,7 +351,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -381,7 +380,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -408,7 +407,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -437,7 +436,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -466,7 +465,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -530,7 +529,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         // not.
         if (!tempFraction.Equals(truncatedFraction))
         {
-          PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+          PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
             sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_SECOND);
         }
@@ -540,7 +539,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -576,7 +575,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         // CheckLeadingMinute passes.
         if (!decimalData.Equals(convertedDecimal))
         {
-          PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+          PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
             sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_MINUTE);
         }
@@ -585,7 +584,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -618,7 +617,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (!decimalData.Equals(convertedDecimal))
         {
-          PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+          PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
             sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_HOUR);
         }
@@ -627,7 +626,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -650,7 +649,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       // fractional value that also overflows posts the warning and then raises the overflow error.
       if (!decimalData.Equals(convertedDecimal))
       {
-        PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+        PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
           sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
           source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_DAY);
       }
@@ -670,7 +669,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -691,7 +690,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
       if (!decimalData.Equals(convertedDecimal))
       {
-        PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+        PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
           sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
           source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_MONTH);
       }
@@ -711,7 +710,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -732,7 +731,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
       if (!decimalData.Equals(convertedDecimal))
       {
-        PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow,
+        PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW,
           sourceMetadata, targetMetadata, warningListener, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
           source, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_YEAR);
       }
@@ -752,7 +751,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       catch (System.OverflowException)
       {
         throw ExceptionBuilder.CreateException(
-          ErrorCode.IntervalFieldOverflow, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
+          ErrorCode.DIAG_INTERVAL_OVERFLOW, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.INTERVAL_FIELD_OVERFLOW,
           targetMetadata.Type, targetMetadata.LengthOrIntervalPrecision.ToString());
       }
     }
@@ -896,7 +895,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (0 != tempValue - convertedValue)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             singleValue, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_DECIMAL);
           truncated = true;
@@ -913,7 +912,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       {
         if (singleValue != (float)convertedValue)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             singleValue, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_DECIMAL);
         }
@@ -946,7 +945,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         if (0 != tempValue - convertedValue)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             doubleValue, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_DECIMAL);
           truncated = true;
@@ -961,7 +960,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         // itself when no scale truncation occurred.
         if (doubleValue != (double)convertedValue)
         {
-          ExceptionBuilder.PostWarning(warningListener, WarningCode.FractionalTruncation,
+          ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
             Melnolia.Data.Internal.DotNetDSI.Properties.Resources.FRACTIONAL_TRUNC,
             doubleValue, Melnolia.Data.Internal.DotNetDSI.Properties.Resources.TYPE_DECIMAL);
         }

@@ -25,7 +25,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				// A warning is posted only when a nonzero digit was dropped, so trailing zeros are
 				// cut silently.
 				if (decimal.Zero != (valueTen - value))
-					ExceptionBuilder.PostWarning(warningListener, WarningCode.TruncFractional, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_DECIMAL);
+					ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, source, Resources.TYPE_DECIMAL);
 				value /= powTen;
 			}
 			return value;
@@ -52,7 +52,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					result = Math.Truncate(valueTen);
 					if (decimal.Zero != (valueTen - result))
 					{
-						PostWarningOrError(WarningCode.TruncFractional, ErrorCode.InvStrPrec, sourceMetadata, targetMetadata, warningListener,
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener,
 							Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_DECIMAL);
 						truncated = true;
 					}
@@ -81,7 +81,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					if (scaleFromString > scale)
 					{
 						// string had more fractional digits than the parsed value kept, warn the user
-						PostWarningOrError(WarningCode.TruncFractional, ErrorCode.InvStrPrec, sourceMetadata, targetMetadata, warningListener,
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener,
 							Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_DECIMAL);
 					}
 				}
@@ -144,7 +144,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					if (targetMetadata.Scale < tempResult.Scale)
 					{
 						// source value had scale grater than target scale, warn the user
-						PostWarningOrError(WarningCode.TruncFractional, ErrorCode.InvStrPrec, sourceMetadata, targetMetadata, warningListener,
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener,
 							Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_DECIMAL);
 					}
 					return tempResult;
@@ -174,7 +174,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             DateTime dateTime = value.UtcDateTime;
             // Any time of day left after moving to UTC is lost by taking the date.
             if (dateTime.Hour != 0 || dateTime.Minute != 0 || dateTime.Second != 0 || dateTime.Millisecond != 0)
-                PostWarningOrError(WarningCode.TruncFractional, ErrorCode.DatetimeFieldOverflow, sourceMetadata, targetMetadata, warningListener,
+                PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_DATETIME_OVERFLOW, sourceMetadata, targetMetadata, warningListener,
                     Resources.FRACTIONAL_TRUNC, dateTime.ToString("yyyy-MM-dd hh:mm:ss.fffffff zzz"), Resources.TYPE_DATE);
             return dateTime.Date;
         }
@@ -237,7 +237,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				{
 					// Only nonzero digits in the cut tail cause a warning.
 					if (!value.EndsWith("".PadRight(sqlSource.Scale - sourceMetadata.Scale, '0')))
-						ExceptionBuilder.PostWarning(warningListener, WarningCode.TruncFractional, Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_STRING);
+						ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_STRING);
 
 					// SPECIAL CASE for scale == 0 where we want to omit the ".0000000..." entirely
 					if (0 == sourceMetadata.Scale)
@@ -276,7 +276,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					decimal remainder = value * (decimal)Math.Pow(10, sourceMetadata.Scale);
 					remainder -= Math.Truncate(remainder);
 					if (decimal.Zero != remainder)
-						ExceptionBuilder.PostWarning(warningListener, WarningCode.TruncFractional, Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_STRING);
+						ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC, Resources.FRACTIONAL_TRUNC, value, Resources.TYPE_STRING);
 				}
 				if (KeepNumStringLeadingZero)
 				{

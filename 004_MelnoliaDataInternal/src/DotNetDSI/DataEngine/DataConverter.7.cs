@@ -1,6 +1,5 @@
 using System;
 using System.Runtime;
-using Melnolia.Data.Custom;
 using System.Runtime.InteropServices;
 
 namespace Melnolia.Data.Internal.DotNetDSI.DataEngine 

@@ -211,7 +211,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					int v;
 					if (!Int32.TryParse(str3, out v))
 					{
-						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.INTERVAL_FRACTIONAL_TRUNC, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
 				}
 			}
@@ -317,7 +317,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					int v;
 					if (!Int32.TryParse(str3, out v))
 					{
-						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.INTERVAL_FRACTIONAL_TRUNC, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
 				}
 			}
@@ -393,7 +393,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					int v;
 					if (!Int32.TryParse(str3, out v))
 					{
-						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.INTERVAL_FRACTIONAL_TRUNC, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
 				}
 			}
@@ -453,7 +453,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					int v;
 					if (!Int32.TryParse(str3, out v))
 					{
-						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.INTERVAL_FRACTIONAL_TRUNC, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, str, Resources.TYPE_SECOND);
+						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, str, Resources.TYPE_SECOND);
 					}
 				}
 			}
@@ -558,7 +558,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				ts = t / div;
 				if (ts * div != t)
 				{
-					PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.UNSAFE_ARITHMETIC_ERROR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, time.ToString("hh:mm:ss.fffffff"), Resources.TYPE_STRING);
+					PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, time.ToString("hh:mm:ss.fffffff"), Resources.TYPE_STRING);
 				}
 			}
 			else
@@ -644,7 +644,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				ts = t / div;
 				if (ts * div != t)
 				{
-					PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.UNSAFE_ARITHMETIC_ERROR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, tsptz.ToString("yyyy-MM-dd hh:mm:ss.fffffff"), Resources.TYPE_STRING);
+					PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, tsptz.ToString("yyyy-MM-dd hh:mm:ss.fffffff"), Resources.TYPE_STRING);
 				}
 			}
 			else
@@ -662,7 +662,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 			// posted.
 			if ((0 != tsptz.Hour) || (0 != tsptz.Minute) || (0 != tsptz.Second) || (0 != tsptz.Millisecond))
 			{
-				PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.UNSAFE_ARITHMETIC_ERROR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, tsptz.ToString("yyyy-MM-dd hh:mm:ss.fffffff"), Resources.TYPE_DATE);
+				PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, tsptz.ToString("yyyy-MM-dd hh:mm:ss.fffffff"), Resources.TYPE_DATE);
 			}
 			return d;
 		}

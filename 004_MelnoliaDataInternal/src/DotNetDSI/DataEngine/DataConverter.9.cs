@@ -57,7 +57,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             {
                 // The warning fires only when the cut-off digits are not all zero, so dropping
                 // trailing zeros is never reported.
-                ExceptionBuilder.PostWarning(warningListener, WarningCode.DataTypeConvertWarning,
+                ExceptionBuilder.PostWarning(warningListener, WarningCode.FRACTIONAL_TRUNC,
                     Properties.Resources.FRACTIONAL_TRUNC, source, Properties.Resources.TYPE_TIME);
             }
             return value;

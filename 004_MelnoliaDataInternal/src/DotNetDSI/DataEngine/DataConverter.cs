@@ -19,22 +19,22 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // Throws when the leading field needs more digits than the target's interval precision
             // allows. With precision 2 the limit is 10^2 = 100, so 99 days passes and 100 days
             // throws. The same rule applies to every Check method below.
-            if (timeSpan.Day >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.TypeName, metadata.LengthOrIntervalPrecision.ToString());
+            if (timeSpan.Day >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.TypeName, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         private static void CheckLeadingHour(DSITimeSpan timeSpan, TypeMetadata metadata)
         {
-            if (timeSpan.Hour >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.TypeName, metadata.LengthOrIntervalPrecision.ToString());
+            if (timeSpan.Hour >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.TypeName, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         private static void CheckLeadingMinute(DSITimeSpan timeSpan, TypeMetadata metadata)
         {
-            if (timeSpan.Minute >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
+            if (timeSpan.Minute >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         private static void CheckLeadingSecond(DSITimeSpan timeSpan, TypeMetadata metadata)
         {
-            if (timeSpan.Second >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
+            if (timeSpan.Second >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         /// <summary>
@@ -43,12 +43,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         /// </summary>
         private static void CheckLeadingMonth(DSIMonthSpan monthSpan, TypeMetadata metadata)
         {
-            if (monthSpan.Month >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
+            if (monthSpan.Month >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         private static void CheckLeadingYear(DSIMonthSpan monthSpan, TypeMetadata metadata)
         {
-            if (monthSpan.Year >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.IntervalFieldOverflow, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
+            if (monthSpan.Year >= Math.Pow(10, (int)metadata.LengthOrIntervalPrecision)) throw ExceptionBuilder.CreateException(ErrorCode.DIAG_INTERVAL_OVERFLOW, Resources.INTERVAL_FIELD_OVERFLOW, metadata.Type, metadata.LengthOrIntervalPrecision.ToString());
         }
 
         #endregion
@@ -180,7 +180,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // Any nonzero month is lost in this conversion, so PostWarningOrError reports
             // FractionalTruncation or IntervalFieldOverflow. The converted value is still returned
             // when the call does not throw.
-            if (ym.Month != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (ym.Month != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return y;
         }
 
@@ -301,7 +301,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             // The remainder is the part that is dropped. In the 30-month example it is 6, which
             // triggers the truncation report. Exact multiples of 12 convert with no report.
-            if ((m.Month % 12) != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if ((m.Month % 12) != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return y;
         }
 
@@ -481,7 +481,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             d.IsNegative = dh.IsNegative;
 
-            if (dh.Hour != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (dh.Hour != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return d;
         }
 
@@ -591,7 +591,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             // A report is made if either the hour or the minute field is nonzero. Only a whole-day
             // value converts silently.
-            if (dm.Hour != 0 || dm.Minute != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (dm.Hour != 0 || dm.Minute != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return d;
         }
 
@@ -603,7 +603,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             dh.IsNegative = dm.IsNegative;
 
             // Only the minute field is lost here. The day and hour fields carry over unchanged.
-            if (dm.Minute != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (dm.Minute != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return dh;
         }
 
@@ -620,7 +620,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             // minutes.
             CheckLeadingHour(h, targetMetadata);
 
-            if (dm.Minute != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (dm.Minute != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return h;
         }
 
@@ -694,7 +694,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             // Minutes, seconds and the fraction are all dropped here. A nonzero value in any one
             // of them is enough to report truncation.
-            if (ds.Minute != 0 || ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (ds.Minute != 0 || ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return dh;
         }
 
@@ -707,7 +707,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             dm.IsNegative = ds.IsNegative;
 
-            if (ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return dm;
         }
 
@@ -720,7 +720,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
             // Only the day survives this conversion. Any nonzero time-of-day component, including
             // the fraction, is reported.
-            if (ds.Hour != 0 || ds.Minute != 0 || ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FractionalTruncation, ErrorCode.IntervalFieldOverflow, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
+            if (ds.Hour != 0 || ds.Minute != 0 || ds.Second != 0 || ds.Fraction != 0) PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_INTERVAL_OVERFLOW, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC_NO_VALUE, targetMetadata.Type);
             return d;
         }
         #endregion

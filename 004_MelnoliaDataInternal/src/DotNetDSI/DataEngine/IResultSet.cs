@@ -21,9 +21,9 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
         /// <summary>
         /// column is 0-based; returns false once the value has been read to its end, so long data
-        /// can be read in maxSize chunks from offset.
+        /// can be read in chunks of length from offset.
         /// </summary>
-        bool GetData(Int32 column, Int64 offset, Int64 maxSize, out Object out_data);
+        bool GetData(Int32 column, Int64 offset, Int64 length, out Object value);
 
         /// <summary>
         /// Returns false when the move passes the end of the rows.

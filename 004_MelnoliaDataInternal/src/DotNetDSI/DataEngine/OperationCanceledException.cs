@@ -1,7 +1,5 @@
 using System.Runtime.InteropServices;
-using Melnolia.Data.Internal.DotNetDSI.DataEngine.AutoWrapper;
 using Melnolia.Data.Internal.DotNetDSI.Properties;
-using Melnolia.Data.Internal.DotNetDSI.Log;
 
 namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 {

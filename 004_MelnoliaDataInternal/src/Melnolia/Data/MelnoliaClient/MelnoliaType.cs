@@ -50,6 +50,10 @@ namespace Melnolia.Data.MelnoliaClient
 		IntervalMinuteToSecond = 113,
 		LongVarChar = -1,
 		LongVarBinary = -4,
-		Guid = -11
+		Guid = -11,
+		/// <summary>
+		/// No type given; the value decides the type (SQL_UNKNOWN_TYPE). The default of the enum.
+		/// </summary>
+		Undefined = 0
 	}
 }
