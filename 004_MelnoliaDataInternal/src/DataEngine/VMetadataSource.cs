@@ -79,7 +79,7 @@ namespace Melnolia.Data.Internal.DataEngine
       "JOIN pg_catalog.pg_namespace fn ON fn.oid = fc.relnamespace " +
       "JOIN pg_catalog.pg_class pc ON pc.oid = con.confrelid " +
       "JOIN pg_catalog.pg_namespace pn ON pn.oid = pc.relnamespace " +
-      "CROSS JOIN LATERAL pg_catalog.unnest(con.conkey, con.confkey) WITH ORDINALITY AS k(fkattnum, pkattnum, seq) " +
+      "CROSS JOIN LATERAL ROWS FROM (pg_catalog.unnest(con.conkey), pg_catalog.unnest(con.confkey)) WITH ORDINALITY AS k(fkattnum, pkattnum, seq) " +
       "JOIN pg_catalog.pg_attribute fa ON fa.attrelid = con.conrelid AND fa.attnum = k.fkattnum " +
       "JOIN pg_catalog.pg_attribute pa ON pa.attrelid = con.confrelid AND pa.attnum = k.pkattnum " +
       "WHERE con.contype = 'f'";

@@ -298,10 +298,9 @@ namespace Melnolia.Data.Internal.DataEngine
     #region Copy
 
     /// <summary>
-    /// Ends the COPY this executor left open: sends copy-done and reads the row count up to the
-    /// ReadyForQuery that answers the sync sent when the COPY started. A server error is thrown
-    /// with the stream not yet back at ReadyForQuery; callers recover with
-    /// <see cref="VConnection.HandleError"/>.
+    /// Ends the COPY this executor left open: sends copy-done and sync and reads the row count.
+    /// A server error is thrown with the stream not yet back at ReadyForQuery; callers recover
+    /// with <see cref="VConnection.HandleError"/>.
     /// </summary>
     public void EndCopy()
     {
@@ -313,8 +312,7 @@ namespace Melnolia.Data.Internal.DataEngine
           return;
         }
         m_inCopy = false;
-        m_protocolStream.SendMessage(new CopyDoneRequestMessage());
-        m_protocolStream.SendMessage(new FlushRequestMessage());
+        SendCopyDone();
         if (ReadCopyResponses())
         {
           throw m_protocolStream.MakeProtocolConfusionException(MessageType.CopyIn);
@@ -335,6 +333,9 @@ namespace Melnolia.Data.Internal.DataEngine
         return;
       }
 
+      // A COPY left open by an earlier execution had its sync sent when it started.
+      m_sentRequest = true;
+      m_syncSent = true;
       for (int i = 0; i < contexts.Count; i++)
       {
         m_protocolStream.SendMessage(new CopyDataRequestMessage(contexts[i].Stream));
@@ -425,10 +426,12 @@ namespace Melnolia.Data.Internal.DataEngine
       m_sentRequest = true;
       m_protocolStream.SendMessage(new BindRequestMessage(new List<ParameterInputValue>(), new Dictionary<int, List<object>>(), UNNAMED, UNNAMED, m_connection.IsBinaryTransfer));
       m_protocolStream.SendMessage(new ExecuteRequestMessage(UNNAMED, 0));
-      // The server holds this sync while it takes copy data and answers it with ReadyForQuery
-      // once the copy has ended (copy-done or copy error) or failed to start.
+      // This sync is answered when the COPY fails to start or runs without copy data; the server
+      // ignores it once it takes copy data, so copy-done brings a sync of its own.
       m_protocolStream.SendMessage(new SyncRequestMessage());
       m_syncSent = true;
+      m_copyStarted = false;
+      m_copyDoneSent = false;
       m_connection.CurrentCopyExecutor = this;
       m_inCopy = true;
       return ReadCopyResponses();
@@ -454,9 +457,11 @@ namespace Melnolia.Data.Internal.DataEngine
             break;
 
           case MessageType.CopyIn:
+            m_copyStarted = true;
             return true;
 
           case MessageType.VerifyFiles:
+            m_copyStarted = true;
             SendVerifiedFiles((VerifyFilesResponseMessage)message);
             break;
 
@@ -469,8 +474,7 @@ namespace Melnolia.Data.Internal.DataEngine
             if (m_filesLeft == 0)
             {
               m_filesLeft = -1;
-              m_protocolStream.SendMessage(new CopyDoneRequestMessage());
-              m_protocolStream.SendMessage(new FlushRequestMessage());
+              SendCopyDone();
             }
             break;
 
@@ -513,6 +517,16 @@ namespace Melnolia.Data.Internal.DataEngine
             throw m_protocolStream.MakeProtocolConfusionException(message.Type);
         }
       }
+    }
+
+    /// <summary>
+    /// Ends the copy data with copy-done and a sync.
+    /// </summary>
+    private void SendCopyDone()
+    {
+      m_copyDoneSent = true;
+      m_protocolStream.SendMessage(new CopyDoneRequestMessage());
+      m_protocolStream.SendMessage(new SyncRequestMessage());
     }
 
     /// <summary>
@@ -832,17 +846,21 @@ namespace Melnolia.Data.Internal.DataEngine
       {
         return;
       }
-      bool copying = m_connection.CurrentCopyExecutor == this;
+      // While the server takes copy data it has dropped the sync sent with the COPY.
+      bool copyOpen = m_connection.CurrentCopyExecutor == this && m_copyStarted && !m_copyDoneSent;
       if (ex is ServerException)
       {
-        // A copy is failed first, which releases the sync held since it started; the connection
-        // then reads up to ReadyForQuery and handles the error's severity.
-        if (copying)
+        // An error ends the server's copy and it waits for a sync; the connection then reads up
+        // to ReadyForQuery and handles the error's severity.
+        if (m_connection.CurrentCopyExecutor == this)
         {
           m_connection.CurrentCopyExecutor = null;
+        }
+        if (copyOpen)
+        {
           try
           {
-            m_protocolStream.SendMessage(new CopyErrorRequestMessage(ex));
+            m_protocolStream.SendMessage(new SyncRequestMessage());
           }
           catch (DSIException sendError)
           {
@@ -854,7 +872,7 @@ namespace Melnolia.Data.Internal.DataEngine
       }
       try
       {
-        if (copying)
+        if (copyOpen)
         {
           m_protocolStream.SendMessage(new CopyErrorRequestMessage(ex.InnerException ?? ex));
         }
@@ -970,6 +988,13 @@ namespace Melnolia.Data.Internal.DataEngine
     /// True while the server takes copy data from this executor.
     /// </summary>
     private bool m_inCopy;
+
+    /// <summary>
+    /// Whether the server has begun the current COPY (asked for data or files), and whether
+    /// copy-done has been sent for it.
+    /// </summary>
+    private bool m_copyStarted;
+    private bool m_copyDoneSent;
 
     private volatile bool m_isExecuting;
     private volatile bool m_isCanceled;

@@ -31,7 +31,7 @@ namespace Melnolia.Data.Internal.ADO.Net
         private static readonly TypeMetadata s_UInt32Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Integer, false, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_SInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.BigInt, true, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_UInt64Metadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.BigInt, false, TypeMetadata.SourceType.Application);
-        private static readonly TypeMetadata s_FloatMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Float, TypeMetadata.SourceType.Application);
+        private static readonly TypeMetadata s_FloatMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Real, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_DoubleMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Double, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_DecimalMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.Decimal, TypeMetadata.SourceType.Application);
         private static readonly TypeMetadata s_VarCharMetadata = TypeMetadataFactory.CreateTypeMetadata(SqlType.VarChar, TypeMetadata.SourceType.Application);

@@ -1185,12 +1185,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 			metaCol.Label = "TABLE_CAT";
 			metaCol.Name = metaCol.Label;
             metaCol.Size = max_catalog_name_length;
-            // TABLE_CAT is flagged IsNull unless the ID is None, CatalogOnly or CatalogSchemaOnly.
-            // CatalogOnly and CatalogSchemaOnly therefore keep this column populated, while
-            // SchemaOnly and TableTypeOnly flag it. Tables also flags it, because Tables is not in
-            // the exclusion list.
+            // TABLE_CAT is flagged IsNull unless the ID is Tables, CatalogOnly or CatalogSchemaOnly.
+            // SchemaOnly and TableTypeOnly flag it.
             metaCol.IsNull = 
-				metadataSourceID != MetadataSourceID.None &&
+				metadataSourceID != MetadataSourceID.Tables &&
 				metadataSourceID != MetadataSourceID.CatalogOnly &&
 				metadataSourceID != MetadataSourceID.CatalogSchemaOnly;
             metadataColumns.Add( metaCol );
@@ -1203,10 +1201,10 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             metaCol.Name = metaCol.Label;
             metaCol.Size = max_schema_name_length;
             // TABLE_SCHEM follows the same pattern as TABLE_CAT, with SchemaOnly in place of
-            // CatalogOnly. Only None, SchemaOnly and CatalogSchemaOnly leave it unflagged; Tables,
+            // CatalogOnly. Only Tables, SchemaOnly and CatalogSchemaOnly leave it unflagged;
             // CatalogOnly and TableTypeOnly set IsNull.
             metaCol.IsNull =
-				metadataSourceID != MetadataSourceID.None &&
+				metadataSourceID != MetadataSourceID.Tables &&
 				metadataSourceID != MetadataSourceID.SchemaOnly &&
 				metadataSourceID != MetadataSourceID.CatalogSchemaOnly;
             metadataColumns.Add( metaCol );
@@ -1219,7 +1217,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             metaCol.Name = metaCol.Label;
             metaCol.Size = max_table_name_length;
 			// TABLE_NAME is left unflagged only for the full Tables lookup. Every "Only" variant
-			// routed here flags it IsNull, and so does None, since None is not equal to Tables.
+			// routed here flags it IsNull.
 			metaCol.IsNull = metadataSourceID != MetadataSourceID.Tables;
             metadataColumns.Add( metaCol );
 
@@ -1230,10 +1228,9 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 			metaCol.Label = "TABLE_TYPE";
             metaCol.Name = metaCol.Label;
             metaCol.Size = 32;
-			// TABLE_TYPE stays unflagged for None and TableTypeOnly only. That means the full
-			// Tables lookup also flags it, which is the opposite of TABLE_NAME and REMARKS.
+			// TABLE_TYPE stays unflagged for Tables and TableTypeOnly only.
 			metaCol.IsNull =
-				metadataSourceID != MetadataSourceID.None &&
+				metadataSourceID != MetadataSourceID.Tables &&
 				metadataSourceID != MetadataSourceID.TableTypeOnly;
 			metadataColumns.Add( metaCol );
 

@@ -8,10 +8,6 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
     public enum MetadataSourceID
     {
         /// <summary>
-        /// No metadata source.
-        /// </summary>
-        None = -1,
-        /// <summary>
         /// Returns table and metadata on each grouping that corresponds to the specified data.
         /// </summary>
         Tables = 0,
