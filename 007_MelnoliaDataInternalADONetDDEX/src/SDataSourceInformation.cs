@@ -1,6 +1,7 @@
 using System;
 using Microsoft.VisualStudio.Data.Framework;
 using Microsoft.VisualStudio.Data.Framework.AdoDotNet;
+using Microsoft.VisualStudio.Data.Services;
 using System.Data.Common;
 using System.Data;
 using System.Runtime.InteropServices;

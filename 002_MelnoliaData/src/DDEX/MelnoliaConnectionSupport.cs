@@ -1,5 +1,4 @@
 using Microsoft.VisualStudio.Data.Services;
-using Microsoft.VisualStudio.Data.Services.Support;
 using Microsoft.VisualStudio.Data.Services.SupportEntities;
 
 using Microsoft.VisualStudio.Data.Framework.AdoDotNet;

@@ -203,9 +203,9 @@ namespace Melnolia.Data.DDEX
                AddSupportedObject(supportedObjects, "IVsDataConnectionUIProperties", "Melnolia.Data.DDEX.MelnoliaConnectionProperties");
                AddSupportedObject(supportedObjects, "IVsDataConnectionUIControl", "Melnolia.Data.DDEX.MelnoliaConnectionUIControl");
                AddSupportedObject(supportedObjects, "IVsDataObjectSelector", "Melnolia.Data.DDEX.MelnoliaObjectSelector");
-               AddSupportedObject(supportedObjects, "IVsObjectIdentifierConverter", "Melnolia.Data.Internal.ADO.Net.DDEX.SObjectIdentifierConverter");
-               AddSupportedObject(supportedObjects, "IVsObjectIdentifierResolver", "Melnolia.Data.Internal.ADO.Net.DDEX.SObjectIdentifierResolver");
-               AddSupportedObject(supportedObjects, "IVsDataViewCommandProvider", "Melnolia.Data.Internal.ADO.Net.DDEX.SDataViewCommandProvider");
+               AddSupportedObject(supportedObjects, "IVsObjectIdentifierConverter", "Melnolia.Data.Internal.ADO.Net.DDEX.SDataObjectIdentifierConverter");
+               AddSupportedObject(supportedObjects, "IVsObjectIdentifierResolver", "Melnolia.Data.Internal.ADO.Net.DDEX.SDataObjectIdentifierResolver");
+               AddSupportedObject(supportedObjects, "IVsDataViewCommandProvider", "Melnolia.Data.Internal.ADO.Net.DDEX.SViewCommandProvider");
                
                // IVsDataSourceInformation
                RegistryKey dataSourceInformation = AddSupportedObject(supportedObjects, "IVsDataSourceInformation", "Melnolia.Data.Internal.ADO.Net.DDEX.SDataSourceInformation", null, false);
@@ -324,10 +324,10 @@ namespace Melnolia.Data.DDEX
             using (RegistryKey dataSourcesKey = vsKey.OpenSubKey("DataSources", true))
             {
                string vsKeyName = MelnoliaGuids.ToRegistryString(curSourceGuid);
-               // Checking first avoids DeleteSubKeyTree throwing on a missing key. The
-               // exact-string match works because both names come from ToRegistryString.
+               // Checking first avoids DeleteSubKeyTree throwing on a missing key. Key names are
+               // matched ignoring case, as the registry does (Mono's registry lowercases them).
                if ((dataSourcesKey != null) &&
-                   (dataSourcesKey.GetSubKeyNames().Contains(vsKeyName)))
+                   (dataSourcesKey.GetSubKeyNames().Contains(vsKeyName, StringComparer.OrdinalIgnoreCase)))
                {
                   dataSourcesKey.DeleteSubKeyTree(vsKeyName);
                }
@@ -340,7 +340,7 @@ namespace Melnolia.Data.DDEX
             {
                string vsKeyName = MelnoliaGuids.ToRegistryString(curProviderGuid);
                if ((dataProvidersKey != null) &&
-                    (dataProvidersKey.GetSubKeyNames().Contains(vsKeyName)))
+                    (dataProvidersKey.GetSubKeyNames().Contains(vsKeyName, StringComparer.OrdinalIgnoreCase)))
                {
                   dataProvidersKey.DeleteSubKeyTree(vsKeyName);
                }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Data.Services;
-using Microsoft.VisualStudio.Data.Services.Support;
 using Microsoft.VisualStudio.Data.Services.SupportEntities;
 
 using Melnolia.Data.Internal.ADO.Net.DDEX;
