@@ -63,7 +63,7 @@ namespace DDEX.Tests
 
       public static string Live
       {
-         get { return "Host=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("MELNOLIA_PORT") ?? "5433") + ";Database=postgres;User=postgres"; }
+         get { return "Host=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("MELNOLIA_PORT") ?? "5433") + ";Database=postgres;User=postgres;Password=" + (Environment.GetEnvironmentVariable("MELNOLIA_PASSWORD") ?? "melnolia"); }
       }
    }
 
