@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Web.Http;
 using System.Web.Mvc;
+using HttpGetAttribute = System.Web.Http.HttpGetAttribute;
+using HttpPostAttribute = System.Web.Http.HttpPostAttribute;
 using Solvalix.Foundation.Commons.Entity;
 using Solvalix.Foundation.Commons.Extensions;
 using Solvalix.Gemini.Commons;

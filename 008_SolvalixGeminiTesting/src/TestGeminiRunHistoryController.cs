@@ -15,6 +15,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using HtmlHelper = Solvalix.Foundation.Utility.Helpers.HtmlHelper;
 
 namespace Solvalix.Gemini.Testing
 {

@@ -198,6 +198,7 @@ namespace Solvalix.Gemini.Testing
 
                     if (description.IsEmpty() && expectResult.IsEmpty())
                     {
+                        index++;
                         continue;
                     }
 

@@ -71,7 +71,7 @@ namespace Solvalix.Gemini.Testing
 			routes.MapRoute(null,"apps/solvalix/testing/case/unlink", new { controller = Controller, action = "CaseUnlink" });
 
 			// Case unlink plan
-			routes.MapRoute(null,"apps/solvalix/testing/case/unlinkplan", new { controller = Controller, action = "CaseUnlinkPlan" });
+			routes.MapRoute(null,"apps/solvalix/testing/case/unlinkplan", new { controller = Controller, action = "CaseUnlink", type = "testplan" });
 
 			// Runner - run case
 			routes.MapRoute(null,"apps/solvalix/testing/runner/run", new { controller = Controller, action = "Run" });

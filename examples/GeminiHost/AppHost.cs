@@ -1,12 +1,15 @@
 namespace GeminiHostExample
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Reflection;
+    using System.Net.Http;
     using System.Text;
+    using System.Web.Http;
     using System.Web.Mvc;
     using System.Web.Routing;
     using Ionic.Zip;
@@ -15,14 +18,17 @@ namespace GeminiHostExample
     using Solvalix.Gemini.Commons.Dto;
     using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Extensibility.Apps;
+    using Solvalix.Gemini.Extensibility.Events;
     using Solvalix.Gemini.Infrastructure;
     using Solvalix.Gemini.Infrastructure.Apps;
+    using Solvalix.Gemini.Infrastructure.Managers;
+    using Solvalix.Gemini.Infrastructure.TimerJobs;
 
     /// <summary>
     /// The host's part: its state (repositories, cache, user), and the calls it makes into an app's
     /// controller for a url and the posted form.
     /// </summary>
-    public class AppHost
+    public partial class AppHost
     {
         public AppHost(string url)
         {
@@ -44,14 +50,16 @@ namespace GeminiHostExample
             return (T)Create(typeof(T), form);
         }
 
-        public BaseAppController Create(Type appType, NameValueCollection form)
+        public BaseAppController Create(Type appType, NameValueCollection form, string method = "POST", string url = null, IList<HostPostedFile> files = null)
         {
             GeminiApp.Start(Cache, Context, UserContext);
 
             var controller = (BaseAppController)Activator.CreateInstance(appType);
             var routeData = new RouteData();
             routeData.Values["controller"] = appType.Name;
-            controller.ControllerContext = new ControllerContext(new RequestContext(new HostHttpContext(form), routeData), controller);
+            var request = new HostHttpContext(form, method, new Uri($"{UserContext.Url}/apps/{appType.Name}/{url}"), files);
+            ((HostHttpRequest)request.Request).Referrer = Referrer;
+            controller.ControllerContext = new ControllerContext(new RequestContext(request, routeData), controller);
             controller.ValueProvider = new NameValueCollectionValueProvider(form, CultureInfo.InvariantCulture);
 
             return controller;
@@ -59,32 +67,131 @@ namespace GeminiHostExample
 
         /// <summary>
         /// Calls the app's url: show, caption and configuration are the widget calls (form value
-        /// "issue" names the current issue); any other url is the method marked [AppUrl(url)], its
-        /// parameters bound from the form by MVC. Returns what the method returns.
+        /// "issue" names the current issue); any other url is the method marked [AppUrl(url)], where a
+        /// {name} part of the url takes any value (an issueid makes that issue the current one), its
+        /// parameters bound from the form and those values by MVC. Returns what the method returns.
         /// </summary>
-        public object Call(Type appType, string url, NameValueCollection form)
+        public object Call(Type appType, string url, NameValueCollection form, string method = "POST", IList<HostPostedFile> files = null)
         {
-            var controller = Create(appType, form);
+            var values = new NameValueCollection(form);
+            UserContext.Issue = null;
             var issueId = form["issue"];
-            var issue = issueId == null ? null : controller.IssueManager.ConvertToDto(Context.Issues.Get(int.Parse(issueId)));
+            var issue = issueId == null ? null : new IssueManager(Cache, UserContext, Context).Get(int.Parse(issueId));
 
             switch (url.ToLowerInvariant())
             {
                 case "show":
-                    return controller.Show(issue);
+                    return Create(appType, values, method, url, files).Show(issue);
                 case "caption":
-                    return controller.Caption(issue);
+                    return Create(appType, values, method, url, files).Caption(issue);
                 case "configuration":
-                    return controller.Configuration();
+                    return Create(appType, values, method, url, files).Configuration();
             }
 
-            var method = appType.GetMethods().FirstOrDefault(m => string.Equals(m.GetCustomAttribute<AppUrlAttribute>()?.Url, url, StringComparison.OrdinalIgnoreCase));
-            if (method == null)
+            var action = appType.GetMethods().FirstOrDefault(m => Match(m.GetCustomAttribute<AppUrlAttribute>()?.Url, url, values));
+            if (action == null)
             {
-                throw new ArgumentException($"{appType.Name} has no url '{url}'.", nameof(url));
+                return CallRoute(appType.Assembly, url, form, files);
             }
 
-            return new HostActionInvoker().Invoke(controller.ControllerContext, method.Name);
+            if (values["issueid"] != null)
+            {
+                UserContext.Issue = new IssueManager(Cache, UserContext, Context).Get(int.Parse(values["issueid"]));
+            }
+
+            var controller = Create(appType, values, method, url, files);
+
+            return new HostActionInvoker().Invoke(controller.ControllerContext, action.Name);
+        }
+
+        /// <summary>
+        /// Whether the url fits the [AppUrl] pattern; the {name} parts' values go into values.
+        /// </summary>
+        private static bool Match(string pattern, string url, NameValueCollection values)
+        {
+            var parts = (pattern ?? string.Empty).Split('/');
+            var given = url.Split('/');
+            if (pattern == null || parts.Length != given.Length)
+            {
+                return false;
+            }
+
+            var found = new NameValueCollection();
+            for (var i = 0; i < parts.Length; i++)
+            {
+                if (parts[i].StartsWith("{") && parts[i].EndsWith("}"))
+                {
+                    found[parts[i].Trim('{', '}')] = given[i];
+                }
+                else if (!string.Equals(parts[i], given[i], StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
+            }
+
+            values.Add(found);
+            return true;
+        }
+
+        /// <summary>
+        /// Calls the app's Web API as the host's web server does: the routes the app registers
+        /// (IAppRoutes) pick the controller and action for the method and url; the action's parameters
+        /// come from the route's values, or (an object) from the JSON body. An HttpResponseException
+        /// gives its response.
+        /// </summary>
+        public object CallApi(Assembly app, string method, string url, string body)
+        {
+            var routes = new RouteCollection() { RouteExistingFiles = true };
+            foreach (var type in app.GetTypes().Where(t => typeof(IAppRoutes).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                ((IAppRoutes)Activator.CreateInstance(type)).RegisterRoutes(routes);
+            }
+
+            var route = routes.GetRouteData(new HostHttpContext(new NameValueCollection(), method, new Uri(new Uri("http://localhost/"), url)));
+            if (route == null)
+            {
+                throw new ArgumentException($"No route for {method} {url}.", nameof(url));
+            }
+
+            GeminiApp.Start(Cache, Context, UserContext);
+            var controllerType = app.GetTypes().Single(t => t.Name == route.Values["controller"] + "Controller");
+            var action = controllerType.GetMethod((string)route.Values["action"]);
+            var arguments = action.GetParameters().Select(p => route.Values.ContainsKey(p.Name)
+                ? Convert.ChangeType(route.Values[p.Name], p.ParameterType, CultureInfo.InvariantCulture)
+                : JsonConvert.DeserializeObject(body ?? "null", p.ParameterType)).ToArray();
+
+            try
+            {
+                return action.Invoke(Activator.CreateInstance(controllerType), arguments);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is HttpResponseException)
+            {
+                return ((HttpResponseException)ex.InnerException).Response;
+            }
+        }
+
+        /// <summary>
+        /// Runs the app's timer job once, as the host's scheduler does.
+        /// </summary>
+        public bool RunTimerJob(Assembly app)
+        {
+            GeminiApp.Start(Cache, Context, UserContext);
+            var job = (TimerJob)Activator.CreateInstance(app.GetTypes().Single(t => typeof(TimerJob).IsAssignableFrom(t) && !t.IsAbstract));
+
+            return job.Run(new IssueManager(Cache, UserContext, Context));
+        }
+
+        /// <summary>
+        /// Tells the app's issue listener that the issue was created, as the host does after a create.
+        /// </summary>
+        public void IssueCreated(Assembly app, int issueId)
+        {
+            GeminiApp.Start(Cache, Context, UserContext);
+            var listener = (AbstractIssueListener)Activator.CreateInstance(app.GetTypes().Single(t => typeof(AbstractIssueListener).IsAssignableFrom(t) && !t.IsAbstract));
+            var args = new IssueDtoEventArgs() { Issue = new IssueManager(Cache, UserContext, Context).Get(issueId) };
+            args.GeminiUrls.Add(new Pair<string, string>(UserContext.Url, UserContext.Url));
+
+            listener.AfterCreateFull(args);
         }
 
         /// <summary>
@@ -112,6 +219,29 @@ namespace GeminiHostExample
                 }
 
                 return text.ToString();
+            }
+
+            var bytes = result as FileContentResult;
+            if (bytes != null)
+            {
+                return $"file {bytes.FileDownloadName} ({bytes.ContentType}, {bytes.FileContents.Length} bytes)";
+            }
+
+            var view = result as ViewResult;
+            if (view != null)
+            {
+                return $"view {view.ViewName}, model: {JsonConvert.SerializeObject(view.Model)}";
+            }
+
+            var response = result as HttpResponseMessage;
+            if (response != null)
+            {
+                return $"HTTP {(int)response.StatusCode} {response.ReasonPhrase}";
+            }
+
+            if (!(result is WidgetResult))
+            {
+                return result as string ?? JsonConvert.SerializeObject(result);
             }
 
             var widget = (WidgetResult)result;

@@ -1,6 +1,11 @@
 namespace GeminiHostExample
 {
     using System;
+    using System.Collections.Generic;
+    using System.Net.Mail;
+    using Solvalix.Foundation.Commons.Extensions;
+    using Solvalix.Gemini;
+    using Solvalix.Gemini.Commons.Breeze;
     using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Extensibility;
     using Solvalix.Gemini.Infrastructure;
@@ -46,6 +51,55 @@ namespace GeminiHostExample
 
             sql.ExecuteQuery(@"INSERT INTO gemini_issuecomments (userid, issueid, projectid, comment, username) VALUES
                 (1, 1, 1, 'Seen with 65 characters.', 'admin'), (2, 2, 1, 'Only with coupon codes.', 'jdoe'), (1, 4, 2, 'Cleaned logs.', 'admin')");
+        }
+
+        /// <summary>
+        /// Breeze's part of the host: the users (admin may write in both projects), process template 1
+        /// (statuses Open and Closed, link types Related and Duplicate), the e-mail templates, one canned
+        /// text, the close-ticket options, the reply addresses, the mailbox "Support" of queue 1 (project
+        /// WEB) with one e-mail waiting, issue 1 from Carol's e-mail to it, and a change of issue 2 by jdoe.
+        /// The host's settings and sent mail start anew; Breeze's tables in the database are emptied.
+        /// </summary>
+        public static void LoadBreeze(AppHost host)
+        {
+            var context = host.Context;
+            SQLService.Instance.ExecuteQuery("TRUNCATE gemini_issueattachments, breeze_enquiry, gemini_issueaudit");
+            Solvalix.Gemini.Mailer.MailOutbox.Sent.Clear();
+            GeminiApp.Config = new GeminiConfiguration() { Url = host.UserContext.Url, EmailAlertsEnabled = true, EmailAlertsPollInterval = "10", SMTPFromEmailAddress = "gemini@shop.test", SMTPFromDisplayName = "Gemini" };
+
+            context.Users.Create(new User() { Id = 1, Username = "admin", Firstname = "Ada", Surname = "Byron", Email = "ada@shop.test" });
+            context.Users.Create(new User() { Id = 2, Username = "jdoe", Firstname = "John", Surname = "Doe", Email = "john.doe@shop.test" });
+            host.UserContext.User.Entity = context.Users.Get(1);
+            host.UserContext.PermissionsManager.WriteProjects.UnionWith(new[] { 1, 2 });
+
+            context.Projects.Get(1).TemplateId = context.Projects.Get(2).TemplateId = 1;
+            context.Statuses.AddRange(new[] { new Status() { Id = 1, TemplateId = 1, Label = "Open" }, new Status() { Id = 2, TemplateId = 1, Label = "Closed", IsFinal = true } });
+            context.LinkTypes.AddRange(new[] { new LinkType() { Id = 1, TemplateId = 1, Label = "Related" }, new LinkType() { Id = 2, TemplateId = 1, Label = "Duplicate" } });
+
+            context.AlertTemplates.Add(new AlertTemplate() { AlertType = AlertTemplateType.Custom, Content = "<p>@Model.TheBag.Comment.Entity.Comment</p><p>@Model.Sender.Fullname on @Model.TheItem.IssueKey</p>" });
+            context.AlertTemplates.Add(new AlertTemplate() { AlertType = AlertTemplateType.Breeze, Content = "<p>@Model.TheBag.Comment.Entity.Comment</p>", Options = { Subject = "Re: @Model.TheItem.Title [@Model.TheItem.IssueKey]" } });
+            context.AlertTemplates.Add(new AlertTemplate() { AlertType = AlertTemplateType.BreezeGeneric, Content = "<p>Dear @Model.OriginatorName, we have your ticket @Model.TheItem.IssueKey.</p>" });
+            context.TemplatedContents.Create(new TemplatedContentResponse() { Name = "Thanks", Response = "Hello @Model.ToFirstname, thanks for reporting @Model.TheItem.IssueKey.", Areas = { ETemplateAssociatedAreas.Breeze } });
+            context.BreezeCloseTicketOptionsBusiness.Create(new BreezeCloseTicketOptions() { ConfirmationText = "<p>@Model.TheItem.IssueKey is closed.</p>", TemplateClosedStatus = { { 1, 2 } } });
+            context.GlobalConfigurationWidgetStore.Save(Solvalix.Gemini.Breeze.Constants.AppId, new BreezeReplyOptions()
+            {
+                Emails = { new BreezeReplyOptions.BreezeEmailProjects() { Id = 1, Email = "support@shop.test", Active = true }, new BreezeReplyOptions.BreezeEmailProjects() { Id = 2, Email = "{current-user}", Active = true, UseUserFullname = true } }
+            });
+
+            var mailbox = context.EnquiryMailboxes.Create(new EnquiryMailbox() { Name = "Support", EmailAddress = "support@shop.test", Mode = MailboxMode.POP });
+            context.EnquiryQueues.Create(new EnquiryQueue() { Name = "Web shop", Enabled = true, ProjectId = 1, EnquiryMailboxes = { mailbox } });
+            var waiting = new MailMessage("dave@client.test", "support@shop.test", "Basket shows old prices", "Since this morning.");
+            waiting.Headers["Message-ID"] = "<basket-1@client.test>";
+            context.MailServer[mailbox.Id] = new List<MailMessage>() { waiting };
+
+            var issue = context.Issues.Get(1);
+            issue.MailboxId = mailbox.Id;
+            issue.OriginatorType = IssueOriginatorType.EmailCreated;
+            issue.OriginatorData = "Carol Client|carol@client.test";
+            var data = new EmailEnquiryData() { FromEmail = "carol@client.test", FromName = "Carol Client", ToEmail = "support@shop.test", SubjectLine = issue.Title };
+            context.Enquiries.Create(new Enquiry() { IssueId = 1, QueueId = 1, ProjectId = 1, EnquiryData = data.ToJson(), RawId = "<login-1@client.test>", Created = issue.Created });
+
+            context.IssueAudits.Create(new IssueAudit() { IssueId = 2, UserId = 2, Created = new DateTime(2024, 3, 10, 12, 0, 0), FieldChanged = "Status", ValueAfter = "Open" });
         }
     }
 }

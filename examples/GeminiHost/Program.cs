@@ -3,10 +3,26 @@ namespace GeminiHostExample
     using System;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.IO;
+    using System.Linq;
+    using Solvalix.Gemini.Breeze;
+    using Solvalix.Gemini.Infrastructure.Helpers;
+    using Solvalix.Gemini.Infrastructure.TimerJobs;
+    using Solvalix.Gemini.Mailer;
+    using Solvalix.Gemini.Testing;
 
     /// <summary>
-    /// mono GeminiHostExample.exe APP URL [name=value ...]
+    /// mono GeminiHostExample.exe APP [GET|POST] URL [name=value ...] [@file=path ...]
     /// e.g. zombie getissues term=login | zombie dobackup Issues=1,2 Anonymize=true | zombie download | zombie configuration
+    /// | breeze show issue=1 | breeze addreply/1 breeze-to=carol@client.test breeze-comments-wysiwyg-content=Hello @file=notes.txt
+    /// | breeze checkupdates/2 sinceWhenUtc=0 | breeze GET close-ticket/apply issue=1 | breezemerge merge/2 merge=OPS-4 link=true linkName=Duplicate
+    /// | breeze GET api/breezereply/getoptions/1 | breeze POST api/breezereply/reply/1 body={"To":"carol@client.test","Reply":"Hi","From":[{"Id":1,"Email":"support@shop.test"}],"FromSelected":1}
+    /// | breeze timer | breeze interval [minutes=15] | breeze listener issue=2
+    /// | testing configuration | testing show issue=6 | testing apps/solvalix/testing/runner/run planId=5 newname=Nightly
+    /// | activedirectory timer | activedirectory sync | activedirectory test | activedirectory interval [minutes=15] | activedirectory groups
+    /// | activedirectory members group=Developers | activedirectory user | activedirectory property "dn=cn=John Smith,cn=Users,dc=example,dc=test" name=mail
+    /// | activedirectory listener issue=1 [update=1]   (the directory: scripts/ldap-start)
+    /// | testhistory show issue=5 | testhistory runhistory/report/5 | testing GET api/testing/plan/get/5 | testplanitems copy issue=6
     /// The host database is the GEMINI_DB connection string (default: PostgreSQL on 127.0.0.1:5432, database gemini).
     /// </summary>
     public static class Program
@@ -16,30 +32,72 @@ namespace GeminiHostExample
         /// </summary>
         public static readonly Dictionary<string, Type> Apps = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
         {
-            { "zombie", typeof(Zombie.Zombie) }
+            { "zombie", typeof(Zombie.Zombie) },
+            { "breeze", typeof(BreezeController) },
+            { "breezemerge", typeof(BreezeMergeController) },
+            { "testing", typeof(TestingController) },
+            { "testcases", typeof(TestCasesController) },
+            { "testplans", typeof(TestPlansController) },
+            { "testplanitems", typeof(TestPlanItemsController) },
+            { "testplayer", typeof(TestGeminiPlayerController) },
+            { "testhistory", typeof(TestGeminiRunHistoryController) },
+            { "testitems", typeof(TestingLinkToItemWidget) },
+            { "testitemcases", typeof(TestingItemInCaseController) },
+            { "activedirectory", typeof(Solvalix.Gemini.ActiveDirectory.ActiveDirectory) }
         };
 
         public static int Main(string[] args)
         {
-            if (args.Length < 2 || !Apps.ContainsKey(args[0]))
+            var method = args.Length > 1 && (args[1] == "GET" || args[1] == "POST") ? args[1] : null;
+            var first = method == null ? 2 : 3;
+            if (args.Length < first || !Apps.ContainsKey(args[0]))
             {
-                Console.Error.WriteLine($"usage: GeminiHostExample.exe ({string.Join("|", Apps.Keys)}) URL [name=value ...]");
+                Console.Error.WriteLine($"usage: GeminiHostExample.exe ({string.Join("|", Apps.Keys)}) [GET|POST] URL [name=value ...] [@file=path ...]");
                 return 2;
             }
 
+            var app = Apps[args[0]];
+            var url = args[first - 1];
             var form = new NameValueCollection();
-            for (var i = 2; i < args.Length; i++)
+            var files = new List<HostPostedFile>();
+            for (var i = first; i < args.Length; i++)
             {
                 var pair = args[i].Split(new[] { '=' }, 2);
-                form.Add(pair[0], pair.Length > 1 ? pair[1] : string.Empty);
+                if (pair[0].StartsWith("@"))
+                {
+                    files.Add(new HostPostedFile(Path.GetFileName(pair[1]), "application/octet-stream", File.ReadAllBytes(pair[1])));
+                }
+                else
+                {
+                    form.Add(pair[0], pair.Length > 1 ? pair[1] : string.Empty);
+                }
             }
 
             var host = new AppHost("http://localhost/gemini");
             HostData.Load(host.Context);
+            if (app.Assembly == typeof(BreezeController).Assembly)
+            {
+                HostData.LoadBreeze(host);
+            }
+            else if (app.Assembly == typeof(TestingController).Assembly)
+            {
+                TestingData.Load(host);
+            }
 
             try
             {
-                Console.WriteLine(AppHost.Describe(host.Call(Apps[args[0]], args[1], form)));
+                var result = Call(host, app, method, url, form, files);
+                Console.WriteLine(AppHost.Describe(result));
+                if ((app.Assembly == typeof(BreezeController).Assembly || app.Assembly == typeof(TestingController).Assembly) && AppHost.RenderView(app, result) != null)
+                {
+                    Console.WriteLine(AppHost.RenderView(app, result));
+                }
+
+                foreach (var mail in MailOutbox.Sent)
+                {
+                    Console.WriteLine($"mail from {mail.From} to {mail.To} cc {mail.CC} bcc {mail.Bcc}: {mail.Subject} ({mail.Attachments.Count} attachments)\n{mail.Body}");
+                }
+
                 return 0;
             }
             catch (ArgumentException ex)
@@ -47,6 +105,58 @@ namespace GeminiHostExample
                 Console.Error.WriteLine(ex.Message);
                 return 2;
             }
+        }
+
+        /// <summary>
+        /// The host's call for the url: its Web API (api/...), the timer job (timer, interval), the issue
+        /// listener (listener), or the app's own urls.
+        /// </summary>
+        private static object Call(AppHost host, Type app, string method, string url, NameValueCollection form, List<HostPostedFile> files)
+        {
+            if (app == typeof(Solvalix.Gemini.ActiveDirectory.ActiveDirectory))
+            {
+                return host.CallActiveDirectory(url, form);
+            }
+
+            if (url.StartsWith("api/", StringComparison.OrdinalIgnoreCase))
+            {
+                return host.CallApi(app.Assembly, method ?? "GET", url, form["body"]);
+            }
+
+            switch (url)
+            {
+                case "timer":
+                    return $"run: {host.RunTimerJob(app.Assembly)}";
+                case "interval":
+                    var job = new BreezeTimerApp();
+                    if (form["minutes"] != null)
+                    {
+                        job.SetInterval(host.Context.GlobalConfigurationWidgetStore, new TimerJobSchedule(int.Parse(form["minutes"])));
+                    }
+
+                    return job.GetInterval(host.Context.GlobalConfigurationWidgetStore);
+                case "copy":
+                    host.Create(app, form);
+                    return host.CopyIssue(int.Parse(form["issue"]));
+                case "delete":
+                    host.Create(app, form);
+                    host.DeleteIssue(int.Parse(form["issue"]));
+                    return $"deleted {form["issue"]}";
+                case "listener":
+                    host.IssueCreated(app.Assembly, int.Parse(form["issue"]));
+                    return $"sent {MailOutbox.Sent.Count} mail(s)";
+                case "close-ticket/apply":
+                    if (form["data"] == null && form["issue"] != null)
+                    {
+                        // The close link the host puts into a ticket's e-mails.
+                        form["data"] = SecretsHelper.Encrypt($"{DateTime.UtcNow.Ticks}+{form["issue"]}", SecretsHelper.EncryptionKey + "breeze_$");
+                        form.Remove("issue");
+                    }
+
+                    break;
+            }
+
+            return host.Call(app, url, form, method ?? "POST", files);
         }
     }
 }

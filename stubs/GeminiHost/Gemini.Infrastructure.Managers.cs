@@ -14,9 +14,9 @@ namespace Solvalix.Gemini.Infrastructure.Managers
     /// </summary>
     public partial class IssueManager
     {
-        protected ICacheContainer Cache;
-        protected UserContext UserContext;
-        protected IGeminiContext GeminiContext;
+        public ICacheContainer Cache;
+        public UserContext UserContext;
+        public IGeminiContext GeminiContext;
 
         public IssueManager(ICacheContainer cache, UserContext userContext, IGeminiContext geminiContext)
         {

@@ -37,3 +37,50 @@ CREATE TABLE IF NOT EXISTS gemini_issuecomments (
     originatortype int,
     originatordata text
 );
+
+CREATE TABLE IF NOT EXISTS gemini_issueattachments (
+    fileid serial PRIMARY KEY,
+    projectid int NOT NULL,
+    issueid int NOT NULL,
+    commentid int,
+    contenttype text,
+    contentlength int,
+    thefilename text,
+    filecontent bytea,
+    created timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE IF NOT EXISTS gemini_issueaudit (
+    auditid serial PRIMARY KEY,
+    issueid int NOT NULL,
+    projectid int NOT NULL,
+    userid int,
+    username text,
+    attributechanged int,
+    fieldchanged text,
+    iscustom boolean NOT NULL DEFAULT false,
+    valuebefore text,
+    valueafter text,
+    idbefore int,
+    idafter int,
+    created timestamp NOT NULL DEFAULT now()
+);
+
+-- Breeze's e-mails that came in, by the issue (and comment) they went to.
+CREATE TABLE IF NOT EXISTS breeze_enquiry (
+    enquiryid serial PRIMARY KEY,
+    queueid int,
+    issueid int,
+    projectid int,
+    issuekey text,
+    issuecommentid int,
+    alerttemplateid int,
+    enquirysource int,
+    enquirydata text,
+    rawenquiry text,
+    rawid text,
+    cancontact boolean NOT NULL DEFAULT true,
+    acknowledged boolean NOT NULL DEFAULT false,
+    received timestamp,
+    created timestamp NOT NULL DEFAULT now()
+);

@@ -1,0 +1,277 @@
+// Stands in for the Gemini host's API: the host's repositories Breeze reads and writes (IGeminiContext), kept in memory.
+namespace Solvalix.Gemini.Contracts.Business
+{
+    using global::System.Collections.Generic;
+    using Solvalix.Gemini.Commons.Breeze;
+    using Solvalix.Gemini.Commons.Entity;
+    using Solvalix.Gemini.Contracts.Breeze;
+    using Solvalix.Gemini.Infrastructure;
+
+    public partial interface IGeminiContext
+    {
+        MemoryStore<User> Users { get; }
+        IssueCommentStore IssueComments { get; }
+        MemoryStore<IssueAudit> IssueAudits { get; }
+        List<IssueLink> IssueLinks { get; }
+        List<Status> Statuses { get; }
+        List<LinkType> LinkTypes { get; }
+        MemoryStore<Version> Versions { get; }
+        List<Language> Languages { get; }
+        List<AlertTemplate> AlertTemplates { get; }
+        MemoryStore<TemplatedContentResponse> TemplatedContents { get; }
+        IssueWidgetStore IssueWidgetStore { get; }
+        IGlobalConfigurationWidgetStore GlobalConfigurationWidgetStore { get; }
+        IEnquiries Enquiries { get; }
+        MemoryStore<EnquiryMailbox> EnquiryMailboxes { get; }
+        MemoryStore<EnquiryQueue> EnquiryQueues { get; }
+        MemoryStore<EnquirySmtpServer> EnquirySmtpServers { get; }
+        MemoryStore<BreezeCloseTicketOptions> BreezeCloseTicketOptionsBusiness { get; }
+
+        /// <summary>
+        /// The mailbox messages already dealt with.
+        /// </summary>
+        List<MailboxMessage> MailboxMessages { get; }
+
+        /// <summary>
+        /// The e-mails waiting on the mail servers, by mailbox id.
+        /// </summary>
+        Dictionary<int, List<System.Net.Mail.MailMessage>> MailServer { get; }
+    }
+
+    /// <summary>
+    /// Apps' system-wide settings, stored as JSON.
+    /// </summary>
+    public partial interface IGlobalConfigurationWidgetStore
+    {
+        GlobalConfigurationWidgetData<T> Get<T>(string appId);
+
+        void Save<T>(string appId, T value);
+    }
+}
+
+namespace Solvalix.Gemini.Contracts.Breeze
+{
+    using global::System.Collections.Generic;
+    using Solvalix.Gemini.Commons.Breeze;
+
+    /// <summary>
+    /// The e-mails that came in, by issue.
+    /// </summary>
+    public partial interface IEnquiries
+    {
+        List<Enquiry> GetByIssueId(int issueId);
+
+        Enquiry Create(Enquiry enquiry);
+    }
+}
+
+namespace Solvalix.Gemini.Infrastructure
+{
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
+    using Newtonsoft.Json;
+    using Solvalix.Gemini.Commons.Breeze;
+    using Solvalix.Gemini.Commons.Entity;
+    using Solvalix.Gemini.Contracts.Breeze;
+    using Solvalix.Gemini.Contracts.Business;
+
+    public partial class GeminiContext
+    {
+        public MemoryStore<User> Users { get; } = new MemoryStore<User>();
+        public IssueCommentStore IssueComments { get; } = new IssueCommentStore();
+        public MemoryStore<IssueAudit> IssueAudits { get; } = new MemoryStore<IssueAudit>();
+        public List<IssueLink> IssueLinks { get; } = new List<IssueLink>();
+        public List<Status> Statuses { get; } = new List<Status>();
+        public List<LinkType> LinkTypes { get; } = new List<LinkType>();
+        public MemoryStore<Commons.Entity.Version> Versions { get; } = new MemoryStore<Commons.Entity.Version>();
+        public List<Language> Languages { get; } = new List<Language>();
+        public List<AlertTemplate> AlertTemplates { get; } = new List<AlertTemplate>();
+        public MemoryStore<TemplatedContentResponse> TemplatedContents { get; } = new MemoryStore<TemplatedContentResponse>();
+        public IssueWidgetStore IssueWidgetStore { get; } = new IssueWidgetStore();
+        public IGlobalConfigurationWidgetStore GlobalConfigurationWidgetStore { get; } = new GlobalConfigurationWidgetStore();
+        public IEnquiries Enquiries { get; } = new EnquiryStore();
+        public MemoryStore<EnquiryMailbox> EnquiryMailboxes { get; } = new MemoryStore<EnquiryMailbox>();
+        public MemoryStore<EnquiryQueue> EnquiryQueues { get; } = new MemoryStore<EnquiryQueue>();
+        public MemoryStore<EnquirySmtpServer> EnquirySmtpServers { get; } = new MemoryStore<EnquirySmtpServer>();
+        public MemoryStore<BreezeCloseTicketOptions> BreezeCloseTicketOptionsBusiness { get; } = new MemoryStore<BreezeCloseTicketOptions>();
+        public List<MailboxMessage> MailboxMessages { get; } = new List<MailboxMessage>();
+        public Dictionary<int, List<System.Net.Mail.MailMessage>> MailServer { get; } = new Dictionary<int, List<System.Net.Mail.MailMessage>>();
+    }
+
+    /// <summary>
+    /// Records of one kind kept in memory by their Id property (0 gets the next id when created).
+    /// </summary>
+    public partial class MemoryStore<T> where T : class
+    {
+        private static readonly System.Reflection.PropertyInfo m_Id = typeof(T).GetProperty("Id");
+
+        private readonly SortedDictionary<int, T> m_Items = new SortedDictionary<int, T>();
+
+        public T Create(T item)
+        {
+            var id = (int)m_Id.GetValue(item);
+            if (id == 0)
+            {
+                id = m_Items.Count == 0 ? 1 : m_Items.Keys.Max() + 1;
+                m_Id.SetValue(item, id);
+            }
+
+            m_Items[id] = item;
+
+            return item;
+        }
+
+        /// <summary>
+        /// The record of that id, or null.
+        /// </summary>
+        public T Get(int id)
+        {
+            T item;
+
+            return m_Items.TryGetValue(id, out item) ? item : null;
+        }
+
+        public List<T> GetAll()
+        {
+            return m_Items.Values.ToList();
+        }
+
+        public T Update(T item)
+        {
+            m_Items[(int)m_Id.GetValue(item)] = item;
+
+            return item;
+        }
+
+        public void Delete(int id)
+        {
+            m_Items.Remove(id);
+        }
+    }
+
+    /// <summary>
+    /// The issues' comments.
+    /// </summary>
+    public partial class IssueCommentStore : MemoryStore<IssueComment>
+    {
+        /// <summary>
+        /// The issue's comments, oldest first.
+        /// </summary>
+        public List<IssueComment> GetByIssue(int issueId)
+        {
+            return GetAll().FindAll(c => c.IssueId == issueId);
+        }
+    }
+
+    /// <summary>
+    /// The e-mails that came in.
+    /// </summary>
+    public partial class EnquiryStore : MemoryStore<Enquiry>, IEnquiries
+    {
+        public List<Enquiry> GetByIssueId(int issueId)
+        {
+            return GetAll().FindAll(e => e.IssueId == issueId);
+        }
+    }
+
+    /// <summary>
+    /// Apps' data per issue, stored as JSON.
+    /// </summary>
+    public partial class IssueWidgetStore
+    {
+        private readonly Dictionary<string, string> m_Items = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The app's data for the issue, or null.
+        /// </summary>
+        public IssueWidgetData<T> Get<T>(int issueId, string appId, string controlId)
+        {
+            string json;
+
+            return m_Items.TryGetValue(Key(issueId, appId, controlId), out json) ? JsonConvert.DeserializeObject<IssueWidgetData<T>>(json) : null;
+        }
+
+        public void Save<T>(IssueWidgetData<T> data)
+        {
+            m_Items[Key(data.IssueId, data.AppId, data.ControlId)] = JsonConvert.SerializeObject(data);
+        }
+
+        private static string Key(int issueId, string appId, string controlId)
+        {
+            return $"{issueId}/{appId}/{controlId}".ToUpperInvariant();
+        }
+    }
+
+    public partial class GlobalConfigurationWidgetStore : IGlobalConfigurationWidgetStore
+    {
+        private readonly Dictionary<string, string> m_Items = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The app's settings, or null.
+        /// </summary>
+        public GlobalConfigurationWidgetData<T> Get<T>(string appId)
+        {
+            string json;
+
+            return m_Items.TryGetValue(appId, out json) ? new GlobalConfigurationWidgetData<T>() { AppId = appId, Value = JsonConvert.DeserializeObject<T>(json) } : null;
+        }
+
+        public void Save<T>(string appId, T value)
+        {
+            m_Items[appId] = JsonConvert.SerializeObject(value);
+        }
+    }
+
+    /// <summary>
+    /// The host's e-mail templates (IAlertTemplates) on the running host's repositories.
+    /// </summary>
+    public partial class AlertTemplateRepository : IAlertTemplates
+    {
+        public List<AlertTemplate> GetAll()
+        {
+            return new List<AlertTemplate>(GeminiApp.GeminiContext().AlertTemplates);
+        }
+    }
+
+    /// <summary>
+    /// The mail servers behind the mailboxes: the running host's MailServer holds the e-mails waiting.
+    /// </summary>
+    public partial class EnquiryMailboxRepository : IEnquiryMailboxRepository
+    {
+        public List<System.Net.Mail.MailMessage> GetMessages(EnquiryMailbox mailbox)
+        {
+            List<System.Net.Mail.MailMessage> messages;
+
+            return GeminiApp.GeminiContext().MailServer.TryGetValue(mailbox.Id, out messages) ? new List<System.Net.Mail.MailMessage>(messages) : new List<System.Net.Mail.MailMessage>();
+        }
+
+        public void MarkRead(EnquiryMailbox mailbox, List<string> messageIds)
+        {
+            List<System.Net.Mail.MailMessage> messages;
+
+            if (mailbox.Mode == MailboxMode.POP && GeminiApp.GeminiContext().MailServer.TryGetValue(mailbox.Id, out messages))
+            {
+                messages.RemoveAll(m => messageIds.Contains(m.Headers["Message-ID"]));
+            }
+        }
+    }
+
+    public partial class EnquirySmtpServerRepository : IEnquirySmtpServerRepository
+    {
+    }
+}
+
+namespace Solvalix.Gemini.Contracts.Business
+{
+    using global::System.Collections.Generic;
+    using Solvalix.Gemini.Commons.Entity;
+
+    /// <summary>
+    /// The host's e-mail templates.
+    /// </summary>
+    public partial interface IAlertTemplates
+    {
+        List<AlertTemplate> GetAll();
+    }
+}
