@@ -31,6 +31,8 @@ namespace MelnoliaServer
         /// <summary>Query: a RowDescription came for the current statement; SwallowReady drops the closing ReadyForQuery.</summary>
         public bool SawRowDescription;
         public bool SwallowReady;
+        /// <summary>Query, binary sessions: the layout of the current statement's rows.</summary>
+        public RowLayout Layout;
         /// <summary>Synthetic: messages the stand-in answers itself, sent when their turn comes.</summary>
         public readonly List<Message> Messages = new List<Message>();
 
@@ -204,6 +206,8 @@ namespace MelnoliaServer
                     if (info != null)
                         info.HasRows = true;
                     Emit(RowDescription(m));
+                    if (info != null)
+                        info.Layout = m_lastLayout;
                     break;
                 case 'n':
                     // The server describes a row count (INSERT, UPDATE, DELETE, COPY) as a one-column result.
@@ -233,7 +237,7 @@ namespace MelnoliaServer
                 case 'D':
                     item.SawRows = true;
                     if (!item.Hidden)
-                        Emit(m);
+                        Emit(BinaryRow(m, item.Info != null ? item.Info.Layout : null));
                     return;
                 case 'G':
                     CopyIn(m, item.Info, true);
@@ -289,6 +293,10 @@ namespace MelnoliaServer
                 case 'T':
                     item.SawRowDescription = true;
                     Emit(RowDescription(m));
+                    item.Layout = m_lastLayout;
+                    return;
+                case 'D':
+                    Emit(BinaryRow(m, item.Layout));
                     return;
                 case 'G':
                     CopyIn(m, null, false);
@@ -394,20 +402,26 @@ namespace MelnoliaServer
             var b = new BodyBuilder().Int16(n);
             if (n > 0)
                 b.Int32(0);
+            var layout = new RowLayout { Oids = new int[n], Typmods = new int[n], Binary = new bool[n] };
             for (int i = 0; i < n; i++)
             {
                 int[] c = cols[i];
+                layout.Oids[i] = c[2];
+                layout.Typmods[i] = c[4];
+                layout.Binary[i] = SendsBinary(c[2], c[4]);
+                int format = layout.Binary[i] ? 1 : c[5];
                 Catalog.Column col;
                 if (m_catalog.TryGet(c[0], c[1], out col))
                 {
                     b.CString(names[i]).Int64((uint)c[0]).CString(col.Schema).CString(col.Table).Int16(c[1]).Byte(0).Int32(TypeId(c[2]))
-                        .Int16(c[3]).Int16(col.NotNull ? 0 : 1).Int16(col.Identity ? 1 : 0).Int32(c[4]).Int16(c[5]);
+                        .Int16(c[3]).Int16(col.NotNull ? 0 : 1).Int16(col.Identity ? 1 : 0).Int32(c[4]).Int16(format);
                 }
                 else
                 {
-                    Column(b, names[i], c[1], TypeId(c[2]), c[3], 1, c[4], c[5]);
+                    Column(b, names[i], c[1], TypeId(c[2]), c[3], 1, c[4], format);
                 }
             }
+            m_lastLayout = m_binary ? layout : null;
             return b.ToMessage('T');
         }
 

@@ -177,6 +177,7 @@ namespace MelnoliaServer
             }
             string user = Get(p, "user");
             m_autocommit = m_startupAutocommit = Get(p, "autocommit") != "off";
+            m_binary = Get(p, "binary_data_protocol") == "1";
             if (!Authenticate(user))
                 return false;
 
@@ -443,8 +444,9 @@ namespace MelnoliaServer
                 if (length > 0)
                     b.Bytes(r.Bytes(length));
             }
-            // Results always come as text (format 0 in every RowDescription): PostgreSQL's binary
-            // layouts are not the server's (a 4-byte int4 under the 8-byte integer id, for one).
+            // Results are asked of PostgreSQL as text: its binary layouts are not the server's (a
+            // 4-byte int4 under the 8-byte integer id, for one). A binary session gets them
+            // rewritten into the server's layouts (Session.Binary).
             b.Int16(0);
             Prepared entry;
             m_statements.TryGetValue(statement, out entry);

@@ -25,6 +25,8 @@ namespace MelnoliaServer
         public List<string> Files;
         /// <summary>Set once a Describe has been answered with a real RowDescription.</summary>
         public bool HasRows;
+        /// <summary>Binary sessions: the layout of its RowDescription, by which its rows are rewritten.</summary>
+        public RowLayout Layout;
 
         /// <summary>Transaction control and session statements do not open a transaction of their own.</summary>
         public bool NeedsTransaction

@@ -592,9 +592,9 @@ namespace Melnolia.Data.Internal.ADO.Net
                 int i = 0;
                 foreach (int rowsAffected in rowsAffectedList)
                 {
-                    // Each parameter set is recorded as successful with -1, not the count returned
-                    // for it.
-                    m_BatchedResults[commandBatch.BatchOrder[i]] = new KeyValuePair<int, Exception>(-1, null);
+                    // Each parameter set is recorded with the count returned for it, so a set that
+                    // changed no row shows as a concurrency violation.
+                    m_BatchedResults[commandBatch.BatchOrder[i]] = new KeyValuePair<int, Exception>(rowsAffected, null);
                     i++;
                 }
             }
