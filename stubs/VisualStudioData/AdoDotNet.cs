@@ -133,15 +133,7 @@ namespace Microsoft.VisualStudio.Data.Framework.AdoDotNet
       {
          get
          {
-            switch (m_connection.State)
-            {
-               case ConnectionState.Closed:
-                  return DataConnectionState.Closed;
-               case ConnectionState.Broken:
-                  return DataConnectionState.Broken;
-               default:
-                  return DataConnectionState.Open;
-            }
+            return (m_connection.State & ConnectionState.Open) != 0 ? DataConnectionState.Open : DataConnectionState.Closed;
          }
       }
 
@@ -159,19 +151,10 @@ namespace Microsoft.VisualStudio.Data.Framework.AdoDotNet
    }
 
    /// <summary>
-   /// Quotes every part the format asks quotes for, using the source's quote characters.
+   /// Identifier conversion for ADO.NET sources; by default every non-empty part needs quotes.
    /// </summary>
    public class AdoDotNetObjectIdentifierConverter : DataObjectIdentifierConverter
    {
-      protected override string FormatPart(string typeName, object identifierPart, DataObjectIdentifierFormat format)
-      {
-         string part = base.FormatPart(typeName, identifierPart, format);
-         if (part == null || (format & DataObjectIdentifierFormat.WithQuotes) == 0 || !RequiresQuoting(part))
-            return part;
-         IVsDataSourceInformation srcInfo = (IVsDataSourceInformation)Site.GetService(typeof(IVsDataSourceInformation));
-         return (string)srcInfo["IdentifierOpenQuote"] + part + (string)srcInfo["IdentifierCloseQuote"];
-      }
-
       protected virtual bool RequiresQuoting(string identifierPart)
       {
          return !string.IsNullOrEmpty(identifierPart);
@@ -188,7 +171,6 @@ namespace Microsoft.VisualStudio.Data.Framework.AdoDotNet
       public AdoDotNetSourceInformation()
       {
          AddProperty("DefaultCatalog");
-         AddProperty("DefaultSchema");
       }
 
       /// <summary>

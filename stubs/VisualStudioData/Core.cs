@@ -1,6 +1,5 @@
 // Stands in for Microsoft.VisualStudio.Data.Core (Visual Studio's data designer core
-// interfaces): the provider object a connection properties object is sited on, and the
-// siteable-object contract.
+// interfaces): the provider object a connection properties object is sited on.
 namespace Microsoft.VisualStudio.Data.Core
 {
    /// <summary>
@@ -10,13 +9,5 @@ namespace Microsoft.VisualStudio.Data.Core
    public interface IVsDataProvider
    {
       object GetProperty(string name);
-   }
-
-   /// <summary>
-   /// An object Visual Studio places on a site of type T after creating it.
-   /// </summary>
-   public interface IVsDataSiteableObject<T> where T : class
-   {
-      T Site { get; set; }
    }
 }

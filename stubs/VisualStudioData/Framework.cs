@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.Data.Core;
 using Microsoft.VisualStudio.Data.Services;
 using Microsoft.VisualStudio.Data.Services.SupportEntities;
 
@@ -14,7 +13,7 @@ namespace Microsoft.VisualStudio.Data.Framework
    /// <summary>
    /// Holds the site and tells subclasses when it changes.
    /// </summary>
-   public class DataSiteableObject<T> : IVsDataSiteableObject<T> where T : class
+   public class DataSiteableObject<T> where T : class
    {
       private T m_site;
 

@@ -10,8 +10,7 @@ namespace Microsoft.VisualStudio.Data.Services
    public enum DataConnectionState
    {
       Closed = 0,
-      Open = 1,
-      Broken = 2
+      Open = 1
    }
 
    [Flags]

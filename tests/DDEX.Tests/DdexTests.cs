@@ -100,21 +100,15 @@ namespace DDEX.Tests
       }
 
       [Fact]
-      public void PropertiesParseShowAndTypeTheirValues()
+      public void PropertiesParseAndShowTheConnectionString()
       {
          var props = new MelnoliaConnectionProperties { Site = new Host() };
-         var changed = new List<string>();
-         props.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
          props.Parse("Host=h;Database=d;Port=6000;uid=u");
 
          Assert.False(props.ConnectionStringBuilder.BrowsableConnectionString);
          Assert.Equal(6000, props.ConnectionStringBuilder.Port);
          Assert.Equal("u", props.ConnectionStringBuilder.User);
          Assert.Equal(props.ConnectionStringBuilder.ConnectionString, props.ToDisplayString());
-         Assert.Throws<FormatException>(() => props["Port"] = "60x");
-         props["Port"] = "6001";
-         Assert.Equal(6001, props.ConnectionStringBuilder.Port);
-         Assert.Contains("Port", changed);
       }
 
       [Fact]

@@ -90,7 +90,6 @@ namespace GardeLix.Tests
             ((IBootstrapperApplication)ba).OnDetectRelatedMsiPackage(Ado64, "{C}", true, 0, RelatedOperation.MajorUpgrade);
             VBA.Model.PackageSelection.ODBCSelected = true;
 
-            VBA.Model.PlannedAction = LaunchAction.Install;
             VBA.Plan(LaunchAction.Install);
 
             Assert.Equal(InstallationState.DetectedAbsent, ba.ViewModel.State);
@@ -112,7 +111,6 @@ namespace GardeLix.Tests
 
             // Detection preselected the installed package.
             Assert.Equal(MelnoliaPackageTypes.ODBC, Assert.Single(VBA.Model.PackageSelection.SelectedPackages));
-            VBA.Model.PlannedAction = LaunchAction.Modify;
             VBA.Plan(LaunchAction.Modify);
             var states = ba.Plan(Odbc32, Odbc64, Ado64, Plugin32);
             Assert.Equal(RequestState.Present, states[Odbc32]);

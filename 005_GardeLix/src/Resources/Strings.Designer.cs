@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Resources;
 
 namespace GardeLix.Resources
@@ -7,15 +6,11 @@ namespace GardeLix.Resources
     /// <summary>
     /// Strongly typed access to the texts in Strings.resx.
     /// </summary>
-    public class Strings
+    public static class Strings
     {
         private static ResourceManager _resourceManager;
 
-        internal Strings()
-        {
-        }
-
-        public static ResourceManager ResourceManager
+        private static ResourceManager ResourceManager
         {
             get
             {
@@ -28,16 +23,11 @@ namespace GardeLix.Resources
         }
 
         /// <summary>
-        /// Culture used for the lookups; null means the current UI culture.
-        /// </summary>
-        public static CultureInfo Culture { get; set; }
-
-        /// <summary>
         /// The installation was aborted.
         /// </summary>
         public static string AbortInstallation
         {
-            get { return ResourceManager.GetString("AbortInstallation", Culture); }
+            get { return ResourceManager.GetString("AbortInstallation"); }
         }
 
         /// <summary>
@@ -45,7 +35,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Cancel
         {
-            get { return ResourceManager.GetString("Button_Cancel", Culture); }
+            get { return ResourceManager.GetString("Button_Cancel"); }
         }
 
         /// <summary>
@@ -53,7 +43,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Close
         {
-            get { return ResourceManager.GetString("Button_Close", Culture); }
+            get { return ResourceManager.GetString("Button_Close"); }
         }
 
         /// <summary>
@@ -61,7 +51,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Install
         {
-            get { return ResourceManager.GetString("Button_Install", Culture); }
+            get { return ResourceManager.GetString("Button_Install"); }
         }
 
         /// <summary>
@@ -69,7 +59,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Modify
         {
-            get { return ResourceManager.GetString("Button_Modify", Culture); }
+            get { return ResourceManager.GetString("Button_Modify"); }
         }
 
         /// <summary>
@@ -77,7 +67,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_MoveNext
         {
-            get { return ResourceManager.GetString("Button_MoveNext", Culture); }
+            get { return ResourceManager.GetString("Button_MoveNext"); }
         }
 
         /// <summary>
@@ -85,7 +75,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_MovePrevious
         {
-            get { return ResourceManager.GetString("Button_MovePrevious", Culture); }
+            get { return ResourceManager.GetString("Button_MovePrevious"); }
         }
 
         /// <summary>
@@ -93,7 +83,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Proceed
         {
-            get { return ResourceManager.GetString("Button_Proceed", Culture); }
+            get { return ResourceManager.GetString("Button_Proceed"); }
         }
 
         /// <summary>
@@ -101,7 +91,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Remove
         {
-            get { return ResourceManager.GetString("Button_Remove", Culture); }
+            get { return ResourceManager.GetString("Button_Remove"); }
         }
 
         /// <summary>
@@ -109,7 +99,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string Button_Repair
         {
-            get { return ResourceManager.GetString("Button_Repair", Culture); }
+            get { return ResourceManager.GetString("Button_Repair"); }
         }
 
         /// <summary>
@@ -117,7 +107,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string CancelConfirmation
         {
-            get { return ResourceManager.GetString("CancelConfirmation", Culture); }
+            get { return ResourceManager.GetString("CancelConfirmation"); }
         }
 
         /// <summary>
@@ -125,7 +115,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string CodingError
         {
-            get { return ResourceManager.GetString("CodingError", Culture); }
+            get { return ResourceManager.GetString("CodingError"); }
         }
 
         /// <summary>
@@ -133,7 +123,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string DetectionFailedHelpMsg
         {
-            get { return ResourceManager.GetString("DetectionFailedHelpMsg", Culture); }
+            get { return ResourceManager.GetString("DetectionFailedHelpMsg"); }
         }
 
         /// <summary>
@@ -141,7 +131,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string InstallFail
         {
-            get { return ResourceManager.GetString("InstallFail", Culture); }
+            get { return ResourceManager.GetString("InstallFail"); }
         }
 
         /// <summary>
@@ -149,7 +139,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string InstallStepFailed
         {
-            get { return ResourceManager.GetString("InstallStepFailed", Culture); }
+            get { return ResourceManager.GetString("InstallStepFailed"); }
         }
 
         /// <summary>
@@ -157,7 +147,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string InstallSuccess
         {
-            get { return ResourceManager.GetString("InstallSuccess", Culture); }
+            get { return ResourceManager.GetString("InstallSuccess"); }
         }
 
         /// <summary>
@@ -165,7 +155,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string InstallationErrorDefaultMsg
         {
-            get { return ResourceManager.GetString("InstallationErrorDefaultMsg", Culture); }
+            get { return ResourceManager.GetString("InstallationErrorDefaultMsg"); }
         }
 
         /// <summary>
@@ -173,7 +163,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string MessageBoxTitle
         {
-            get { return ResourceManager.GetString("MessageBoxTitle", Culture); }
+            get { return ResourceManager.GetString("MessageBoxTitle"); }
         }
 
         /// <summary>
@@ -181,7 +171,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string NETFrameworkRequired
         {
-            get { return ResourceManager.GetString("NETFrameworkRequired", Culture); }
+            get { return ResourceManager.GetString("NETFrameworkRequired"); }
         }
 
         /// <summary>
@@ -189,7 +179,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string NewVersionFound
         {
-            get { return ResourceManager.GetString("NewVersionFound", Culture); }
+            get { return ResourceManager.GetString("NewVersionFound"); }
         }
 
         /// <summary>
@@ -197,7 +187,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string UninstallConfirmation
         {
-            get { return ResourceManager.GetString("UninstallConfirmation", Culture); }
+            get { return ResourceManager.GetString("UninstallConfirmation"); }
         }
 
         /// <summary>
@@ -205,7 +195,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string UnsurportedAction
         {
-            get { return ResourceManager.GetString("UnsurportedAction", Culture); }
+            get { return ResourceManager.GetString("UnsurportedAction"); }
         }
 
         /// <summary>
@@ -213,7 +203,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string UserCancel
         {
-            get { return ResourceManager.GetString("UserCancel", Culture); }
+            get { return ResourceManager.GetString("UserCancel"); }
         }
 
         /// <summary>
@@ -221,7 +211,7 @@ namespace GardeLix.Resources
         /// </summary>
         public static string VisualStudioSDKMissing
         {
-            get { return ResourceManager.GetString("VisualStudioSDKMissing", Culture); }
+            get { return ResourceManager.GetString("VisualStudioSDKMissing"); }
         }
     }
 }

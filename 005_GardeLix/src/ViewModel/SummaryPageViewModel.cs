@@ -9,8 +9,6 @@ namespace GardeLix.ViewModel
     /// </summary>
     public class SummaryPageViewModel : ViewModelBase
     {
-        private string _summary = string.Empty;
-
         public SummaryPageViewModel()
             : base("Summary", PageType.Summary)
         {
@@ -18,16 +16,18 @@ namespace GardeLix.ViewModel
 
         public string Summary
         {
-            get { return _summary; }
+            get
+            {
+                StringBuilder text = new StringBuilder();
+                text.AppendLine("Action: " + VBA.Model.PlannedAction);
+                text.AppendLine("Components: " + string.Join(", ", VBA.Model.PackageSelection.SelectedPackages));
+                text.AppendLine("Folder: " + VBA.Model.InstallDirectory);
+                return text.ToString();
+            }
         }
 
         public override void OnEnteringPage()
         {
-            StringBuilder text = new StringBuilder();
-            text.AppendLine("Action: " + VBA.Model.PlannedAction);
-            text.AppendLine("Components: " + string.Join(", ", VBA.Model.PackageSelection.SelectedPackages));
-            text.AppendLine("Folder: " + VBA.Model.InstallDirectory);
-            _summary = text.ToString();
             RaisePropertyChangedEvent("Summary");
         }
     }
