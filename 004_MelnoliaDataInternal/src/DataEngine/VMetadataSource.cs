@@ -388,8 +388,6 @@ namespace Melnolia.Data.Internal.DataEngine
           maxScale = (short)6;
         }
 
-        row[MetadataSourceColumnTag.DATA_TYPE_NAME] = TypeUtils.GetTypeName(oid, -1);
-        row[MetadataSourceColumnTag.COLUMN_SIZE] = TypeSize(oid, -1);
         row[MetadataSourceColumnTag.LITERAL_PREFIX] = isQuoted ? "'" : null;
         row[MetadataSourceColumnTag.LITERAL_SUFFIX] = isQuoted ? "'" : null;
         row[MetadataSourceColumnTag.CREATE_PARAM] = (isText || isBinary) ? "max length" : (oid == MelnoliaTypes.NUMERIC ? "precision,scale" : null);
@@ -402,7 +400,7 @@ namespace Melnolia.Data.Internal.DataEngine
         row[MetadataSourceColumnTag.LOCAL_TYPE_NAME] = row[MetadataSourceColumnTag.DATA_TYPE_NAME];
         row[MetadataSourceColumnTag.MINIMUM_SCALE] = maxScale == null ? null : (object)(short)0;
         row[MetadataSourceColumnTag.MAXIMUM_SCALE] = maxScale;
-        row[MetadataSourceColumnTag.INTERVAL_PRECISION] = (type >= SqlType.Interval_Year && type <= SqlType.Interval_Minute_To_Second) ? (object)(short)9 : null;
+        row[MetadataSourceColumnTag.INTERVAL_PRECISION] = TypeUtilities.IsIntervalType(type) ? (object)(short)9 : null;
         // The type-info source gives the radix as an integer.
         row[MetadataSourceColumnTag.NUM_PREC_RADIX] = isNumber ? (object)10 : null;
         rows.Add(row);
@@ -433,7 +431,7 @@ namespace Melnolia.Data.Internal.DataEngine
       // Date and time types report the datetime (9) or interval (10) code with a subcode.
       short sqlDataType = (short)type;
       object subCode = null;
-      if (type >= SqlType.Interval_Year && type <= SqlType.Interval_Minute_To_Second)
+      if (TypeUtilities.IsIntervalType(type))
       {
         sqlDataType = (short)SqlType.Interval;
         subCode = (short)((short)type - 100);
@@ -446,8 +444,9 @@ namespace Melnolia.Data.Internal.DataEngine
 
       long size = TypeUtils.GetColumnSize(oid, typmod);
       row[MetadataSourceColumnTag.DATA_TYPE] = (short)type;
-      row[MetadataSourceColumnTag.DATA_TYPE_NAME] = TypeUtils.GetTypeName(oid, typmod);
-      row[MetadataSourceColumnTag.COLUMN_SIZE] = TypeSize(oid, typmod);
+      row[MetadataSourceColumnTag.DATA_TYPE_NAME] = metadata.TypeName;
+      // The column size of a number is its digits, of the other types their characters.
+      row[MetadataSourceColumnTag.COLUMN_SIZE] = isNumber ? metadata.Precision : (int)Math.Min(size, int.MaxValue);
       row[MetadataSourceColumnTag.BUFFER_LENGTH] = (int)Math.Min(size, int.MaxValue);
       row[MetadataSourceColumnTag.DECIMAL_DIGITS] = hasFraction ? (object)metadata.Scale : (oid == MelnoliaTypes.INT8 ? (object)(short)0 : null);
       row[MetadataSourceColumnTag.NUM_PREC_RADIX] = isNumber ? (object)(short)10 : null;
@@ -455,24 +454,6 @@ namespace Melnolia.Data.Internal.DataEngine
       row[MetadataSourceColumnTag.SQL_DATETIME_SUB] = subCode;
       row[MetadataSourceColumnTag.CHAR_OCTET_LENGTH] = (isText || isBinary) ? (object)(int)Math.Min(size, int.MaxValue) : null;
       row[MetadataSourceColumnTag.USER_DATA_TYPE] = metadata.UserDataType;
-    }
-
-    /// <summary>
-    /// The column size of a server type: digits for numbers, characters for the others.
-    /// </summary>
-    private static int TypeSize(int oid, int typmod)
-    {
-      switch (oid)
-      {
-        case MelnoliaTypes.BOOL:
-        case MelnoliaTypes.INT8:
-        case MelnoliaTypes.FLOAT8:
-        case MelnoliaTypes.NUMERIC:
-          TypeMetadata metadata = TypeUtils.CreateTypeMetadata(oid, typmod, TypeUtils.GetTypeName(oid, typmod));
-          return oid == MelnoliaTypes.BOOL ? 1 : metadata.Precision;
-        default:
-          return (int)Math.Min(TypeUtils.GetColumnSize(oid, typmod), int.MaxValue);
-      }
     }
 
     /// <summary>

@@ -65,7 +65,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum CatalogLocation : uint
     {
         CL_START = 0x1,
-        CL_END   = 0x2,
     }
 
     /// <summary>
@@ -87,7 +86,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum ConcatNullBehavior : uint
     {
         CB_NULL     = 0x0,
-        CB_NON_NULL = 0x1,
     }
 
     /// <summary>
@@ -97,7 +95,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum ConvertFunction : uint
     {
-        FN_CVT_CONVERT    = 0x1,
         FN_CVT_CAST       = 0x2,
         CVT_LONGVARCHAR   = 0x200,
         CVT_LONGVARBINARY = 0x40000,
@@ -109,8 +106,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum CorrelationName : uint
     {
-        CN_NONE      = 0x0,
-        CN_DIFFERENT = 0x1,
         CN_ANY       = 0x2,
     }
 
@@ -154,9 +149,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum CursorCommitBehavior : uint
     {
-        CB_DELETE   = 0x0,
         CB_CLOSE    = 0x1,
-        CB_PRESERVE = 0x2,
     }
 
     /// <summary>
@@ -165,9 +158,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum CursorRollbackBehavior : uint
     {
-        CRB_DELETE   = 0x0,
         CRB_CLOSE    = 0x1,
-        CRB_PRESERVE = 0x2,
     }
 
     /// <summary>
@@ -270,11 +261,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum GroupByName : uint
     {
-        GB_NOT_SUPPORTED            = 0x0,
-        GB_GROUP_BY_EQUALS_SELECT   = 0x1,
         GB_GROUP_BY_CONTAINS_SELECT = 0x2,
-        GB_NO_RELATION              = 0x3,
-        GB_COLLATE                  = 0x4,
     }
 
     /// <summary>
@@ -283,9 +270,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum IdentifierCase : uint
     {
-        IC_UPPER     = 0x1,
-        IC_LOWER     = 0x2,
-        IC_SENSITIVE = 0x3,
         IC_MIXED     = 0x4,
     }
 
@@ -307,7 +291,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum NonNullableColumns : uint
     {
-        NNC_NULL     = 0x0,
         NNC_NON_NULL = 0x1,
     }
 
@@ -317,10 +300,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum NullCollation : uint
     {
-        NC_HIGH  = 0x0,
         NC_LOW   = 0x1,
-        NC_START = 0x2,
-        NC_END   = 0x4,
     }
 
     /// <summary>
@@ -361,9 +341,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum ODBCConformance : uint
     {
-        OAC_NONE   = 0x0,
         OAC_LEVEL1 = 0x1,
-        OAC_LEVEL2 = 0x2,
     }
 
     /// <summary>
@@ -373,9 +351,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum SQLConformance : uint
     {
         SC_SQL92_ENTRY            = 0x1,
-        SC_FIPS127_2_TRANSITIONAL = 0x2,
-        SC_SQL92_FULL             = 0x4,
-        SC_SQL92_INTERMEDIATE     = 0x8,
     }
 
     /// <summary>
@@ -401,7 +376,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum ParameterArrayRowCounts : uint
     {
         PARC_BATCH    = 0x1,
-        PARC_NO_BATCH = 0x2,
     }
 
     /// <summary>
@@ -411,8 +385,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum ParameterArraySelects : uint
     {
         PAS_BATCH     = 0x1,
-        PAS_NO_BATCH  = 0x2,
-        PAS_NO_SELECT = 0x3,
     }
 
     /// <summary>
@@ -515,7 +487,6 @@ namespace Melnolia.Data.Internal.DotNetDSI
     public enum TimeDateIntervals : uint
     {
         TS_FRAC_SECOND = 0x1,
-        TS_SECOND      = 0x2,
         TS_MINUTE      = 0x4,
         TS_HOUR        = 0x8,
         TS_DAY         = 0x10,
@@ -531,11 +502,7 @@ namespace Melnolia.Data.Internal.DotNetDSI
     [ComVisible(false)]
     public enum TransactionSupport : uint
     {
-        TC_NONE       = 0x0,
-        TC_DML        = 0x1,
         TC_ALL        = 0x2,
-        TC_DDL_COMMIT = 0x3,
-        TC_DDL_IGNORE = 0x4,
     }
 
     /// <summary>

@@ -65,13 +65,6 @@ namespace Melnolia.Data.Internal.IO {
     }
 
     /// <summary>
-    /// The local file written, or an empty string for a list of rejected rows.
-    /// </summary>
-    public string FileName {
-      get { return m_fileName; }
-    }
-
-    /// <summary>
     /// The 1-based numbers of the rejected rows; empty when the message carried file data.
     /// </summary>
     public IList<long> RejectedRows {

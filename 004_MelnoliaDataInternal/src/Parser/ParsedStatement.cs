@@ -4,31 +4,17 @@ using System.Collections.Generic;
 namespace Melnolia.Data.Internal.Parser
 {
 	/// <summary>
-	/// One statement of a parsed query: its tokens (comments left out), its kind, and, for a
-	/// select, the aliases of its select list.
+	/// One statement of a parsed query: its tokens (comments left out) and, for a select, the
+	/// aliases of its select list.
 	/// </summary>
 	internal class ParsedStatement
 	{
 		private readonly List<Token> m_tokens;
-		private StatementType m_type;
 		private Dictionary<string, string> m_aliasToColumnMap;
 
 		public ParsedStatement(List<Token> tokens)
 		{
 			m_tokens = tokens;
-			m_type = StatementType.NotSet;
-		}
-
-		public StatementType Type
-		{
-			get
-			{
-				if (m_type == StatementType.NotSet)
-				{
-					m_type = Classify();
-				}
-				return m_type;
-			}
 		}
 
 		/// <summary>
@@ -49,28 +35,6 @@ namespace Melnolia.Data.Internal.Parser
 			}
 		}
 
-		private StatementType Classify()
-		{
-			if (m_tokens.Count == 0)
-			{
-				return StatementType.Empty;
-			}
-			switch (m_tokens[0].ToString().ToLowerInvariant())
-			{
-				case "select": return StatementType.Select;
-				case "show": return StatementType.Show;
-				case "explain": return StatementType.Explain;
-				case "insert": return StatementType.Insert;
-				case "copy": return StatementType.Copy;
-				case "delete": return StatementType.Delete;
-				case "update": return StatementType.Update;
-				case "alter": return StatementType.Alter;
-				case "create": return StatementType.Create;
-				case "drop": return StatementType.Drop;
-				default: return StatementType.Other;
-			}
-		}
-
 		/// <summary>
 		/// Reads "column AS alias" items at the top level of the select list, up to the first
 		/// top-level FROM. An item counts when all before AS is a name, or names joined by dots.
@@ -78,7 +42,7 @@ namespace Melnolia.Data.Internal.Parser
 		private Dictionary<string, string> BuildAliasMap()
 		{
 			Dictionary<string, string> map = new Dictionary<string, string>();
-			if (Type != StatementType.Select)
+			if (m_tokens.Count == 0 || m_tokens[0].ToString().ToLowerInvariant() != "select")
 			{
 				return map;
 			}

@@ -377,7 +377,7 @@ namespace Melnolia.Data.Internal.Util
 			{
 				return new MelnoliaNumeric(bytes, VType.DataDestination.Application);
 			}
-			if (IsBinaryType(type))
+			if (TypeUtilities.IsBinaryType(type))
 			{
 				return Cut(DecodeBytea(Encoding.ASCII.GetString(bytes)), offset, maxSize);
 			}
@@ -405,7 +405,7 @@ namespace Melnolia.Data.Internal.Util
 				case SqlType.DateTimeOffset:
 					return ParseTimestamp(text, false, true);
 				default:
-					if (IsIntervalType(type))
+					if (TypeUtilities.IsIntervalType(type))
 					{
 						long months, days, micros;
 						ParseInterval(text, out months, out days, out micros);
@@ -429,7 +429,7 @@ namespace Melnolia.Data.Internal.Util
 				GetNumericPrecisionScale(typmod, out precision, out scale);
 				return new MelnoliaNumeric(bytes, precision, scale, VType.DataDestination.Application);
 			}
-			if (IsBinaryType(type))
+			if (TypeUtilities.IsBinaryType(type))
 			{
 				return Cut(bytes, offset, maxSize);
 			}
@@ -475,7 +475,7 @@ namespace Melnolia.Data.Internal.Util
 						return new DateTimeOffset(DateTime.SpecifyKind(FromMicroseconds(micros), DateTimeKind.Utc)).ToLocalTime();
 					}
 				default:
-					if (IsIntervalType(type))
+					if (TypeUtilities.IsIntervalType(type))
 					{
 						long months = 0, days = 0, micros;
 						if (length >= 16)
@@ -662,7 +662,7 @@ namespace Melnolia.Data.Internal.Util
 		/// Reads an interval in the server's text form, such as "1 year 2 mons -3 days +04:05:06.5"
 		/// or "@ 1 day 2 hours ago", into months, days and microseconds.
 		/// </summary>
-		internal static void ParseInterval(string text, out long months, out long days, out long micros)
+		private static void ParseInterval(string text, out long months, out long days, out long micros)
 		{
 			months = 0;
 			days = 0;
@@ -749,7 +749,7 @@ namespace Melnolia.Data.Internal.Util
 		/// year-month types, otherwise a DSITimeSpan whose leading field takes all larger units (a
 		/// month counts 30 days). The fraction is kept to the type's fraction digits.
 		/// </summary>
-		internal static object MakeInterval(SqlType type, int oid, int typmod, long months, long days, long micros)
+		private static object MakeInterval(SqlType type, int oid, int typmod, long months, long days, long micros)
 		{
 			switch (type)
 			{
@@ -812,7 +812,7 @@ namespace Melnolia.Data.Internal.Util
 		/// <summary>
 		/// Reads bytea text: hex "\x0aff" or the escape form with "\\" and "\ooo".
 		/// </summary>
-		internal static byte[] DecodeBytea(string text)
+		private static byte[] DecodeBytea(string text)
 		{
 			if (text.StartsWith("\\x"))
 			{
@@ -883,7 +883,7 @@ namespace Melnolia.Data.Internal.Util
 		/// <summary>
 		/// The text form the server reads for a value bound as the given SqlType.
 		/// </summary>
-		internal static string ToText(object value, SqlType type, short precision)
+		private static string ToText(object value, SqlType type, short precision)
 		{
 			int digits = (precision < 0 || precision > 7) ? 7 : precision;
 			string fraction = digits > 0 ? "." + new string('f', digits) : "";
@@ -1062,16 +1062,6 @@ namespace Melnolia.Data.Internal.Util
 				default:
 					return oid == MelnoliaTypes.INTERVALYM ? SqlType.Interval_Year_To_Month : SqlType.Interval_Day_To_Second;
 			}
-		}
-
-		private static bool IsIntervalType(SqlType type)
-		{
-			return (type >= SqlType.Interval_Year && type <= SqlType.Interval_Minute_To_Second) || type == SqlType.Interval;
-		}
-
-		private static bool IsBinaryType(SqlType type)
-		{
-			return type == SqlType.Binary || type == SqlType.VarBinary || type == SqlType.LongVarBinary;
 		}
 
 		#endregion

@@ -20,19 +20,5 @@ namespace Melnolia.Data.Internal.ADO.Net
             DataTableMapping tableMapping
         )
             : base(dataRow, command, statementType, tableMapping) { }
-
-        /// <inheritdoc cref="System.Data.Common.RowUpdatingEventArgs.Command" />
-        public new SCommand Command
-        {
-            get
-            {
-                // Null when the underlying command is not an SCommand, as in RowUpdatedEventArgs.
-                return base.Command as SCommand;
-            }
-            set
-            {
-                base.Command = value;
-            }
-        }
     }
 }

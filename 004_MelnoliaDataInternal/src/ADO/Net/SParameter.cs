@@ -345,7 +345,7 @@ namespace Melnolia.Data.Internal.ADO.Net
         /// <summary>
         /// Raises <see cref="Changed"/>.
         /// </summary>
-        protected void OnChanged()
+        private void OnChanged()
         {
             ChangedEventHandler handler = Changed;
             if (null != handler)
@@ -426,10 +426,9 @@ namespace Melnolia.Data.Internal.ADO.Net
         /// </summary>
         private static SqlType GetSqlType(DbType dbType)
         {
-            int code = (int)dbType;
-            if (code >= (int)SqlType.Interval_Year && code <= (int)SqlType.Interval_Minute_To_Second)
+            if (TypeUtilities.IsIntervalType((SqlType)dbType))
             {
-                return (SqlType)code;
+                return (SqlType)dbType;
             }
 
             switch (dbType)

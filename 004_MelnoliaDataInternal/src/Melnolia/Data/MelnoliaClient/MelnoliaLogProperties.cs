@@ -16,7 +16,7 @@ namespace Melnolia.Data.MelnoliaClient
         /// <summary>
         /// The driver log's file name; a relative name goes under the configured LogPath.
         /// </summary>
-        internal const string LogFileName = "MelnoliaDotNet.log";
+        private const string LogFileName = "MelnoliaDotNet.log";
 
         /// <summary>
         /// Opens the driver log. Its level comes from the configuration, and is None when nothing
