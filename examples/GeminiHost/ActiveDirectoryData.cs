@@ -38,12 +38,10 @@ namespace GeminiHostExample
                 ActiveDirectoryAddNewUsers = true, DefaultCultureName = "en-US", DefaultCulture = "en-US"
             };
 
-            context.Users.Create(new User() { Id = 1, Username = "admin", Firstname = "Ada", Surname = "Byron", Email = "ada@shop.test" });
-            context.Users.Create(new User() { Id = 2, Username = "jdoe", Firstname = "John", Surname = "Doe", Email = "john.doe@shop.test" });
+            HostData.LoadUsers(host);
             context.Users.Create(new User() { Id = 3, Username = "EXAMPLE\\mjones", Firstname = "Mary", Surname = "Jones" });
             context.Users.Create(new User() { Id = 4, Username = "EXAMPLE\\bgone", Firstname = "Bob", Surname = "Gone" });
             context.Users.Create(new User() { Id = 5, Username = "EXAMPLE\\exemployee", Firstname = "Eve", Surname = "Former" });
-            host.UserContext.User.Entity = context.Users.Get(1);
 
             context.ProjectGroups.Create(new ProjectGroup() { Id = 1, Name = "Developers" });
             context.ProjectGroups.Create(new ProjectGroup() { Id = 2, Name = "Support" });

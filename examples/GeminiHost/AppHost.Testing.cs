@@ -7,10 +7,8 @@ namespace GeminiHostExample
     using System.Linq;
     using System.Reflection;
     using System.Web.Mvc;
-    using System.Web.Routing;
     using Solvalix.Gemini;
     using Solvalix.Gemini.Commons.Dto;
-    using Solvalix.Gemini.Extensibility.Apps;
     using Solvalix.Gemini.Extensibility.Events;
     using Solvalix.Gemini.Infrastructure.Managers;
 
@@ -34,13 +32,7 @@ namespace GeminiHostExample
         /// </summary>
         public object CallRoute(Assembly app, string url, NameValueCollection form, IList<HostPostedFile> files = null)
         {
-            var routes = new RouteCollection() { RouteExistingFiles = true };
-            foreach (var type in app.GetTypes().Where(t => typeof(IAppRoutes).IsAssignableFrom(t) && !t.IsAbstract))
-            {
-                ((IAppRoutes)Activator.CreateInstance(type)).RegisterRoutes(routes);
-            }
-
-            var route = routes.GetRouteData(new HostHttpContext(form, "POST", new Uri(new Uri("http://localhost/"), url)));
+            var route = Route(app, new HostHttpContext(form, "POST", new Uri(new Uri("http://localhost/"), url)));
             if (route == null || !(route.RouteHandler is MvcRouteHandler))
             {
                 throw new ArgumentException($"No page route for {url}.", nameof(url));

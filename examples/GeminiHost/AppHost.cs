@@ -141,13 +141,7 @@ namespace GeminiHostExample
         /// </summary>
         public object CallApi(Assembly app, string method, string url, string body)
         {
-            var routes = new RouteCollection() { RouteExistingFiles = true };
-            foreach (var type in app.GetTypes().Where(t => typeof(IAppRoutes).IsAssignableFrom(t) && !t.IsAbstract))
-            {
-                ((IAppRoutes)Activator.CreateInstance(type)).RegisterRoutes(routes);
-            }
-
-            var route = routes.GetRouteData(new HostHttpContext(new NameValueCollection(), method, new Uri(new Uri("http://localhost/"), url)));
+            var route = Route(app, new HostHttpContext(new NameValueCollection(), method, new Uri(new Uri("http://localhost/"), url)));
             if (route == null)
             {
                 throw new ArgumentException($"No route for {method} {url}.", nameof(url));
@@ -168,6 +162,20 @@ namespace GeminiHostExample
             {
                 return ((HttpResponseException)ex.InnerException).Response;
             }
+        }
+
+        /// <summary>
+        /// The route that the routes the app registers (IAppRoutes) give the request, or null.
+        /// </summary>
+        private static RouteData Route(Assembly app, HostHttpContext request)
+        {
+            var routes = new RouteCollection() { RouteExistingFiles = true };
+            foreach (var type in app.GetTypes().Where(t => typeof(IAppRoutes).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                ((IAppRoutes)Activator.CreateInstance(type)).RegisterRoutes(routes);
+            }
+
+            return routes.GetRouteData(request);
         }
 
         /// <summary>

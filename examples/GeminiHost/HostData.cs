@@ -54,10 +54,21 @@ namespace GeminiHostExample
         }
 
         /// <summary>
-        /// Breeze's part of the host: the users (admin may write in both projects), process template 1
-        /// (statuses Open and Closed, link types Related and Duplicate), the e-mail templates, one canned
-        /// text, the close-ticket options, the reply addresses, the mailbox "Support" of queue 1 (project
-        /// WEB) with one e-mail waiting, issue 1 from Carol's e-mail to it, and a change of issue 2 by jdoe.
+        /// The host's users admin (1, the request's user) and jdoe (2), as in the host's tables.
+        /// </summary>
+        public static void LoadUsers(AppHost host)
+        {
+            host.Context.Users.Create(new User() { Id = 1, Username = "admin", Firstname = "Ada", Surname = "Byron", Email = "ada@shop.test", Language = "en" });
+            host.Context.Users.Create(new User() { Id = 2, Username = "jdoe", Firstname = "John", Surname = "Doe", Email = "john.doe@shop.test", Language = "en" });
+            host.UserContext.User.Entity = host.Context.Users.Get(1);
+        }
+
+        /// <summary>
+        /// Breeze's part of the host: the users (admin may write in both projects and is in the comment
+        /// visibility group Everyone), process template 1 (statuses Open and Closed, link types Related and
+        /// Duplicate), the e-mail templates, one canned text, the close-ticket options, the reply addresses,
+        /// the mailbox "Support" of queue 1 (project WEB) with one e-mail waiting, issue 1 from Carol's e-mail
+        /// to it, and a change of issue 2 by jdoe.
         /// The host's settings and sent mail start anew; Breeze's tables in the database are emptied.
         /// </summary>
         public static void LoadBreeze(AppHost host)
@@ -67,10 +78,10 @@ namespace GeminiHostExample
             Solvalix.Gemini.Mailer.MailOutbox.Sent.Clear();
             GeminiApp.Config = new GeminiConfiguration() { Url = host.UserContext.Url, EmailAlertsEnabled = true, EmailAlertsPollInterval = "10", SMTPFromEmailAddress = "gemini@shop.test", SMTPFromDisplayName = "Gemini" };
 
-            context.Users.Create(new User() { Id = 1, Username = "admin", Firstname = "Ada", Surname = "Byron", Email = "ada@shop.test" });
-            context.Users.Create(new User() { Id = 2, Username = "jdoe", Firstname = "John", Surname = "Doe", Email = "john.doe@shop.test" });
-            host.UserContext.User.Entity = context.Users.Get(1);
+            LoadUsers(host);
             host.UserContext.PermissionsManager.WriteProjects.UnionWith(new[] { 1, 2 });
+            context.ProjectGroups.Create(new ProjectGroup() { Id = 1, Name = "Everyone" });
+            context.ProjectGroups.Memberships.Create(new ProjectGroupMembership() { ProjectGroupId = 1, UserId = 1 });
 
             context.Projects.Get(1).TemplateId = context.Projects.Get(2).TemplateId = 1;
             context.Statuses.AddRange(new[] { new Status() { Id = 1, TemplateId = 1, Label = "Open" }, new Status() { Id = 2, TemplateId = 1, Label = "Closed", IsFinal = true } });

@@ -15,9 +15,7 @@ namespace GeminiHostExample
         {
             var context = host.Context;
 
-            context.Users.Create(new User() { Id = 1, Username = "admin", Firstname = "Ada", Surname = "Byron", Language = "en" });
-            context.Users.Create(new User() { Id = 2, Username = "jdoe", Firstname = "John", Surname = "Doe", Language = "en" });
-            host.UserContext.User.Entity = context.Users.Get(1);
+            HostData.LoadUsers(host);
 
             context.ProjectTemplates.Create(new InstalledProjectTemplate() { Id = 1, Name = "Software" });
             context.ProjectTemplates.Create(new InstalledProjectTemplate() { Id = 2, Name = "Service desk" });

@@ -95,6 +95,14 @@ namespace Solvalix.Gemini.Infrastructure
         public MemoryStore<ActiveDirectoryGroupMapping> Mappings { get; } = new MemoryStore<ActiveDirectoryGroupMapping>();
 
         /// <summary>
+        /// The groups the user is a member of (for any project), in id order.
+        /// </summary>
+        public List<ProjectGroup> GetUserGroups(int userId)
+        {
+            return Memberships.GetAll().Where(m => m.UserId == userId).Select(m => Get(m.ProjectGroupId)).Where(g => g != null).Distinct().OrderBy(g => g.Id).ToList();
+        }
+
+        /// <summary>
         /// The mappings whose project group and directory group both still exist.
         /// </summary>
         public List<ActiveDirectoryGroupMapping> GetActiveGroupMappings()
@@ -166,13 +174,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
         /// </summary>
         public List<UserDto> GetAll()
         {
-            var memberships = GeminiContext.ProjectGroups.Memberships.GetAll();
-
-            return GeminiContext.Users.GetAll().Select(u => new UserDto()
-            {
-                Entity = u,
-                ProjectGroups = memberships.Where(m => m.UserId == u.Id).Select(m => GeminiContext.ProjectGroups.Get(m.ProjectGroupId)).Where(g => g != null).Distinct().ToList()
-            }).ToList();
+            return GeminiContext.Users.GetAll().Select(u => new UserDto() { Entity = u, ProjectGroups = GeminiContext.ProjectGroups.GetUserGroups(u.Id) }).ToList();
         }
 
         public int GetActiveUserCount()

@@ -24,7 +24,7 @@ namespace Solvalix.Gemini.Infrastructure.Apps
 
         public MetaManager MetaManager
         {
-            get { return m_MetaManager ?? (m_MetaManager = new MetaManager(GeminiContext)); }
+            get { return m_MetaManager ?? (m_MetaManager = new MetaManager(Cache, UserContext, GeminiContext)); }
         }
 
         public TemplatedContentManager TemplatedContentManager
@@ -54,11 +54,11 @@ namespace Solvalix.Gemini.Infrastructure.Apps
         }
 
         /// <summary>
-        /// The text of the resource key in the user's language (the stand-in has English only).
+        /// The text of the resource key in the user's language (the stand-in has English only, see ResourceKeys).
         /// </summary>
         public string GetResource(string key, Resourcing resourcing = Resourcing.Resource)
         {
-            return Models.ResourceKeys.GetText(key);
+            return key;
         }
 
         /// <summary>
@@ -350,36 +350,14 @@ namespace Solvalix.Gemini.Models
         /// </summary>
         public SelectList Groups { get; set; }
     }
-}
-
-namespace Solvalix.Gemini.Models
-{
-    using global::System.Collections.Generic;
 
     /// <summary>
-    /// Keys of the host's texts, and their English texts.
+    /// Keys of the host's texts. The stand-in has English only: a key is its English text.
     /// </summary>
     public static partial class ResourceKeys
     {
-        public const string MissingData = "MissingData";
+        public const string MissingData = "Missing data";
         public const string New = "New";
-        public const string EmailReply = "EmailReply";
-
-        private static readonly Dictionary<string, string> m_English = new Dictionary<string, string>()
-        {
-            { MissingData, "Missing data" },
-            { New, "New" },
-            { EmailReply, "Email Reply" }
-        };
-
-        /// <summary>
-        /// The English text of the key; the key itself when there is none.
-        /// </summary>
-        public static string GetText(string key)
-        {
-            string text;
-
-            return m_English.TryGetValue(key, out text) ? text : key;
-        }
+        public const string EmailReply = "Email Reply";
     }
 }

@@ -15,7 +15,6 @@ namespace Solvalix.Gemini.Commons.Breeze
         public int? QueueId { get; set; }
         public int? ProjectId { get; set; }
         public int IssueId { get; set; }
-        public int? IssueCommentId { get; set; }
 
         /// <summary>
         /// The e-mail's addresses and subject as JSON (EmailEnquiryData).

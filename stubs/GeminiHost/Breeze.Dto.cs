@@ -150,7 +150,6 @@ namespace Solvalix.Gemini.Commons.Dto
         public PermissionsManager PermissionsManager
         {
             get { return m_PermissionsManager ?? (m_PermissionsManager = new PermissionsManager(this)); }
-            set { m_PermissionsManager = value; }
         }
     }
 }

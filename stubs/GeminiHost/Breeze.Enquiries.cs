@@ -90,7 +90,6 @@ namespace Solvalix.Gemini.Infrastructure.Managers.Breeze
                 };
                 bag.Comment = m_IssueManager.IssueCommentCreate(comment);
                 enquiry.IssueId = existing.Id;
-                enquiry.IssueCommentId = comment.Id;
             }
             else
             {

@@ -101,7 +101,6 @@ namespace Solvalix.Gemini.Commons.Entity
         /// </summary>
         public int Visibility { get; set; } = 1;
 
-        public DateTime Created { get; set; }
         public List<IssueAttachment> Attachments { get; set; } = new List<IssueAttachment>();
 
         /// <summary>
@@ -126,10 +125,8 @@ namespace Solvalix.Gemini.Commons.Entity
     /// </summary>
     public partial class IssueAttachment
     {
-        public int Id { get; set; }
         public int IssueId { get; set; }
         public int ProjectId { get; set; }
-        public int? CommentId { get; set; }
         public string Name { get; set; }
         public int ContentLength { get; set; }
         public string ContentType { get; set; }

@@ -26,11 +26,9 @@ namespace Solvalix.Gemini.Infrastructure.Managers
             }
 
             var dto = ConvertToDto(issue);
-            dto.Project = new ProjectDto() { Entity = GeminiContext.Projects.Get(issue.ProjectId) };
             dto.Comments = GeminiContext.IssueComments.GetByIssue(id).OrderByDescending(c => c.Id).Select(c => new IssueCommentDto(c) { Attachments = c.Attachments.Select(Convert).ToList() }).ToList();
             dto.Links = GeminiContext.IssueLinks.FindAll(l => l.IssueId == id || l.OtherIssueId == id)
                 .Select(l => new IssueLinkDto() { Issue = ConvertToDto(GeminiContext.Issues.Get(l.IssueId)), OtherIssue = ConvertToDto(GeminiContext.Issues.Get(l.OtherIssueId)) }).ToList();
-            FillCustomFields(dto);
 
             return dto;
         }
@@ -62,13 +60,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
         /// </summary>
         public IssueCommentDto IssueCommentCreate(IssueComment comment)
         {
-            comment.Created = DateTime.UtcNow;
             GeminiContext.IssueComments.Create(comment);
-            foreach (var attachment in comment.Attachments)
-            {
-                attachment.CommentId = comment.Id;
-            }
-
             Audit(comment.IssueId, "AssociatedComments", null, comment.Id.ToString());
 
             return new IssueCommentDto(comment) { Attachments = comment.Attachments.Select(Convert).ToList() };
@@ -105,7 +97,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
             }
 
             issue.Revised = DateTime.UtcNow;
-            GeminiContext.Issues.Create(issue);
+            GeminiContext.Issues.Update(issue);
             Audit(issue.Id, "Status", null, status?.Label);
 
             return issue;
@@ -170,7 +162,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
     {
         private readonly IGeminiContext m_GeminiContext;
 
-        public MetaManager(IGeminiContext geminiContext)
+        public MetaManager(ICacheContainer cache, UserContext userContext, IGeminiContext geminiContext)
         {
             m_GeminiContext = geminiContext;
         }
@@ -301,11 +293,11 @@ namespace Solvalix.Gemini.Infrastructure.Helpers
 {
     using global::System;
     using global::System.Collections.Generic;
-    using global::System.IO;
+    using global::System.Linq;
     using global::System.Security.Cryptography;
     using global::System.Text;
-    using global::System.Text.RegularExpressions;
     using global::System.Web.Mvc;
+    using Solvalix.Foundation.Commons.Extensions;
     using Solvalix.Gemini.Commons.Dto;
     using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Contracts.Business;
@@ -367,11 +359,11 @@ namespace Solvalix.Gemini.Infrastructure.Helpers
     public static partial class GroupsHelper
     {
         /// <summary>
-        /// Id and name of each group the user may choose; the stand-in knows the one group everyone is in (1).
+        /// Id and name of each group the user may choose: the project groups the user is a member of.
         /// </summary>
         public static List<Pair<int, string>> GetUserSelectableGroups(UserDto user)
         {
-            return new List<Pair<int, string>>() { new Pair<int, string>(1, "Everyone") };
+            return GeminiApp.GeminiContext().ProjectGroups.GetUserGroups(user.Entity.Id).Select(g => new Pair<int, string>(g.Id, g.Name)).ToList();
         }
     }
 
@@ -382,9 +374,7 @@ namespace Solvalix.Gemini.Infrastructure.Helpers
         /// </summary>
         public static int GetIssueId(string text)
         {
-            var match = Regex.Match(text ?? string.Empty, @"^\s*(?:[A-Za-z][\w]*[-:])?(\d+)\s*$");
-
-            return match.Success ? int.Parse(match.Groups[1].Value) : 0;
+            return text.GetIssueId();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stands in for the Gemini host's API: Solvalix.Gemini.Contracts.Business and .Caching (the host's data access and cache).
 namespace Solvalix.Gemini.Contracts.Business
 {
+    using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Infrastructure;
 
     /// <summary>
@@ -8,9 +9,9 @@ namespace Solvalix.Gemini.Contracts.Business
     /// </summary>
     public partial interface IGeminiContext
     {
-        IssueStore Issues { get; }
+        MemoryStore<Issue> Issues { get; }
 
-        ProjectStore Projects { get; }
+        MemoryStore<Project> Projects { get; }
     }
 }
 

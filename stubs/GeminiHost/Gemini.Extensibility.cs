@@ -25,7 +25,7 @@ namespace Solvalix.Gemini.Extensibility
         /// The host database's connection string: the GEMINI_DB environment variable, else the "Gemini"
         /// connection string of the app.config, else the local PostgreSQL.
         /// </summary>
-        public static string ConnectionString { get; set; } =
+        public static string ConnectionString { get; } =
             Environment.GetEnvironmentVariable("GEMINI_DB") ?? ConfigurationManager.ConnectionStrings["Gemini"]?.ConnectionString ??
             "Host=127.0.0.1;Port=5432;Username=postgres;Database=gemini";
 

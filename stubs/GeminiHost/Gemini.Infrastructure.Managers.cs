@@ -1,9 +1,7 @@
 // Stands in for the Gemini host's API: Solvalix.Gemini.Infrastructure.Managers (the managers the apps work through).
 namespace Solvalix.Gemini.Infrastructure.Managers
 {
-    using System;
     using System.Collections.Generic;
-    using System.Linq;
     using Solvalix.Gemini.Commons.Dto;
     using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Contracts.Business;
@@ -30,21 +28,19 @@ namespace Solvalix.Gemini.Infrastructure.Managers
         /// </summary>
         public List<IssueDto> GetIssues(string term, bool includeClosed, int max)
         {
-            term = term ?? string.Empty;
-
-            return GeminiContext.Issues.GetAll().Where(i => includeClosed || !i.Closed.HasValue).Select(ConvertToDto)
-                .Where(d => d.IssueKey.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0 || (d.Title ?? string.Empty).IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
-                .Take(max).ToList();
+            return GetIssues(new IssuesFilter() { SearchKeywords = term, IncludeClosed = includeClosed }, max);
         }
 
         /// <summary>
-        /// Wraps the issue with its key (project code and id).
+        /// Wraps the issue with its key (project code and id), its project and its custom field values.
         /// </summary>
         public IssueDto ConvertToDto(Issue issue)
         {
             var project = GeminiContext.Projects.Get(issue.ProjectId);
+            var dto = new IssueDto() { Entity = issue, IssueKey = $"{(project == null ? "?" : project.Code)}-{issue.Id}", Project = new ProjectDto() { Entity = project } };
+            FillCustomFields(dto);
 
-            return new IssueDto() { Entity = issue, IssueKey = $"{(project == null ? "?" : project.Code)}-{issue.Id}" };
+            return dto;
         }
     }
 }

@@ -12,71 +12,59 @@ namespace Solvalix.Gemini.Infrastructure
     /// </summary>
     public partial class GeminiContext : IGeminiContext
     {
-        public IssueStore Issues { get; } = new IssueStore();
+        public MemoryStore<Issue> Issues { get; } = new MemoryStore<Issue>();
 
-        public ProjectStore Projects { get; } = new ProjectStore();
+        public MemoryStore<Project> Projects { get; } = new MemoryStore<Project>();
     }
 
     /// <summary>
-    /// The issues, kept in memory in id order.
+    /// Records of one kind kept in memory by their Id property (0 gets the next id when created).
     /// </summary>
-    public partial class IssueStore
+    public partial class MemoryStore<T> where T : class
     {
-        private readonly SortedDictionary<int, Issue> m_Items = new SortedDictionary<int, Issue>();
+        private static readonly System.Reflection.PropertyInfo m_Id = typeof(T).GetProperty("Id");
 
-        /// <summary>
-        /// Stores the issue, giving it the next id when it has none.
-        /// </summary>
-        public Issue Create(Issue issue)
+        private readonly SortedDictionary<int, T> m_Items = new SortedDictionary<int, T>();
+
+        public T Create(T item)
         {
-            if (issue.Id == 0)
+            var id = (int)m_Id.GetValue(item);
+            if (id == 0)
             {
-                issue.Id = m_Items.Count == 0 ? 1 : m_Items.Keys.Max() + 1;
+                id = m_Items.Count == 0 ? 1 : m_Items.Keys.Max() + 1;
+                m_Id.SetValue(item, id);
             }
 
-            m_Items[issue.Id] = issue;
+            m_Items[id] = item;
 
-            return issue;
+            return item;
         }
 
         /// <summary>
-        /// The issue of that id, or null.
+        /// The record of that id, or null.
         /// </summary>
-        public Issue Get(int id)
+        public T Get(int id)
         {
-            Issue issue;
+            T item;
 
-            return m_Items.TryGetValue(id, out issue) ? issue : null;
+            return m_Items.TryGetValue(id, out item) ? item : null;
         }
 
-        public List<Issue> GetAll()
+        public List<T> GetAll()
         {
             return m_Items.Values.ToList();
         }
-    }
 
-    /// <summary>
-    /// The projects, kept in memory.
-    /// </summary>
-    public partial class ProjectStore
-    {
-        private readonly Dictionary<int, Project> m_Items = new Dictionary<int, Project>();
-
-        public Project Create(Project project)
+        public T Update(T item)
         {
-            m_Items[project.Id] = project;
+            m_Items[(int)m_Id.GetValue(item)] = item;
 
-            return project;
+            return item;
         }
 
-        /// <summary>
-        /// The project of that id, or null.
-        /// </summary>
-        public Project Get(int id)
+        public void Delete(int id)
         {
-            Project project;
-
-            return m_Items.TryGetValue(id, out project) ? project : null;
+            m_Items.Remove(id);
         }
     }
 

@@ -278,13 +278,3 @@ namespace Solvalix.Gemini.Models
         public bool Disabled { get; set; }
     }
 }
-
-namespace Solvalix.Gemini.Models.ApiModels
-{
-    /// <summary>
-    /// The host's API models namespace, imported by the apps.
-    /// </summary>
-    internal static class ApiModelsNamespace
-    {
-    }
-}

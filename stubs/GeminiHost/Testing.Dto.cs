@@ -92,17 +92,17 @@ namespace Solvalix.Gemini.Commons.Dto
 
     public partial class UserContext
     {
-        public ResourceManager ResourceManager { get; set; } = new ResourceManager();
+        public ResourceManager ResourceManager { get; } = new ResourceManager();
     }
 
     /// <summary>
-    /// The host's texts; the stand-in has English only.
+    /// The host's texts; the stand-in has English only (see ResourceKeys).
     /// </summary>
     public partial class ResourceManager
     {
         public string GetResource(string language, string key, Resourcing resourcing = Resourcing.Resource)
         {
-            return Models.ResourceKeys.GetText(key);
+            return key;
         }
     }
 

@@ -6,19 +6,8 @@ using System.Collections.Generic;
 using Solvalix.Foundation.Commons.Entity;
 using Solvalix.Gemini.Commons.Meta;
 
-namespace Solvalix.Gemini.Commons
-{
-    /// <summary>
-    /// The host's common namespace, imported by the apps.
-    /// </summary>
-    internal static class CommonsNamespace
-    {
-    }
-}
-
 namespace Solvalix.Gemini.Commons.Entity
 {
-
     public partial class User
     {
         /// <summary>
@@ -284,7 +273,6 @@ namespace Solvalix.Gemini.Commons.Entity
 
 namespace Solvalix.Gemini.Commons.Meta
 {
-
     /// <summary>
     /// The fields an issue type's create, edit and view screens show.
     /// </summary>
@@ -317,8 +305,6 @@ namespace Solvalix.Gemini.Commons.Meta
         public FieldType Type { get; set; }
 
         public int Sequence { get; set; }
-
-        public bool Required { get; set; }
 
         /// <summary>
         /// The project groups that see the field.

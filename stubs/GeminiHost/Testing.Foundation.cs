@@ -17,26 +17,6 @@ namespace Solvalix.Foundation.Commons.Entity
     }
 }
 
-namespace Solvalix.Foundation.Commons.Template
-{
-    /// <summary>
-    /// The host's templating namespace, imported by the apps; none of its types are called.
-    /// </summary>
-    internal static class TemplateNamespace
-    {
-    }
-}
-
-namespace Solvalix.Foundation.Commons.Security
-{
-    /// <summary>
-    /// The host's security namespace, imported by the apps; none of its types are called.
-    /// </summary>
-    internal static class SecurityNamespace
-    {
-    }
-}
-
 namespace Solvalix.Foundation.Commons.Extensions
 {
     using System;
@@ -57,11 +37,11 @@ namespace Solvalix.Foundation.Commons.Extensions
         }
 
         /// <summary>
-        /// The issue id of an issue key ("WEB-12" gives 12, "12" too); 0 when there is none.
+        /// The issue id of an issue key ("WEB-12" and "GEM:12" give 12, "12" too); 0 when there is none.
         /// </summary>
         public static int GetIssueId(this string issueKey)
         {
-            return (issueKey ?? string.Empty).Split('-').Last().Trim().ToInt();
+            return (issueKey ?? string.Empty).Split('-', ':').Last().Trim().ToInt();
         }
 
         /// <summary>

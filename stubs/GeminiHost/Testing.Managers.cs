@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Web.Mvc;
-using Newtonsoft.Json;
 using Solvalix.Foundation.Commons.Extensions;
 using Solvalix.Gemini.Commons.Dto;
 using Solvalix.Gemini.Commons.Entity;
@@ -26,11 +25,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
         /// </summary>
         public IssueDto Convert(Issue issue)
         {
-            var dto = ConvertToDto(JsonConvert.DeserializeObject<Issue>(JsonConvert.SerializeObject(issue)));
-            dto.Project = new ProjectDto() { Entity = GeminiContext.Projects.Get(issue.ProjectId) };
-            FillCustomFields(dto);
-
-            return dto;
+            return ConvertToDto(Stored.Copy(issue));
         }
 
         /// <summary>
@@ -119,10 +114,6 @@ namespace Solvalix.Gemini.Infrastructure.Managers
 
     public partial class MetaManager
     {
-        public MetaManager(ICacheContainer cache, UserContext userContext, IGeminiContext geminiContext) : this(geminiContext)
-        {
-        }
-
         /// <summary>
         /// The issue types of all project templates.
         /// </summary>

@@ -2,6 +2,7 @@
 // app reads and writes (Tests, Meta, ProjectTemplates, CustomFields), kept in memory.
 namespace Solvalix.Gemini.Contracts.Business
 {
+    using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Infrastructure;
 
     public partial interface IGeminiContext
@@ -10,7 +11,7 @@ namespace Solvalix.Gemini.Contracts.Business
 
         MetaStore Meta { get; }
 
-        ProjectTemplateStore ProjectTemplates { get; }
+        MemoryStore<InstalledProjectTemplate> ProjectTemplates { get; }
 
         CustomFieldStore CustomFields { get; }
     }
@@ -38,25 +39,9 @@ namespace Solvalix.Gemini.Infrastructure
 
         public MetaStore Meta { get; } = new MetaStore();
 
-        public ProjectTemplateStore ProjectTemplates { get; } = new ProjectTemplateStore();
+        public MemoryStore<InstalledProjectTemplate> ProjectTemplates { get; } = new MemoryStore<InstalledProjectTemplate>();
 
         public CustomFieldStore CustomFields { get; } = new CustomFieldStore();
-    }
-
-    public partial class IssueStore
-    {
-        public void Delete(int id)
-        {
-            m_Items.Remove(id);
-        }
-    }
-
-    public partial class ProjectStore
-    {
-        public List<Project> GetAll()
-        {
-            return m_Items.Values.OrderBy(p => p.Id).ToList();
-        }
     }
 
     /// <summary>
@@ -96,26 +81,6 @@ namespace Solvalix.Gemini.Infrastructure
             m_Types.Add(Stored.Copy(type));
 
             return type;
-        }
-    }
-
-    /// <summary>
-    /// The installed project templates.
-    /// </summary>
-    public partial class ProjectTemplateStore
-    {
-        private readonly List<InstalledProjectTemplate> m_Items = new List<InstalledProjectTemplate>();
-
-        public List<InstalledProjectTemplate> GetAll()
-        {
-            return Stored.CopyAll(m_Items);
-        }
-
-        public InstalledProjectTemplate Create(InstalledProjectTemplate template)
-        {
-            m_Items.Add(Stored.Copy(template));
-
-            return template;
         }
     }
 
