@@ -98,8 +98,7 @@ namespace MelnoliaServer
             var startup = new BodyBuilder().Int32(3 << 16).CString("user").CString(m_user);
             if (m_database != "")
                 startup.CString("database").CString(m_database);
-            byte[] body = startup.Byte(0).ToArray();
-            m_out.WriteRaw(new BodyBuilder().Int32(body.Length + 4).Bytes(body).ToArray());
+            m_out.WritePacket(startup.Byte(0).ToArray());
             m_out.Flush();
             while (true)
             {

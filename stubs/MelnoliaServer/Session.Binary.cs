@@ -28,9 +28,6 @@ namespace MelnoliaServer
         /// <summary>The provider asked for binary results at startup.</summary>
         private bool m_binary;
 
-        /// <summary>The layout of the RowDescription last reshaped; null for a text session.</summary>
-        private RowLayout m_lastLayout;
-
         /// <summary>
         /// Whether a column goes in binary: all but numeric without precision and scale, which the
         /// provider reads only as text.
@@ -67,19 +64,20 @@ namespace MelnoliaServer
         /// <summary>A value's binary form by its PostgreSQL type; null where it is the text's bytes.</summary>
         private static byte[] ToBinary(int oid, int typmod, string text)
         {
+            var b = new BodyBuilder();
             switch (oid)
             {
                 case 16: return new[] { (byte)(text == "t" ? 1 : 0) };
-                case 20: case 21: case 23: case 26: return BigEndian(long.Parse(text, CultureInfo.InvariantCulture), 8);
-                case 700: case 701: return BigEndian(BitConverter.DoubleToInt64Bits(double.Parse(text, CultureInfo.InvariantCulture)), 8);
-                case 1082: return BigEndian(text.EndsWith("infinity") ? Infinity(text) : Days(text), 8);
-                case 1083: return BigEndian(TimeOfDay(text, 0), 8);
+                case 20: case 21: case 23: case 26: return b.Int64(long.Parse(text, CultureInfo.InvariantCulture)).ToArray();
+                case 700: case 701: return b.Int64(BitConverter.DoubleToInt64Bits(double.Parse(text, CultureInfo.InvariantCulture))).ToArray();
+                case 1082: return b.Int64(text.EndsWith("infinity") ? Infinity(text) : Days(text)).ToArray();
+                case 1083: return b.Int64(TimeOfDay(text, 0)).ToArray();
                 case 1266:
                     {
                         int zone = ZoneStart(text, 0);
-                        return BigEndian(TimeOfDay(text.Substring(0, zone), 0), 8).Concat(BigEndian(-Offset(text.Substring(zone)), 4)).ToArray();
+                        return b.Int64(TimeOfDay(text.Substring(0, zone), 0)).Int32(-Offset(text.Substring(zone))).ToArray();
                     }
-                case 1114: case 1184: return BigEndian(text.EndsWith("infinity") ? Infinity(text) : Timestamp(text, oid == 1184), 8);
+                case 1114: case 1184: return b.Int64(text.EndsWith("infinity") ? Infinity(text) : Timestamp(text, oid == 1184)).ToArray();
                 case 1186: return Interval(text);
                 case 1700: return Numeric(text, (typmod - 4) & 0xffff);
                 case 2950:
@@ -90,14 +88,6 @@ namespace MelnoliaServer
                 case 17: return Bytea(text);
                 default: return null;
             }
-        }
-
-        private static byte[] BigEndian(long v, int size)
-        {
-            var b = new byte[size];
-            for (int i = size - 1; i >= 0; i--, v >>= 8)
-                b[i] = (byte)v;
-            return b;
         }
 
         private static long Infinity(string text)
@@ -186,7 +176,7 @@ namespace MelnoliaServer
                 else
                     days += n;
             }
-            return BigEndian(micros, 8).Concat(BigEndian(days, 4)).Concat(BigEndian(months, 4)).ToArray();
+            return new BodyBuilder().Int64(micros).Int32((int)days).Int32((int)months).ToArray();
         }
 
         /// <summary>The unscaled value at the column's scale as big-endian two's complement, in whole 8-byte words.</summary>

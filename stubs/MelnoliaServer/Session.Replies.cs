@@ -182,10 +182,7 @@ namespace MelnoliaServer
         private void ErrorPop(Item item)
         {
             if (item.Kind == Kind.Execute)
-            {
-                m_copyIn = false;
-                m_copyFiles = null;
-            }
+                CopyEnded();
             m_items.RemoveAt(0);
             while (m_items.Count > 0 && m_items[0].Kind != Kind.Sync)
                 m_items.RemoveAt(0);
@@ -203,15 +200,17 @@ namespace MelnoliaServer
                         Emit(ParameterDescription(m));
                     return;
                 case 'T':
+                    RowLayout layout;
+                    Emit(RowDescription(m, out layout));
                     if (info != null)
+                    {
                         info.HasRows = true;
-                    Emit(RowDescription(m));
-                    if (info != null)
-                        info.Layout = m_lastLayout;
+                        info.Layout = layout;
+                    }
                     break;
                 case 'n':
                     // The server describes a row count (INSERT, UPDATE, DELETE, COPY) as a one-column result.
-                    if (info != null && IsCountStatement(info.Tag))
+                    if (info != null && SqlText.IsCountTag(info.Tag))
                         Emit(OutputRowDescription());
                     else if (!item.Hidden)
                         Emit(m);
@@ -223,11 +222,6 @@ namespace MelnoliaServer
             if (item.EmitTag)
                 Emit(CommandDescription(info != null ? info.Tag : ""));
             Pop();
-        }
-
-        private static bool IsCountStatement(string tag)
-        {
-            return tag == "INSERT" || tag == "UPDATE" || tag == "DELETE" || tag == "MERGE" || tag == "COPY" || tag == "COPY_LOCAL";
         }
 
         private void ExecuteReply(Item item, Message m)
@@ -292,8 +286,7 @@ namespace MelnoliaServer
             {
                 case 'T':
                     item.SawRowDescription = true;
-                    Emit(RowDescription(m));
-                    item.Layout = m_lastLayout;
+                    Emit(RowDescription(m, out item.Layout));
                     return;
                 case 'D':
                     Emit(BinaryRow(m, item.Layout));
@@ -354,7 +347,7 @@ namespace MelnoliaServer
         private static Message OutputRowDescription()
         {
             var b = new BodyBuilder().Int16(1).Int32(0);
-            Column(b, "OUTPUT", 0, 6, 8, 0, -1, 0);
+            Column(b, "OUTPUT", 0, new Catalog.Column { NotNull = true }, 0, 6, 8, -1, 0);
             return b.ToMessage('T');
         }
 
@@ -366,20 +359,25 @@ namespace MelnoliaServer
         }
 
         /// <summary>
-        /// One column in the provider's layout: name, table info (0: no schema/table names follow),
-        /// attribute number, type (not from the pool) and id, length, nullable, identity, modifier, format.
+        /// One column in the provider's layout: name, table oid (0: no schema/table names follow) with
+        /// the column's schema and table, attribute number, type (not from the pool) and id, length,
+        /// nullable, identity, modifier, format.
         /// </summary>
-        private static void Column(BodyBuilder b, string name, int attnum, int typeId, int length, int nullable, int typmod, int format)
+        private static void Column(BodyBuilder b, string name, int table, Catalog.Column col, int attnum, int typeId, int length, int typmod, int format)
         {
-            b.CString(name).Int64(0).Int16(attnum).Byte(0).Int32(typeId).Int16(length)
-                .Int16(nullable).Int16(0).Int32(typmod).Int16(format);
+            b.CString(name).Int64((uint)table);
+            if (table != 0)
+                b.CString(col.Schema).CString(col.Table);
+            b.Int16(attnum).Byte(0).Int32(typeId).Int16(length)
+                .Int16(col.NotNull ? 0 : 1).Int16(col.Identity ? 1 : 0).Int32(typmod).Int16(format);
         }
 
         /// <summary>
         /// PostgreSQL's RowDescription in the provider's layout: column count, an empty type pool, the
         /// columns, with schema, table, nullability and identity of table columns from the catalogue.
+        /// layout: how its rows are rewritten in a binary session, null in a text session.
         /// </summary>
-        private Message RowDescription(Message m)
+        private Message RowDescription(Message m, out RowLayout layout)
         {
             var r = new BodyReader(m.Body);
             int n = r.Int16();
@@ -402,7 +400,7 @@ namespace MelnoliaServer
             var b = new BodyBuilder().Int16(n);
             if (n > 0)
                 b.Int32(0);
-            var layout = new RowLayout { Oids = new int[n], Typmods = new int[n], Binary = new bool[n] };
+            layout = new RowLayout { Oids = new int[n], Typmods = new int[n], Binary = new bool[n] };
             for (int i = 0; i < n; i++)
             {
                 int[] c = cols[i];
@@ -411,17 +409,11 @@ namespace MelnoliaServer
                 layout.Binary[i] = SendsBinary(c[2], c[4]);
                 int format = layout.Binary[i] ? 1 : c[5];
                 Catalog.Column col;
-                if (m_catalog.TryGet(c[0], c[1], out col))
-                {
-                    b.CString(names[i]).Int64((uint)c[0]).CString(col.Schema).CString(col.Table).Int16(c[1]).Byte(0).Int32(TypeId(c[2]))
-                        .Int16(c[3]).Int16(col.NotNull ? 0 : 1).Int16(col.Identity ? 1 : 0).Int32(c[4]).Int16(format);
-                }
-                else
-                {
-                    Column(b, names[i], c[1], TypeId(c[2]), c[3], 1, c[4], format);
-                }
+                bool known = m_catalog.TryGet(c[0], c[1], out col);
+                Column(b, names[i], known ? c[0] : 0, col, c[1], TypeId(c[2]), c[3], c[4], format);
             }
-            m_lastLayout = m_binary ? layout : null;
+            if (!m_binary)
+                layout = null;
             return b.ToMessage('T');
         }
 
@@ -439,7 +431,7 @@ namespace MelnoliaServer
         }
 
         /// <summary>The provider's type id for a PostgreSQL type OID; types it has no id for go as varchar text.</summary>
-        internal static int TypeId(int oid)
+        private static int TypeId(int oid)
         {
             switch (oid)
             {

@@ -142,9 +142,9 @@ namespace MelnoliaServer
         {
             using (var pg = new TcpClient(m_settings.PgHost, m_settings.PgPort))
             {
-                byte[] packet = new BodyBuilder().Int32(16).Int32(CancelCode).Int32(processId).Int32(key).ToArray();
-                pg.GetStream().Write(packet, 0, packet.Length);
-                pg.GetStream().Flush();
+                var pgOut = new MessageWriter(pg.GetStream());
+                pgOut.WritePacket(new BodyBuilder().Int32(CancelCode).Int32(processId).Int32(key).ToArray());
+                pgOut.Flush();
             }
         }
 
@@ -211,8 +211,7 @@ namespace MelnoliaServer
                 startup.CString("default_transaction_read_only").CString(Get(p, "read_only") == "true" ? "on" : "off");
             if (Get(p, "search_path") != "")
                 startup.CString("search_path").CString(Get(p, "search_path"));
-            byte[] body = startup.Byte(0).ToArray();
-            m_pgOut.WriteRaw(new BodyBuilder().Int32(body.Length + 4).Bytes(body).ToArray());
+            m_pgOut.WritePacket(startup.Byte(0).ToArray());
             m_pgOut.Flush();
 
             while (true)
@@ -272,17 +271,12 @@ namespace MelnoliaServer
                 Message m = m_clientIn.Read();
                 string given = m.Type == 'p' ? new BodyReader(m.Body).CString() : null;
                 string expected = cleartext ? m_settings.Password
-                    : "md5" + Md5Hex(Concat(Encoding.ASCII.GetBytes(Md5Hex(Encoding.UTF8.GetBytes(m_settings.Password + user))), salt));
+                    : "md5" + Md5Hex(Encoding.ASCII.GetBytes(Md5Hex(Encoding.UTF8.GetBytes(m_settings.Password + user))).Concat(salt).ToArray());
                 ok &= given == expected;
             }
             if (!ok)
                 SendError("FATAL", "28000", "Invalid username or password");
             return ok;
-        }
-
-        private static byte[] Concat(byte[] a, byte[] b)
-        {
-            return a.Concat(b).ToArray();
         }
 
         private static string Md5Hex(byte[] data)
@@ -463,9 +457,7 @@ namespace MelnoliaServer
             {
                 // A compound query runs as a simple query, whose own ReadyForQuery is dropped: the
                 // provider's Sync gets the one it waits for.
-                BeforeStatements(entry.Infos);
-                string sql = string.Join(";\n", entry.Infos.Select(i => i.Text));
-                SendToServer(new BodyBuilder().CString(sql).ToMessage('Q'), new Item(Kind.Query) { SwallowReady = true });
+                SendQuery(entry.Infos, true);
                 return;
             }
             StatementInfo info = entry != null ? entry.Single : null;
@@ -483,8 +475,14 @@ namespace MelnoliaServer
         {
             var infos = SqlText.Split(new BodyReader(m.Body).CString()).Select(SqlText.Translate).ToList();
             RollbackBeforeReset(infos);
+            SendQuery(infos, false);
+        }
+
+        /// <summary>Sends the statements on as one simple query; swallowReady drops its ReadyForQuery.</summary>
+        private void SendQuery(List<StatementInfo> infos, bool swallowReady)
+        {
             BeforeStatements(infos);
-            SendToServer(new BodyBuilder().CString(string.Join(";\n", infos.Select(i => i.Text))).ToMessage('Q'), new Item(Kind.Query));
+            SendToServer(new BodyBuilder().CString(string.Join(";\n", infos.Select(i => i.Text))).ToMessage('Q'), new Item(Kind.Query) { SwallowReady = swallowReady });
         }
 
         private void Sync()

@@ -19,8 +19,6 @@ namespace MelnoliaServer
         public string Autocommit;
         /// <summary>True for <c>select reset_session()</c>.</summary>
         public bool Reset;
-        /// <summary>True for a COPY, which puts PostgreSQL into copy-in mode when it runs.</summary>
-        public bool Copy;
         /// <summary>COPY ... FROM LOCAL 'file', ...: the local files, which the provider sends as copy data.</summary>
         public List<string> Files;
         /// <summary>Set once a Describe has been answered with a real RowDescription.</summary>
@@ -172,7 +170,7 @@ namespace MelnoliaServer
         }
 
         /// <summary>The command tag of one statement: its leading keyword, with COPY ... LOCAL as COPY_LOCAL.</summary>
-        public static string Tag(string stmt)
+        private static string Tag(string stmt)
         {
             List<Word> words = Words(stmt);
             if (words.Count == 0)
@@ -197,11 +195,14 @@ namespace MelnoliaServer
             }
         }
 
-        /// <summary>True when PostgreSQL's CommandComplete tag carries a row count the provider reads as a result row.</summary>
-        public static bool IsCountTag(string pgTag)
+        /// <summary>
+        /// True for the tag of a statement whose row count the provider reads as a result row: a
+        /// statement's own tag (see Tag) or PostgreSQL's CommandComplete tag ("INSERT 0 5").
+        /// </summary>
+        public static bool IsCountTag(string tag)
         {
-            return pgTag.StartsWith("INSERT ") || pgTag.StartsWith("UPDATE ") || pgTag.StartsWith("DELETE ")
-                || pgTag.StartsWith("MERGE ") || pgTag.StartsWith("COPY ");
+            string word = tag.Split(' ')[0];
+            return word == "INSERT" || word == "UPDATE" || word == "DELETE" || word == "MERGE" || word == "COPY" || word == "COPY_LOCAL";
         }
 
         /// <summary>Translates one statement for PostgreSQL.</summary>
@@ -224,7 +225,6 @@ namespace MelnoliaServer
                 info.Text = "DISCARD ALL";
                 return info;
             }
-            info.Copy = info.Tag == "COPY" || info.Tag == "COPY_LOCAL";
             string text = stmt;
             if (info.Tag == "COPY_LOCAL")
             {
@@ -290,7 +290,7 @@ namespace MelnoliaServer
         }
 
         /// <summary>Numbers the server's '?' parameter markers as PostgreSQL's $1, $2, ...</summary>
-        public static string NumberMarkers(string s)
+        private static string NumberMarkers(string s)
         {
             var sb = new StringBuilder(s.Length + 8);
             int n = 0;

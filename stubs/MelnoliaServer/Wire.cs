@@ -48,14 +48,14 @@ namespace MelnoliaServer
                 throw new EndOfStreamException();
         }
 
-        public byte ReadByte()
+        private byte ReadByte()
         {
             if (m_pos >= m_count)
                 Fill();
             return m_buffer[m_pos++];
         }
 
-        public byte[] ReadBytes(int length)
+        private byte[] ReadBytes(int length)
         {
             byte[] result = new byte[length];
             int done = 0;
@@ -71,7 +71,7 @@ namespace MelnoliaServer
             return result;
         }
 
-        public int ReadInt32()
+        private int ReadInt32()
         {
             return (ReadByte() << 24) | (ReadByte() << 16) | (ReadByte() << 8) | ReadByte();
         }
@@ -116,6 +116,13 @@ namespace MelnoliaServer
         public void WriteRaw(byte[] data)
         {
             m_out.Write(data, 0, data.Length);
+        }
+
+        /// <summary>Writes an untyped first packet (startup, cancel request): its length, counting itself, and body.</summary>
+        public void WritePacket(byte[] body)
+        {
+            WriteInt32(body.Length + 4);
+            WriteRaw(body);
         }
 
         private void WriteInt32(int v)
@@ -178,11 +185,6 @@ namespace MelnoliaServer
             Buffer.BlockCopy(m_body, Position, b, 0, length);
             Position += length;
             return b;
-        }
-
-        public byte[] Rest()
-        {
-            return Bytes(m_body.Length - Position);
         }
     }
 

@@ -104,7 +104,8 @@ namespace Melnolia.Data.Tests
 				{
 					Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 					queued.Add(socket);
-					if (!socket.BeginConnect(IPAddress.Loopback, port, null, null).AsyncWaitHandle.WaitOne(300))
+					// A connect into a free slot answers at once; one left waiting this long found the backlog full.
+					if (!socket.BeginConnect(IPAddress.Loopback, port, null, null).AsyncWaitHandle.WaitOne(2000))
 					{
 						break;
 					}
@@ -112,7 +113,10 @@ namespace Melnolia.Data.Tests
 				MelnoliaConnection connection = new MelnoliaConnection(CommandTests.ConnectionString("Port=" + port + ";ConnectionTimeout=1"));
 				Assert.Equal(1, connection.ConnectionTimeout);
 				Stopwatch watch = Stopwatch.StartNew();
-				MelnoliaException ex = Assert.Throws<MelnoliaException>(() => connection.Open());
+				// Open runs on a task so that a connect that did get through fails the test instead of hanging it.
+				System.Threading.Tasks.Task open = System.Threading.Tasks.Task.Run(() => connection.Open());
+				Assert.True(((IAsyncResult)open).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)), "Open did not end");
+				MelnoliaException ex = Assert.IsType<MelnoliaException>(open.Exception?.InnerException);
 				Assert.InRange(watch.ElapsedMilliseconds, 900, 5000);
 				Assert.Equal(100400, ex.NativeError);
 			}
