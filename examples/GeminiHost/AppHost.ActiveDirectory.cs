@@ -4,7 +4,6 @@ namespace GeminiHostExample
     using System.Collections.Specialized;
     using System.DirectoryServices;
     using System.Linq;
-    using System.Reflection;
     using Newtonsoft.Json;
     using Solvalix.Gemini;
     using Solvalix.Gemini.ActiveDirectory;
@@ -20,8 +19,6 @@ namespace GeminiHostExample
     /// </summary>
     public partial class AppHost
     {
-        private static readonly MethodInfo m_ProcessActiveDirectory = typeof(ActiveDirectory).GetMethod("ProcessActiveDirectory", BindingFlags.Instance | BindingFlags.NonPublic);
-
         /// <summary>
         /// The job's manager for this host.
         /// </summary>
@@ -30,24 +27,6 @@ namespace GeminiHostExample
             GeminiApp.Start(Cache, Context, UserContext);
 
             return new IssueManager(Cache, UserContext, Context);
-        }
-
-        /// <summary>
-        /// Runs the sync that ActiveDirectory.Run guards with its licence check, as Run does once the
-        /// check has passed: ProcessActiveDirectory, on this host's settings and repositories.
-        /// </summary>
-        public void SyncActiveDirectory(ActiveDirectory job)
-        {
-            var manager = IssueManager();
-            typeof(ActiveDirectory).GetField("_issueManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(job, manager);
-            try
-            {
-                m_ProcessActiveDirectory.Invoke(job, null);
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
         }
 
         /// <summary>
@@ -98,9 +77,6 @@ namespace GeminiHostExample
             {
                 case "timer":
                     return $"run: {job.Run(IssueManager())}";
-                case "sync":
-                    SyncActiveDirectory(job);
-                    return ActiveDirectoryData.Describe(this);
                 case "test":
                     return $"test: {job.Test(IssueManager(), out log)}\n{log}";
                 case "interval":
@@ -119,7 +95,7 @@ namespace GeminiHostExample
 
                     return $"{JsonConvert.SerializeObject(found)}\nerror: {provider.HasCurrentException}";
                 case "user":
-                    return Provider(out connection, out username, out password).GetActiveDirectoryUser(connection, username, password);
+                    return Provider(out connection, out username, out password).GetActiveDirectoryUser(connection, form["username"], form["password"]);
                 case "property":
                     var entry = new DirectoryEntry($"LDAP://{new Uri(GeminiApp.Config.ActiveDirectoryConnectionString).Authority}/{form["dn"]}", GeminiApp.Config.ActiveDirectoryUserName, GeminiApp.Config.ActiveDirectoryPassword);
 

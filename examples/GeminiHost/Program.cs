@@ -19,8 +19,8 @@ namespace GeminiHostExample
     /// | breeze GET api/breezereply/getoptions/1 | breeze POST api/breezereply/reply/1 body={"To":"carol@client.test","Reply":"Hi","From":[{"Id":1,"Email":"support@shop.test"}],"FromSelected":1}
     /// | breeze timer | breeze interval [minutes=15] | breeze listener issue=2
     /// | testing configuration | testing show issue=6 | testing apps/solvalix/testing/runner/run planId=5 newname=Nightly
-    /// | activedirectory timer | activedirectory sync | activedirectory test | activedirectory interval [minutes=15] | activedirectory groups
-    /// | activedirectory members group=Developers | activedirectory user | activedirectory property "dn=cn=John Smith,cn=Users,dc=example,dc=test" name=mail
+    /// | activedirectory timer | activedirectory test | activedirectory interval [minutes=15] | activedirectory groups
+    /// | activedirectory members group=Developers | activedirectory user username=jsmith [password=...] | activedirectory property "dn=cn=John Smith,cn=Users,dc=example,dc=test" name=mail
     /// | activedirectory listener issue=1 [update=1]   (the directory: scripts/ldap-start)
     /// | testhistory show issue=5 | testhistory runhistory/report/5 | testing GET api/testing/plan/get/5 | testplanitems copy issue=6
     /// The host database is the GEMINI_DB connection string (default: PostgreSQL on 127.0.0.1:5432, database gemini).

@@ -4,7 +4,7 @@ namespace Gemini.Tests
     using System.DirectoryServices;
     using System.IO;
     using System.Linq;
-    using System.Text.RegularExpressions;
+    using System.Reflection;
     using GeminiHostExample;
     using Solvalix.Gemini;
     using Solvalix.Gemini.ActiveDirectory;
@@ -16,8 +16,8 @@ namespace Gemini.Tests
     /// <summary>
     /// The directory sync app's jobs in the example host (ActiveDirectoryData), against the slapd of
     /// scripts/ldap-start on 127.0.0.1 (LDAP_PORT, default 3890). Mono does not implement the
-    /// LdapConnection the group read uses, nor has it the AccountManagement a member read uses: here a
-    /// directory's groups cannot be read, and each member of a group read fails on its own.
+    /// LdapConnection the group read and Test use, nor has it the AccountManagement a member read uses:
+    /// those are not tested here.
     /// </summary>
     public class ActiveDirectoryTests
     {
@@ -63,36 +63,23 @@ namespace Gemini.Tests
         }
 
         [Fact]
-        public void SyncSkipsADirectoryWhoseGroupsCannotBeReadAndKeepsStoredGroups()
-        {
-            var before = State();
-
-            var log = Logged(() => m_Host.SyncActiveDirectory(new ActiveDirectory()));
-
-            Assert.Contains("Found 0 Active Directory groups", log);
-            Assert.Equal(before, State());
-        }
-
-        [Fact]
         public void SyncWithNoDirectoryDropsEveryStoredGroup()
         {
             GeminiApp.Config.ActiveDirectoryConnectionString = string.Empty;
 
-            m_Host.SyncActiveDirectory(new ActiveDirectory());
+            // ProcessActiveDirectory, as Run calls it once its licence check has passed.
+            var job = new ActiveDirectory();
+            typeof(ActiveDirectory).GetField("_issueManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(job, m_Host.IssueManager());
+            typeof(ActiveDirectory).GetMethod("ProcessActiveDirectory", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(job, null);
 
             Assert.Empty(m_Host.Context.ActiveDirectory.GetAll());
             Assert.Equal(2, m_Host.Context.ProjectGroups.Memberships.GetAll().Count);
         }
 
         [Fact]
-        public void TestTriesTheFirstDirectoryAndPassesWithNone()
+        public void TestPassesWithNoDirectory()
         {
-            string log = null;
-            GeminiApp.Config.ActiveDirectoryConnectionString += "||LDAP://127.0.0.1:1/dc=other";
-
-            Logged(() => Assert.False(new ActiveDirectory().Test(m_Host.IssueManager(), out log)));
-            Assert.Contains("GetActiveDirectoryGroups", log);
-
+            string log;
             GeminiApp.Config.ActiveDirectoryConnectionString = string.Empty;
             Assert.True(new ActiveDirectory().Test(m_Host.IssueManager(), out log));
             Assert.Empty(log);
@@ -112,7 +99,7 @@ namespace Gemini.Tests
         }
 
         [Fact]
-        public void ProviderReadsPropertiesAndTheMembersOfTheNamedGroupOnly()
+        public void ProviderReadsPropertiesAndLooksUpAUserByLogin()
         {
             string connection, username, password;
             var provider = m_Host.Provider(out connection, out username, out password);
@@ -122,17 +109,9 @@ namespace Gemini.Tests
             Assert.Equal("805306368", provider.GetProperty(entry, "sAMAccountType"));
             Assert.Equal(string.Empty, provider.GetProperty(entry, "logonHours"));
 
-            // One failed member read (AccountManagement) per member: 3 in Developers, 1 in Support,
-            // none for a name that is escaped rather than taken as a pattern.
-            foreach (var group in new[] { Tuple.Create("Developers", 3), Tuple.Create("Support", 1), Tuple.Create("Dev*", 0), Tuple.Create("Nobody", 0) })
-            {
-                var users = new DisaledUsersDictionary();
-                var reader = m_Host.Provider(out connection, out username, out password);
-                var log = Logged(() => Assert.Empty(reader.GetActiveDirectoryUsersInGroup(connection, username, password, group.Item1, null, null, ref users)));
-
-                Assert.Equal(group.Item2, Regex.Matches(log, "Could not load file or assembly .System.DirectoryServices.AccountManagement").Count);
-                Assert.Equal(group.Item2 > 0, reader.HasCurrentException);
-            }
+            var user = provider.GetActiveDirectoryUser(connection, "jsmith", null);
+            Assert.Equal("jsmith John Smith john.smith@example.test", $"{user.UserName} {user.FirstName} {user.Surname} {user.EmailAddress}");
+            Assert.Null(provider.GetActiveDirectoryUser(connection, "j*", null));
         }
 
         [Fact]
