@@ -9,12 +9,14 @@ namespace GeminiHostExample
     using System.Web.Mvc;
     using Solvalix.Gemini;
     using Solvalix.Gemini.Commons.Dto;
+    using Solvalix.Gemini.Commons.Entity;
+    using Solvalix.Gemini.Extensibility.Apps;
     using Solvalix.Gemini.Extensibility.Events;
     using Solvalix.Gemini.Infrastructure.Managers;
 
     /// <summary>
-    /// The host's part for the urls an app maps itself (IAppRoutes), and for the issue copies and
-    /// deletes it tells the apps about.
+    /// The host's part for the urls an app maps itself (IAppRoutes), for the issue copies and deletes
+    /// it tells the apps about, and for the item imports it hands them.
     /// </summary>
     public partial class AppHost
     {
@@ -67,6 +69,19 @@ namespace GeminiHostExample
             });
 
             return GeminiEventDispatcher.Instance.CopyIssueComplete(new IssueDtoEventArgs() { Issue = copy, Previous = original, Context = Context });
+        }
+
+        /// <summary>
+        /// The host's import of one item (issueId): of the imported values, in their order, those the
+        /// app names among its import fields go to its ImportField (IWidgetImportField).
+        /// </summary>
+        public bool ImportFields(Type app, int issueId, List<Pair<string, string>> values)
+        {
+            var importer = (IWidgetImportField)Create(app, new NameValueCollection());
+            var ids = importer.GetImportFields().Select(f => f.Id).ToList();
+            var args = new ItemWidgetArguments() { Cache = Cache, UserContext = UserContext, GeminiContext = Context, Item = new IssueManager(Cache, UserContext, Context).Get(issueId) };
+
+            return importer.ImportField(args, values.FindAll(v => ids.Contains(v.Key)));
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace GeminiHostExample
     using System.IO;
     using System.Linq;
     using Solvalix.Gemini.Breeze;
+    using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Infrastructure.Helpers;
     using Solvalix.Gemini.Infrastructure.TimerJobs;
     using Solvalix.Gemini.Mailer;
@@ -46,19 +47,66 @@ namespace GeminiHostExample
             { "activedirectory", typeof(Solvalix.Gemini.ActiveDirectory.ActiveDirectory) }
         };
 
+        /// <summary>
+        /// The methods a command may name before its url.
+        /// </summary>
+        public static readonly string[] Methods = { "GET", "POST", "DELETE" };
+
         public static int Main(string[] args)
         {
-            var method = args.Length > 1 && (args[1] == "GET" || args[1] == "POST") ? args[1] : null;
-            var first = method == null ? 2 : 3;
-            if (args.Length < first || !Apps.ContainsKey(args[0]))
+            // Several commands in one run, each after a lone "--", share the host and its data.
+            var commands = new List<string[]>();
+            for (var start = 0; start <= args.Length; start++)
             {
-                Console.Error.WriteLine($"usage: GeminiHostExample.exe ({string.Join("|", Apps.Keys)}) [GET|POST] URL [name=value ...] [@file=path ...]");
+                var end = Array.IndexOf(args, "--", start);
+                end = end < 0 ? args.Length : end;
+                commands.Add(args.Skip(start).Take(end - start).ToArray());
+                start = end;
+            }
+
+            if (commands.Any(c => c.Length < (c.Length > 1 && Methods.Contains(c[1]) ? 3 : 2) || !Apps.ContainsKey(c[0])))
+            {
+                Console.Error.WriteLine($"usage: GeminiHostExample.exe ({string.Join("|", Apps.Keys)}) [GET|POST|DELETE] URL [name=value ...] [@file=path ...] [-- more ...]");
                 return 2;
             }
 
-            var app = Apps[args[0]];
+            var host = new AppHost("http://localhost/gemini");
+            HostData.Load(host.Context);
+            var loaded = new HashSet<System.Reflection.Assembly>();
+            foreach (var command in commands)
+            {
+                var app = Apps[command[0]];
+                if (loaded.Add(app.Assembly))
+                {
+                    if (app.Assembly == typeof(BreezeController).Assembly)
+                    {
+                        HostData.LoadBreeze(host);
+                    }
+                    else if (app.Assembly == typeof(TestingController).Assembly)
+                    {
+                        TestingData.Load(host);
+                    }
+                }
+
+                if (Run(host, app, command) != 0)
+                {
+                    return 2;
+                }
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Runs one command and prints what the app answers and the mail it sent.
+        /// </summary>
+        private static int Run(AppHost host, Type app, string[] args)
+        {
+            var method = Methods.Contains(args[1]) ? args[1] : null;
+            var first = method == null ? 2 : 3;
             var url = args[first - 1];
             var form = new NameValueCollection();
+            var values = new List<Pair<string, string>>();
             var files = new List<HostPostedFile>();
             for (var i = first; i < args.Length; i++)
             {
@@ -70,23 +118,13 @@ namespace GeminiHostExample
                 else
                 {
                     form.Add(pair[0], pair.Length > 1 ? pair[1] : string.Empty);
+                    values.Add(new Pair<string, string>(pair[0], pair.Length > 1 ? pair[1] : string.Empty));
                 }
-            }
-
-            var host = new AppHost("http://localhost/gemini");
-            HostData.Load(host.Context);
-            if (app.Assembly == typeof(BreezeController).Assembly)
-            {
-                HostData.LoadBreeze(host);
-            }
-            else if (app.Assembly == typeof(TestingController).Assembly)
-            {
-                TestingData.Load(host);
             }
 
             try
             {
-                var result = Call(host, app, method, url, form, files);
+                var result = url == "import" ? $"imported: {host.ImportFields(app, int.Parse(form["issue"]), values)}" : Call(host, app, method, url, form, files);
                 Console.WriteLine(AppHost.Describe(result));
                 if ((app.Assembly == typeof(BreezeController).Assembly || app.Assembly == typeof(TestingController).Assembly) && AppHost.RenderView(app, result) != null)
                 {
@@ -98,6 +136,7 @@ namespace GeminiHostExample
                     Console.WriteLine($"mail from {mail.From} to {mail.To} cc {mail.CC} bcc {mail.Bcc}: {mail.Subject} ({mail.Attachments.Count} attachments)\n{mail.Body}");
                 }
 
+                MailOutbox.Sent.Clear();
                 return 0;
             }
             catch (ArgumentException ex)

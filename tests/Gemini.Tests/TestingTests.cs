@@ -113,11 +113,10 @@ namespace Gemini.Tests
 
             var controller = m_Host.Create<TestingController>(new NameValueCollection());
             Assert.Equal(new[] { "TestCaseStep", "TestCaseExpectResult" }, controller.GetImportFields().Select(f => f.Id));
-            var args = new ItemWidgetArguments() { Cache = m_Host.Cache, UserContext = m_Host.UserContext, GeminiContext = m_Host.Context, Item = controller.IssueManager.Get(8) };
-            var pairs = new[] { "TestCaseStep=", "TestCaseExpectResult=", "TestCaseStep=Pay <script>x()</script>by card", "TestCaseExpectResult=Paid", "TestCaseStep=Print" }
+            var pairs = new[] { "TestCaseStep=", "TestCaseExpectResult=", "TestCaseStep=Pay <script>x()</script>by card", "Title=Not a step", "TestCaseExpectResult=Paid", "TestCaseStep=Print" }
                 .Select(p => p.Split('=')).Select(p => new Pair<string, string>(p[0], p[1])).ToList();
 
-            Assert.True(controller.ImportField(args, pairs));
+            Assert.True(m_Host.ImportFields(typeof(TestingController), 8, pairs));
             Assert.Equal(new[] { "1 Pay by card/Paid", "2 Print/" }, Tests.GetTestCaseSteps(8).Select(s => $"{s.StepOrder} {s.Description}/{s.ExpectedResult}"));
         }
 
