@@ -34,7 +34,7 @@ namespace Melnolia.Data.Tests
 		private static MelnoliaDataAdapter Adapter(MelnoliaConnection c, string table)
 		{
 			NonQuery(c, "drop table if exists " + table + "; create table " + table + " (id int primary key, name varchar(20), amount numeric(10,2));"
-				+ "insert into " + table + " values (1, 'a', 1.50), (2, 'b', 2.50)");
+				+ "insert into " + table + " values (1, 'a', 1.50), (2, 'b', 2.50), (3, 'c', 3.50)");
 			var adapter = new MelnoliaDataAdapter(new MelnoliaCommand("select * from " + table + " order by id", c));
 			new MelnoliaCommandBuilder { DataAdapter = adapter };
 			return adapter;
@@ -50,19 +50,26 @@ namespace Melnolia.Data.Tests
 				adapter.RowUpdating += (s, e) => events.Add("ing " + e.StatementType);
 				adapter.RowUpdated += (s, e) => events.Add("ed " + e.StatementType + " " + e.RecordsAffected);
 				var data = new DataSet();
-				Assert.Equal(2, adapter.Fill(data, "t"));
+				Assert.Equal(3, adapter.Fill(data, "t"));
 				DataTable table = data.Tables["t"];
 				Assert.Equal(new object[] { 2L, "b", 2.50m }, table.Rows[1].ItemArray);
 
+				// The builder's commands reuse their parameters from row to row.
 				table.Rows[0]["name"] = "z";
-				table.Rows[1].Delete();
-				table.Rows.Add(3, "c", 3.25m);
-				Assert.Equal(3, adapter.Update(data, "t"));
-				Assert.Equal(new[] { "ing Update", "ed Update 1", "ing Delete", "ed Delete 1", "ing Insert", "ed Insert 1" }, events);
+				table.Rows[0]["amount"] = 9.75m;
+				table.Rows[1]["name"] = "y";
+				table.Rows[2].Delete();
+				table.Rows.Add(4, "d", 4.25m);
+				Assert.Equal(4, adapter.Update(data, "t"));
+				Assert.Equal(new[] { "ing Update", "ed Update 1", "ing Update", "ed Update 1", "ing Delete", "ed Delete 1", "ing Insert", "ed Insert 1" }, events);
+
+				NonQuery(c, "update schema_adapter set name = 'other' where id = 2");
+				table.Rows[1]["amount"] = 0m;
+				Assert.Throws<DBConcurrencyException>(() => adapter.Update(data, "t"));
 
 				var again = new DataTable();
 				adapter.Fill(again);
-				Assert.Equal("1 z 1.50|3 c 3.25", string.Join("|", again.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray))));
+				Assert.Equal("1 z 9.75|2 other 2.50|4 d 4.25", string.Join("|", again.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray))));
 			}
 		}
 

@@ -63,6 +63,8 @@ namespace Melnolia.Data.Internal.ADO.Net
             // other type throws InvalidCastException.
             cmdParam.Precision = (byte)(short)row[SchemaTableColumn.NumericPrecision];
             cmdParam.Scale = (byte)(short)row[SchemaTableColumn.NumericScale];
+            // The builder reuses its parameters from row to row; the type follows this row's value.
+            cmdParam.ResetDbType();
 
         }
 
