@@ -238,6 +238,11 @@ namespace Melnolia.Data.Tests
 						Assert.False(r.Read());
 					}
 				}
+				using (MelnoliaCommand command = new MelnoliaCommand("select @min, @missing", c))
+				{
+					command.Parameters.Add(new MelnoliaParameter("min", (object)5));
+					Assert.Contains("parameter 'missing'", Assert.Throws<DataException>(() => command.ExecuteScalar()).Message);
+				}
 			}
 		}
 
