@@ -6,15 +6,19 @@ namespace Solvalix.Gemini.Extensibility
     using System.Configuration;
     using System.IO;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using Dapper;
     using Npgsql;
 
     /// <summary>
     /// Runs the apps' SQL on the host's database. Parameters come as anonymous objects (@Name in the SQL).
+    /// The host's database is SQL Server: a query's INSERT ... OUTPUT clause is run as PostgreSQL's RETURNING.
     /// </summary>
     public partial class SQLService
     {
         private static readonly SQLService m_Instance = new SQLService();
+
+        private static readonly Regex m_Output = new Regex(@"^(\s*INSERT\s.*?)\sOUTPUT\s+(.*?)\s+((SELECT|VALUES)\s.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         public static SQLService Instance
         {
@@ -47,8 +51,19 @@ namespace Solvalix.Gemini.Extensibility
         {
             using (var connection = new NpgsqlConnection(ConnectionString))
             {
-                return connection.Query<T>(sql, parameters).ToList();
+                return connection.Query<T>(ToPostgreSql(sql), parameters).ToList();
             }
+        }
+
+        /// <summary>
+        /// The SQL with SQL Server's "INSERT ... OUTPUT expression SELECT|VALUES ..." written as
+        /// "INSERT ... SELECT|VALUES ... RETURNING expression", INSERTED. dropped from the expression.
+        /// </summary>
+        private static string ToPostgreSql(string sql)
+        {
+            var output = m_Output.Match(sql);
+
+            return output.Success ? $"{output.Groups[1].Value} {output.Groups[3].Value} RETURNING {Regex.Replace(output.Groups[2].Value, @"\bINSERTED\.", string.Empty, RegexOptions.IgnoreCase)}" : sql;
         }
 
         /// <summary>
