@@ -3,6 +3,7 @@ namespace GeminiHostExample
     using System;
     using System.Collections.Generic;
     using System.Net.Mail;
+    using System.Text;
     using Solvalix.Foundation.Commons.Extensions;
     using Solvalix.Gemini;
     using Solvalix.Gemini.Commons.Breeze;
@@ -12,16 +13,16 @@ namespace GeminiHostExample
 
     /// <summary>
     /// The host's data for the example: the host's tables are made anew with two projects, two
-    /// users, four issues (one closed) and three comments, and the host's repositories hold the
-    /// same projects and issues.
+    /// users, four issues (one closed) and three comments (OPS-4's with an attachment), and the
+    /// host's repositories hold the same projects.
     /// </summary>
     public static class HostData
     {
         public static void Load(GeminiContext context)
         {
             var sql = SQLService.Instance;
+            sql.ExecuteQuery("DROP TABLE IF EXISTS gemini_issueattachments, gemini_issueaudit, breeze_enquiry, gemini_issuecomments, gemini_issues, gemini_users, gemini_projects");
             sql.InstallSchema();
-            sql.ExecuteQuery("TRUNCATE gemini_issuecomments, gemini_issues, gemini_users, gemini_projects RESTART IDENTITY CASCADE");
 
             foreach (var project in new[] { new Project() { Id = 1, Code = "WEB", Name = "Web shop" }, new Project() { Id = 2, Code = "OPS", Name = "Operations" } })
             {
@@ -45,12 +46,16 @@ namespace GeminiHostExample
             {
                 issue.Created = issue.Revised = created.AddDays(issue.Id);
                 context.Issues.Create(issue);
-                sql.ExecuteQuery(@"INSERT INTO gemini_issues (issueid, projectid, title, description, reportedby, created, revised, closed)
-                    VALUES (@Id, @ProjectId, @Title, @Description, @ReportedBy, @Created, @Revised, @Closed)", issue);
             }
 
-            sql.ExecuteQuery(@"INSERT INTO gemini_issuecomments (userid, issueid, projectid, comment, username) VALUES
-                (1, 1, 1, 'Seen with 65 characters.', 'admin'), (2, 2, 1, 'Only with coupon codes.', 'jdoe'), (1, 4, 2, 'Cleaned logs.', 'admin')");
+            context.IssueComments.Create(new IssueComment() { IssueId = 1, ProjectId = 1, UserId = 1, Fullname = "Ada Byron", Comment = "Seen with 65 characters." });
+            context.IssueComments.Create(new IssueComment() { IssueId = 2, ProjectId = 1, UserId = 2, Fullname = "John Doe", Comment = "Only with coupon codes." });
+            var log = Encoding.UTF8.GetBytes("removed 4 GB");
+            context.IssueComments.Create(new IssueComment()
+            {
+                IssueId = 4, ProjectId = 2, UserId = 1, Fullname = "Ada Byron", Comment = "Cleaned logs.",
+                Attachments = { new IssueAttachment() { IssueId = 4, ProjectId = 2, Name = "cleanup.log", ContentType = "text/plain", ContentLength = log.Length, Content = log } }
+            });
         }
 
         /// <summary>
@@ -69,12 +74,11 @@ namespace GeminiHostExample
         /// Duplicate), the e-mail templates, one canned text, the close-ticket options, the reply addresses,
         /// the mailbox "Support" of queue 1 (project WEB) with one e-mail waiting, issue 1 from Carol's e-mail
         /// to it, and a change of issue 2 by jdoe.
-        /// The host's settings and sent mail start anew; Breeze's tables in the database are emptied.
+        /// The host's settings and sent mail start anew.
         /// </summary>
         public static void LoadBreeze(AppHost host)
         {
             var context = host.Context;
-            SQLService.Instance.ExecuteQuery("TRUNCATE gemini_issueattachments, breeze_enquiry, gemini_issueaudit");
             Solvalix.Gemini.Mailer.MailOutbox.Sent.Clear();
             GeminiApp.Config = new GeminiConfiguration() { Url = host.UserContext.Url, EmailAlertsEnabled = true, EmailAlertsPollInterval = "10", SMTPFromEmailAddress = "gemini@shop.test", SMTPFromDisplayName = "Gemini" };
 
@@ -107,6 +111,7 @@ namespace GeminiHostExample
             issue.MailboxId = mailbox.Id;
             issue.OriginatorType = IssueOriginatorType.EmailCreated;
             issue.OriginatorData = "Carol Client|carol@client.test";
+            context.Issues.Update(issue);
             var data = new EmailEnquiryData() { FromEmail = "carol@client.test", FromName = "Carol Client", ToEmail = "support@shop.test", SubjectLine = issue.Title };
             context.Enquiries.Create(new Enquiry() { IssueId = 1, QueueId = 1, ProjectId = 1, EnquiryData = data.ToJson(), RawId = "<login-1@client.test>", Created = issue.Created });
 

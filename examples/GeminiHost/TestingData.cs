@@ -32,8 +32,12 @@ namespace GeminiHostExample
                 context.CustomFields.Create(new CustomField() { Name = name, ScreenLabel = name, Type = "R", TemplateId = 1 });
             }
 
-            context.Issues.Get(1).TypeId = context.Issues.Get(2).TypeId = 1;
-            context.Issues.Get(3).TypeId = context.Issues.Get(4).TypeId = 4;
+            foreach (var issue in context.Issues.GetAll())
+            {
+                issue.TypeId = issue.ProjectId == 1 ? 1 : 4;
+                context.Issues.Update(issue);
+            }
+
             context.Issues.Create(new Issue() { Id = 5, ProjectId = 1, TypeId = 2, Title = "Checkout release", Description = "Release <b>2.1</b> checks", ReportedBy = 1 });
             context.Issues.Create(new Issue() { Id = 6, ProjectId = 1, TypeId = 3, Title = "Log in with a long password", ReportedBy = 1 });
             context.Issues.Create(new Issue() { Id = 7, ProjectId = 1, TypeId = 3, Title = "Discount code lowers the total", ReportedBy = 1 });

@@ -105,8 +105,8 @@ namespace Solvalix.Foundation.Data
     public partial class SessionManager
     {
         /// <summary>
-        /// Ends the thread's session. The stand-in's repositories are in memory and keep no session,
-        /// so there is nothing to end.
+        /// Ends the thread's session. The stand-in's repositories keep no session (each database call
+        /// has its own connection), so there is nothing to end.
         /// </summary>
         public void CloseSession()
         {

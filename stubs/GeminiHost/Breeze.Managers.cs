@@ -1,5 +1,5 @@
 // Stands in for the Gemini host's API: Solvalix.Gemini.Infrastructure.Managers (and .Helpers) as Breeze calls them,
-// on the host's in-memory repositories.
+// on the host's repositories.
 namespace Solvalix.Gemini.Infrastructure.Managers
 {
     using global::System;
@@ -15,7 +15,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
     public partial class IssueManager
     {
         /// <summary>
-        /// The issue with its project, comments (newest first) and links, or null.
+        /// The issue with its project, comments (newest first), history and links, or null.
         /// </summary>
         public IssueDto Get(int id)
         {
@@ -27,6 +27,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
 
             var dto = ConvertToDto(issue);
             dto.Comments = GeminiContext.IssueComments.GetByIssue(id).OrderByDescending(c => c.Id).Select(c => new IssueCommentDto(c) { Attachments = c.Attachments.Select(Convert).ToList() }).ToList();
+            dto.History = GetHistory(dto);
             dto.Links = GeminiContext.IssueLinks.FindAll(l => l.IssueId == id || l.OtherIssueId == id)
                 .Select(l => new IssueLinkDto() { Issue = ConvertToDto(GeminiContext.Issues.Get(l.IssueId)), OtherIssue = ConvertToDto(GeminiContext.Issues.Get(l.OtherIssueId)) }).ToList();
 
@@ -113,7 +114,7 @@ namespace Solvalix.Gemini.Infrastructure.Managers
         /// </summary>
         public List<IssueAuditDto> GetHistory(IssueDto issue)
         {
-            return GeminiContext.IssueAudits.GetAll().FindAll(a => a.IssueId == issue.Id).OrderByDescending(a => a.Created)
+            return GeminiContext.IssueAudits.GetByIssue(issue.Id).OrderByDescending(a => a.Created)
                 .Select(a => new IssueAuditDto() { Entity = a, Date = a.Created.ToLocal(UserContext.User?.TimeZone) }).ToList();
         }
 

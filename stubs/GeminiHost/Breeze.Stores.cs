@@ -1,4 +1,5 @@
-// Stands in for the Gemini host's API: the host's repositories Breeze reads and writes (IGeminiContext), kept in memory.
+// Stands in for the Gemini host's API: the host's repositories Breeze reads and writes (IGeminiContext): comments
+// (with their attachments), the issues' history and the e-mails that came in in the host's database, the rest in memory.
 namespace Solvalix.Gemini.Contracts.Business
 {
     using global::System.Collections.Generic;
@@ -11,7 +12,7 @@ namespace Solvalix.Gemini.Contracts.Business
     {
         MemoryStore<User> Users { get; }
         IssueCommentStore IssueComments { get; }
-        MemoryStore<IssueAudit> IssueAudits { get; }
+        IssueAuditStore IssueAudits { get; }
         List<IssueLink> IssueLinks { get; }
         List<Status> Statuses { get; }
         List<LinkType> LinkTypes { get; }
@@ -75,12 +76,13 @@ namespace Solvalix.Gemini.Infrastructure
     using Solvalix.Gemini.Commons.Entity;
     using Solvalix.Gemini.Contracts.Breeze;
     using Solvalix.Gemini.Contracts.Business;
+    using Solvalix.Gemini.Extensibility;
 
     public partial class GeminiContext
     {
         public MemoryStore<User> Users { get; } = new MemoryStore<User>();
         public IssueCommentStore IssueComments { get; } = new IssueCommentStore();
-        public MemoryStore<IssueAudit> IssueAudits { get; } = new MemoryStore<IssueAudit>();
+        public IssueAuditStore IssueAudits { get; } = new IssueAuditStore();
         public List<IssueLink> IssueLinks { get; } = new List<IssueLink>();
         public List<Status> Statuses { get; } = new List<Status>();
         public List<LinkType> LinkTypes { get; } = new List<LinkType>();
@@ -100,27 +102,86 @@ namespace Solvalix.Gemini.Infrastructure
     }
 
     /// <summary>
-    /// The issues' comments.
+    /// The issues' comments, in the host's table gemini_issuecomments (its username is the comment's
+    /// Fullname), with their attachments in gemini_issueattachments.
     /// </summary>
-    public partial class IssueCommentStore : MemoryStore<IssueComment>
+    public partial class IssueCommentStore
     {
+        private const string Columns = "userid, issueid, projectid, comment, username, isclosing, visibility, originatortype, originatordata";
+
+        private const string Values = "@UserId, @IssueId, @ProjectId, @Comment, @Fullname, @IsClosing, @Visibility, @OriginatorType, @OriginatorData";
+
+        public IssueComment Create(IssueComment comment)
+        {
+            comment.Id = SQLService.Instance.RunQuery<int>($"INSERT INTO gemini_issuecomments ({Columns}) VALUES ({Values}) RETURNING commentid", comment).Single();
+            SQLService.Instance.ExecuteQuery(@"INSERT INTO gemini_issueattachments (projectid, issueid, commentid, contenttype, contentlength, thefilename, filecontent)
+                VALUES (@ProjectId, @IssueId, @CommentId, @ContentType, @ContentLength, @Name, @Content)",
+                comment.Attachments.Select(a => new { a.ProjectId, a.IssueId, CommentId = comment.Id, a.ContentType, a.ContentLength, a.Name, a.Content }));
+
+            return comment;
+        }
+
         /// <summary>
         /// The issue's comments, oldest first.
         /// </summary>
         public List<IssueComment> GetByIssue(int issueId)
         {
-            return GetAll().FindAll(c => c.IssueId == issueId);
+            var comments = SQLService.Instance.RunQuery<IssueComment>($"SELECT commentid AS id, username AS fullname, {Columns} FROM gemini_issuecomments WHERE issueid = @issueId ORDER BY commentid", new { issueId });
+            comments.ForEach(c => c.Attachments = SQLService.Instance.RunQuery<IssueAttachment>(@"SELECT projectid, issueid, contenttype, contentlength, thefilename AS name, filecontent AS content
+                FROM gemini_issueattachments WHERE commentid = @Id ORDER BY fileid", c));
+
+            return comments;
+        }
+
+        public IssueComment Update(IssueComment comment)
+        {
+            SQLService.Instance.ExecuteQuery($"UPDATE gemini_issuecomments SET ({Columns}) = ({Values}) WHERE commentid = @Id", comment);
+
+            return comment;
+        }
+
+        public void Delete(int id)
+        {
+            SQLService.Instance.ExecuteQuery("DELETE FROM gemini_issueattachments WHERE commentid = @id; DELETE FROM gemini_issuecomments WHERE commentid = @id", new { id });
         }
     }
 
     /// <summary>
-    /// The e-mails that came in.
+    /// The issues' history, in the host's table gemini_issueaudit, with the issue's project and the user's name.
     /// </summary>
-    public partial class EnquiryStore : MemoryStore<Enquiry>, IEnquiries
+    public partial class IssueAuditStore
+    {
+        public IssueAudit Create(IssueAudit audit)
+        {
+            audit.Id = SQLService.Instance.RunQuery<int>(@"INSERT INTO gemini_issueaudit (issueid, projectid, userid, username, fieldchanged, valuebefore, valueafter, created)
+                SELECT issueid, projectid, @UserId, (SELECT username FROM gemini_users WHERE userid = @UserId), @FieldChanged, @ValueBefore, @ValueAfter, @Created
+                FROM gemini_issues WHERE issueid = @IssueId RETURNING auditid", audit).Single();
+
+            return audit;
+        }
+
+        public List<IssueAudit> GetByIssue(int issueId)
+        {
+            return SQLService.Instance.RunQuery<IssueAudit>("SELECT auditid AS id, issueid, userid, created, fieldchanged, valuebefore, valueafter FROM gemini_issueaudit WHERE issueid = @issueId ORDER BY auditid", new { issueId });
+        }
+    }
+
+    /// <summary>
+    /// The e-mails that came in, in Breeze's table breeze_enquiry.
+    /// </summary>
+    public partial class EnquiryStore : IEnquiries
     {
         public List<Enquiry> GetByIssueId(int issueId)
         {
-            return GetAll().FindAll(e => e.IssueId == issueId);
+            return SQLService.Instance.RunQuery<Enquiry>("SELECT enquiryid AS id, queueid, projectid, issueid, enquirydata, rawenquiry, rawid, created FROM breeze_enquiry WHERE issueid = @issueId ORDER BY enquiryid", new { issueId });
+        }
+
+        public Enquiry Create(Enquiry enquiry)
+        {
+            enquiry.Id = SQLService.Instance.RunQuery<int>(@"INSERT INTO breeze_enquiry (queueid, projectid, issueid, enquirydata, rawenquiry, rawid, created)
+                VALUES (@QueueId, @ProjectId, @IssueId, @EnquiryData, @RawEnquiry, @RawId, @Created) RETURNING enquiryid", enquiry).Single();
+
+            return enquiry;
         }
     }
 

@@ -9,7 +9,7 @@ namespace Solvalix.Gemini.Contracts.Business
     /// </summary>
     public partial interface IGeminiContext
     {
-        MemoryStore<Issue> Issues { get; }
+        IssueStore Issues { get; }
 
         MemoryStore<Project> Projects { get; }
     }

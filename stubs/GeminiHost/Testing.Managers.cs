@@ -1,5 +1,5 @@
 // Stands in for the Gemini host's API: Solvalix.Gemini.Infrastructure.Managers (issues, meta, projects,
-// users, custom fields, apps) as far as the Testing app calls them, on the in-memory repositories.
+// users, custom fields, apps) as far as the Testing app calls them, on the host's repositories.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -138,13 +138,13 @@ namespace Gemini.Tests
         [Fact]
         public void ListenerWritesTheReporterIntoMappedFieldsOnCreateAndUpdate()
         {
-            m_Host.Context.Projects.Create(new Project() { Id = 1, Code = "WEB", TemplateId = 1 });
-            m_Host.Context.Issues.Create(new Issue() { Id = 1, ProjectId = 1, ReportedBy = 2 });
-            m_Host.Context.Issues.Create(new Issue() { Id = 2, ProjectId = 1 });
+            HostData.Load(m_Host.Context);
+            m_Host.Context.Projects.Get(1).TemplateId = 1;
+            m_Host.Context.Issues.Create(new Issue() { Id = 5, ProjectId = 1, Title = "No reporter" });
             m_Host.SaveDirectoryMappings(new MappingData() { CustomField = "Reporter department", ADField = "department" }, new MappingData() { CustomField = "Not on the issue", ADField = "mail" });
 
             Assert.Equal("2", m_Host.BeforeIssueSaved(1, false, 1).CustomFields["Reporter department"].Entity.Data);
-            Assert.Equal("3", m_Host.BeforeIssueSaved(2, true, 3).CustomFields["Reporter department"].Entity.Data);
+            Assert.Equal("3", m_Host.BeforeIssueSaved(5, true, 3).CustomFields["Reporter department"].Entity.Data);
 
             m_Host.SaveDirectoryMappings();
             Assert.Equal(string.Empty, m_Host.BeforeIssueSaved(1, false, 1).CustomFields["Reporter department"].Entity.Data);

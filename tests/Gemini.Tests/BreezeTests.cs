@@ -25,7 +25,8 @@ namespace Gemini.Tests
     /// <summary>
     /// Breeze's jobs through its controllers, API, timer job and listener, on the example host's data
     /// (HostData.Load and LoadBreeze): issue WEB-1 came in by e-mail from Carol through mailbox Support,
-    /// WEB-2 has a change by jdoe, OPS-4 has no comments; admin (Ada) writes in both projects.
+    /// WEB-2 has a change by jdoe, WEB-1 and WEB-2 have a comment, OPS-4 one with an attachment; admin
+    /// (Ada) writes in both projects.
     /// The host's licence has no Breeze.
     /// </summary>
     public class BreezeTests
@@ -82,13 +83,15 @@ namespace Gemini.Tests
 
             Assert.True((bool)json["success"], json.ToString());
             Assert.Contains("Ada Byron: We are on it (1 attachments)", (string)json["visibilities"][0]["Value"]);
+            Assert.Contains("<li>AssociatedComments: 4</li>", (string)json["visibilities"][1]["Value"]);
+            Assert.Contains("WEB-1 (2 comments)", (string)json["visibilities"][2]["Value"]);
             var mail = Assert.Single(MailOutbox.Sent);
             Assert.Equal(("\"Support\" <support@shop.test>", "\"Carol Client\" <carol@client.test>", "boss@client.test"), (mail.From.ToString(), mail.To.ToString(), mail.CC.ToString()));
             Assert.Equal("[WEB-1] - Login fails with long password", mail.Subject);
             Assert.Equal("<p>We are on it</p><p>Ada Byron on WEB-1</p>", mail.Body);
             Assert.Equal("log.txt", Assert.Single(mail.Attachments).Name);
 
-            var comment = Assert.Single(m_Host.Context.IssueComments.GetByIssue(1));
+            var comment = m_Host.Context.IssueComments.GetByIssue(1).Last();
             Assert.Equal(IssueOriginatorType.Updates, comment.OriginatorType);
             Assert.Equal("boss@client.test", comment.OriginatorData.FromJson<EmailEnquiryData>().CcEmail);
             Assert.Equal("trace", Encoding.UTF8.GetString(Assert.Single(comment.Attachments).Content));
@@ -101,7 +104,7 @@ namespace Gemini.Tests
             var json = Json(Call(typeof(BreezeController), "addreply/1", "POST", "breeze-comments-wysiwyg-content=Hi"));
 
             Assert.Equal("Could not send email", (string)json["Message"]);
-            Assert.Empty(m_Host.Context.IssueComments.GetByIssue(1));
+            Assert.Single(m_Host.Context.IssueComments.GetByIssue(1));
             Assert.Empty(MailOutbox.Sent);
 
             m_Host.UserContext.PermissionsManager.WriteProjects.Clear();
@@ -136,7 +139,7 @@ namespace Gemini.Tests
 
             page = (BreezeCloseTicketModel)((ViewResult)Call(typeof(BreezeController), "close-ticket/apply", "POST", "data=" + CloseData(1), "commentsWysiwygContent=All good")).Model;
             Assert.Equal("<p>Thanks, WEB-1 is closed.</p>", page.Data);
-            Assert.True(Assert.Single(m_Host.Context.IssueComments.GetByIssue(1)).IsClosing);
+            Assert.Equal(new[] { false, true }, m_Host.Context.IssueComments.GetByIssue(1).Select(c => c.IsClosing));
         }
 
         [Theory]
@@ -159,7 +162,9 @@ namespace Gemini.Tests
 
             var json = Json(Call(typeof(BreezeMergeController), "merge/2", "POST", "merge=OPS-4", "merge=nothing", "link=true", "linkName=duplicate", "status=true", "statusName=Closed"));
 
-            Assert.True((bool)json["Success"]);
+            Assert.True((bool)json["Success"], json.ToString());
+            var copied = m_Host.Context.IssueComments.GetByIssue(2).Last();
+            Assert.Equal(("Cleaned logs.", "removed 4 GB"), (copied.Comment, Encoding.UTF8.GetString(Assert.Single(copied.Attachments).Content)));
             Assert.EndsWith("<span style='font-weight:bold;'>------ From: GEM:4 ------</span><br/>Usage at 91%.", m_Host.Context.Issues.Get(2).Description);
             Assert.True(m_Host.Context.Issues.Get(4).Closed.HasValue);
             Assert.Equal("[WEB-2]", SQLService.Instance.RunQuery<string>("SELECT issuekey FROM breeze_enquiry WHERE issueid = 2").Single());
@@ -185,7 +190,7 @@ namespace Gemini.Tests
             Assert.Equal("Hello Carol, thanks for reporting WEB-1.", Api("GET", "api/breezereply/getcannedresponse/1/1"));
 
             m_Host.Context.Versions.Create(new Solvalix.Gemini.Commons.Entity.Version() { ReleaseDate = new DateTime(2024, 4, 1) });
-            m_Host.Context.Issues.Get(1).FixedInVersionId = 1;
+            SQLService.Instance.ExecuteQuery("UPDATE gemini_issues SET fixedinversionid = 1 WHERE issueid = 1");
             m_Host.Context.TemplatedContents.Get(1).Response = "Fixed in @(Model.VersionReleaseDate?.Year) for @Model.ToFullname.";
             Assert.Equal("Fixed in 2024 for Carol Client.", Api("GET", "api/breezereply/getcannedresponse/1/1"));
         }
@@ -203,7 +208,7 @@ namespace Gemini.Tests
             Assert.Equal(("\"Ada Byron\" <ada@shop.test>", "carol@client.test", "audit@shop.test"), (mail.From.ToString(), mail.To.ToString(), mail.Bcc.ToString()));
             Assert.Equal("Re: Login fails with long password [WEB-1]", mail.Subject);
             Assert.Equal("fix.patch", Assert.Single(mail.Attachments).Name);
-            var comment = Assert.Single(m_Host.Context.IssueComments.GetByIssue(1));
+            var comment = m_Host.Context.IssueComments.GetByIssue(1).Last();
             Assert.Equal((IssueOriginatorType.Email, "Fixed", 1), (comment.OriginatorType, comment.Comment, comment.Attachments.Count));
         }
 
@@ -219,7 +224,7 @@ namespace Gemini.Tests
             reply.To = string.Empty;
             reply.From[0].Email = "support@shop.test";
             Assert.Equal(HttpStatusCode.InternalServerError, ((HttpResponseMessage)Api("POST", "api/breezereply/reply/1", reply)).StatusCode);
-            Assert.Empty(m_Host.Context.IssueComments.GetByIssue(1));
+            Assert.Single(m_Host.Context.IssueComments.GetByIssue(1));
             Assert.Empty(MailOutbox.Sent);
             Assert.Throws<ArgumentException>(() => Api("GET", "api/breezereply/reply/1"));
 
@@ -253,7 +258,7 @@ namespace Gemini.Tests
         public void ListenerSendsNoAcknowledgementUnlicensedOrWithAlertsOff(bool alerts)
         {
             GeminiApp.Config.EmailAlertsEnabled = alerts;
-            m_Host.Context.Issues.Get(2).OriginatorData = "Dave|dave@client.test";
+            SQLService.Instance.ExecuteQuery("UPDATE gemini_issues SET originatordata = 'Dave|dave@client.test' WHERE issueid = 2");
 
             m_Host.IssueCreated(typeof(BreezeWebCreateListener).Assembly, 2);
 

@@ -1,4 +1,6 @@
 -- Stands in for the Gemini host's database: the host's tables the apps read and write, plainest form.
+-- The stand-in's users live in its user store; gemini_users holds the copies the apps' SQL reads,
+-- so issues and comments do not reference it.
 CREATE TABLE IF NOT EXISTS gemini_projects (
     projectid int PRIMARY KEY,
     projectcode text NOT NULL,
@@ -18,18 +20,25 @@ CREATE TABLE IF NOT EXISTS gemini_issues (
     projectid int NOT NULL REFERENCES gemini_projects (projectid),
     title text NOT NULL,
     description text,
-    reportedby int REFERENCES gemini_users (userid),
+    reportedby int,
     created timestamp NOT NULL DEFAULT now(),
     revised timestamp NOT NULL DEFAULT now(),
-    closed timestamp
+    closed timestamp,
+    typeid int,
+    statusid int,
+    mailboxid int,
+    fixedinversionid int,
+    originatortype int,
+    originatordata text
 );
 
 CREATE TABLE IF NOT EXISTS gemini_issuecomments (
     commentid serial PRIMARY KEY,
-    userid int REFERENCES gemini_users (userid),
+    userid int,
     issueid int NOT NULL REFERENCES gemini_issues (issueid),
     projectid int NOT NULL REFERENCES gemini_projects (projectid),
     comment text,
+    -- The name shown with the comment.
     username text,
     isclosing boolean NOT NULL DEFAULT false,
     visibility int NOT NULL DEFAULT 1,
