@@ -8,24 +8,38 @@ namespace Gemini.Tests
     using GeminiHostExample;
     using Ionic.Zip;
     using Newtonsoft.Json.Linq;
+    using Solvalix.Foundation.Commons.Extensions;
+    using Solvalix.Gemini.Commons.Breeze;
     using Solvalix.Gemini.Extensibility;
     using Solvalix.Gemini.Extensibility.Apps;
+    using Solvalix.Gemini.Infrastructure.Managers.Breeze;
     using Xunit;
 
     /// <summary>
     /// Zombie's jobs through its controller, on the example host's data: projects WEB (1) and OPS (2),
-    /// users admin (ada@shop.test) and jdoe, issues 1-4 (3 closed), comments on issues 1, 2 and 4.
+    /// users admin (ada@shop.test) and jdoe, issues 1-4 (3 closed), comments on issues 1, 2 and 4
+    /// (OPS-4's with an attachment); and an e-mail from Erin Buyer on OPS-4, which the host's mail
+    /// processing stores as a comment, its history entry and an enquiry.
     /// </summary>
     public class ZombieTests
     {
-        private const string HostRows = @"SELECT concat((SELECT json_agg(p ORDER BY projectid) FROM gemini_projects p), (SELECT json_agg(u ORDER BY userid) FROM gemini_users u),
-            (SELECT json_agg(i ORDER BY issueid) FROM gemini_issues i), (SELECT json_agg(c ORDER BY commentid) FROM gemini_issuecomments c))";
+        /// <summary>
+        /// The host's tables, in the order the backup writes them.
+        /// </summary>
+        private static readonly string[] Tables = { "gemini_projects", "gemini_users", "gemini_issues", "gemini_issuecomments", "gemini_issueattachments", "gemini_issueaudit", "breeze_enquiry" };
 
         private readonly AppHost m_Host = new AppHost("http://localhost/gemini");
 
         public ZombieTests()
         {
             HostData.Load(m_Host.Context);
+            var data = new EmailEnquiryData() { FromEmail = "erin@buyer.test", FromName = "Erin Buyer", ToEmail = "support@shop.test", SubjectLine = "Re: [OPS-4]" };
+            new EnquiryManager(m_Host.IssueManager()).Process(new Enquiry() { ProjectId = 2, RawEnquiry = "Full again.", EnquiryData = data.ToJson() });
+        }
+
+        private static string HostRows()
+        {
+            return SQLService.Instance.RunQuery<string>($"SELECT concat({string.Join(", ", Tables.Select(t => $"(SELECT json_agg(r ORDER BY r) FROM {t} r)"))})").Single();
         }
 
         private object Call(string url, params string[] form)
@@ -72,26 +86,28 @@ namespace Gemini.Tests
         public void BackupOfAllReplaysTheHostTables()
         {
             var lines = Backup();
-            var before = SQLService.Instance.RunQuery<string>(HostRows).Single();
+            var before = HostRows();
 
-            Assert.Equal(2 + 2 + 4 + 3, lines.Length);
-            Assert.All(lines, l => Assert.StartsWith("INSERT INTO gemini_", l));
+            Assert.Equal(2 + 2 + 4 + 4 + 1 + 1 + 1, lines.Length);
+            Assert.Equal(Tables, lines.Select(l => l.Split(' ')[2]).Distinct());
             Assert.Contains(lines, l => l.Contains("ada@shop.test"));
 
-            SQLService.Instance.ExecuteQuery("TRUNCATE gemini_issuecomments, gemini_issues, gemini_users, gemini_projects CASCADE");
+            SQLService.Instance.ExecuteQuery($"TRUNCATE {string.Join(", ", Tables)}");
             SQLService.Instance.ExecuteQuery(string.Join("\n", lines));
 
-            Assert.Equal(before, SQLService.Instance.RunQuery<string>(HostRows).Single());
+            Assert.Equal(before, HostRows());
         }
 
         [Fact]
         public void BackupOfChosenIssuesAnonymized()
         {
+            SQLService.Instance.ExecuteQuery("UPDATE gemini_issues SET originatordata = 'Carol Client|carol@client.test' WHERE issueid = 2");
             var lines = Backup("Issues=2, 4", "Anonymize=true");
 
             Assert.Equal(new[] { "2", "4" }, IssueIds(lines, "gemini_issues"));
-            Assert.Equal(new[] { "2", "4" }, IssueIds(lines, "gemini_issuecomments"));
-            Assert.DoesNotContain(lines, l => l.Contains("ada@shop.test") || l.Contains("Byron") || l.Contains("jdoe"));
+            Assert.Equal(new[] { "2", "4", "4" }, IssueIds(lines, "gemini_issuecomments"));
+            Assert.Equal(Tables, lines.Select(l => l.Split(' ')[2]).Distinct());
+            Assert.DoesNotContain(lines, l => Regex.IsMatch(l, "ada@shop.test|Byron|jdoe|Carol|carol@|Erin|erin@"));
             Assert.Contains(lines, l => l.Contains("\"username\":\"user2\"") && l.Contains("user2@example.invalid"));
         }
 
