@@ -1,5 +1,5 @@
-// Stands in for the Gemini host's API: the host's repositories Breeze reads and writes (IGeminiContext): comments
-// (with their attachments), the issues' history and the e-mails that came in in the host's database, the rest in memory.
+// Stands in for the Gemini host's API: the host's repositories Breeze reads and writes (IGeminiContext); comments
+// (with their attachments), the issues' history and the e-mails that came in are kept in the host's database, the rest in memory.
 namespace Solvalix.Gemini.Contracts.Business
 {
     using global::System.Collections.Generic;
