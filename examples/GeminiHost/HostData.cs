@@ -21,6 +21,8 @@ namespace GeminiHostExample
         public static void Load(GeminiContext context)
         {
             var sql = SQLService.Instance;
+            // The database if it is missing, then the host's tables anew.
+            sql.InstallSchema();
             sql.ExecuteQuery("DROP TABLE IF EXISTS gemini_issueattachments, gemini_issueaudit, breeze_enquiry, gemini_issuecomments, gemini_issues, gemini_users, gemini_projects");
             sql.InstallSchema();
 
