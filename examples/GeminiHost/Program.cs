@@ -105,7 +105,6 @@ namespace GeminiHostExample
             var method = Methods.Contains(args[1]) ? args[1] : null;
             var first = method == null ? 2 : 3;
             var url = args[first - 1];
-            var form = new NameValueCollection();
             var values = new List<Pair<string, string>>();
             var files = new List<HostPostedFile>();
             for (var i = first; i < args.Length; i++)
@@ -117,14 +116,13 @@ namespace GeminiHostExample
                 }
                 else
                 {
-                    form.Add(pair[0], pair.Length > 1 ? pair[1] : string.Empty);
                     values.Add(new Pair<string, string>(pair[0], pair.Length > 1 ? pair[1] : string.Empty));
                 }
             }
 
             try
             {
-                var result = url == "import" ? $"imported: {host.ImportFields(app, int.Parse(form["issue"]), values)}" : Call(host, app, method, url, form, files);
+                var result = Call(host, app, method, url, values, files);
                 Console.WriteLine(AppHost.Describe(result));
                 if ((app.Assembly == typeof(BreezeController).Assembly || app.Assembly == typeof(TestingController).Assembly) && AppHost.RenderView(app, result) != null)
                 {
@@ -148,10 +146,14 @@ namespace GeminiHostExample
 
         /// <summary>
         /// The host's call for the url: its Web API (api/...), the timer job (timer, interval), the issue
-        /// listener (listener), or the app's own urls.
+        /// listener (listener), copy, delete, the item import (import), or the app's own urls. The form
+        /// holds the values; the import takes them in their order.
         /// </summary>
-        private static object Call(AppHost host, Type app, string method, string url, NameValueCollection form, List<HostPostedFile> files)
+        private static object Call(AppHost host, Type app, string method, string url, List<Pair<string, string>> values, List<HostPostedFile> files)
         {
+            var form = new NameValueCollection();
+            values.ForEach(v => form.Add(v.Key, v.Value));
+
             if (app == typeof(Solvalix.Gemini.ActiveDirectory.ActiveDirectory))
             {
                 return host.CallActiveDirectory(url, form);
@@ -181,6 +183,8 @@ namespace GeminiHostExample
                     host.Create(app, form);
                     host.DeleteIssue(int.Parse(form["issue"]));
                     return $"deleted {form["issue"]}";
+                case "import":
+                    return $"imported: {host.ImportFields(app, int.Parse(form["issue"]), values)}";
                 case "listener":
                     host.IssueCreated(app.Assembly, int.Parse(form["issue"]));
                     return $"sent {MailOutbox.Sent.Count} mail(s)";
