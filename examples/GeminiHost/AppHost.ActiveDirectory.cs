@@ -69,7 +69,6 @@ namespace GeminiHostExample
         /// </summary>
         public object CallActiveDirectory(string url, NameValueCollection form)
         {
-            ActiveDirectoryData.Load(this);
             var job = new ActiveDirectory();
             string connection, username, password, log;
 

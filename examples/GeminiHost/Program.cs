@@ -86,6 +86,10 @@ namespace GeminiHostExample
                     {
                         TestingData.Load(host);
                     }
+                    else if (app.Assembly == typeof(Solvalix.Gemini.ActiveDirectory.ActiveDirectory).Assembly)
+                    {
+                        ActiveDirectoryData.Load(host);
+                    }
                 }
 
                 if (Run(host, app, command) != 0)
