@@ -99,7 +99,7 @@ namespace Solvalix.Gemini.Breeze
                     // Everything before the last part is the name, so "A|B|x@y" gives name "A|B"
                     // and address "x@y". Replace drops every occurrence of the last part,
                     // including one inside the name.
-                    var firstParts = to.Replace(lastPart, "").TrimEnd('|');
+                    var firstParts = lastPart.Length > 0 ? to.Replace(lastPart, "").TrimEnd('|') : to.TrimEnd('|');
                     to = lastPart;
                     toName = firstParts;
                 }
@@ -364,6 +364,13 @@ namespace Solvalix.Gemini.Breeze
             var template = breezeData.Alerts.Templates.Find(a => a.AlertType == AlertTemplateType.Breeze && a.GetAssociatedProjects().Contains(issue.Entity.ProjectId));
             if (template == null)
                 template = breezeData.Alerts.Templates.Find(a => a.AlertType == AlertTemplateType.Breeze && a.GetAssociatedProjects().Count == 0);
+
+            if (template == null)
+            {
+                IssueManager.IssueCommentDelete(result.Entity.Id);
+
+                NotifyError(new Exception("Cannot send email"));
+            }
 
             var templateModel = breeze.GetAlertTypeBreezeTemplateModel(breezeData.Bag);
             templateModel.Sender = UserContext.User;
