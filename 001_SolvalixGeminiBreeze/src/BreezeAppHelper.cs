@@ -52,6 +52,11 @@ namespace Solvalix.Gemini.Breeze
                 queue = geminiContext.EnquiryQueues.Get(enquiry.QueueId.Value);
             }
 
+            if (queue == null)
+            {
+                queue = new EnquiryQueue();
+            }
+
             var bag = new ProcessBag()
             { 
                 Comment = comment,  
