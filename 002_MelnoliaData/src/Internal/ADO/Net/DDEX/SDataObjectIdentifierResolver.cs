@@ -40,7 +40,7 @@ namespace Melnolia.Data.Internal.ADO.Net.DDEX
 					throw new FormatException();
 				}
 
-				fullIdentifier.CopyTo(result, result.Length - result.Length);
+				fullIdentifier.CopyTo(result, result.Length - fullIdentifier.Length);
 			}
 
 			IVsDataSourceInformation srcInfo = Site.GetService(typeof(IVsDataSourceInformation))
