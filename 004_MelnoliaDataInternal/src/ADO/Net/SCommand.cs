@@ -912,6 +912,7 @@ namespace Melnolia.Data.Internal.ADO.Net
             // The parameters are cloned so the copy and the source can change their parameters
             // independently. The copy also starts unprepared, with no statement.
             m_Parameters = (SParameterCollection)source.m_Parameters.Clone();
+            m_Parameters.Changed += new ChangedEventHandler(ParameterCollectionChanged);
             m_CommandType = source.CommandType;
             DesignTimeVisible = source.DesignTimeVisible;
             m_Transaction = source.Transaction;
@@ -1209,6 +1210,10 @@ namespace Melnolia.Data.Internal.ADO.Net
                     {
                         m_QueryExecutor = executor;
                     }
+                    else
+                    {
+                        executor.Dispose();
+                    }
 
                     // Set command & query timeout value 
                     m_CurrentStatement.SetProperty(StatementPropertyKey.DSI_STMT_QUERY_TIMEOUT, (ulong)CommandTimeout);
@@ -1217,6 +1222,10 @@ namespace Melnolia.Data.Internal.ADO.Net
                 {
                     executor.Dispose();
                     statement.Dispose();
+                    if (null == m_QueryExecutor)
+                    {
+                        m_IsPrepared = false;
+                    }
                 }
             }
             else if (m_CurrentStatement == null &&
