@@ -670,6 +670,8 @@ namespace Melnolia.Data.Internal.ADO.Net
 
                 // Reached also when no DSI connection exists, so the state always ends as Closed.
                 SetConnectionState(ConnectionState.Closed);
+                m_hasTransaction = false;
+                m_currentTransaction = null;
             }
         }
 
