@@ -287,8 +287,8 @@ namespace Melnolia.Data.Internal.ADO.Net
                 throw new InvalidCastException(Resources.INVALID_BINARY_CAST);
             }
 
-            // Raw binary values are copied as they are. The return value is capped at the
-            // requested length, even though CopyTo copies the whole array.
+            // Raw binary values are copied as they are. The copy is capped at the requested
+            // length and the space left in the buffer after bufferOffset.
             if (data is byte[])
             {
                 byte[] byteData = data as byte[];
@@ -298,8 +298,9 @@ namespace Melnolia.Data.Internal.ADO.Net
                     return byteData.Length;
                 }
 
-                byteData.CopyTo(buffer, bufferOffset);
-                return Math.Min(length, byteData.Length);
+                int bytesToCopy = Math.Min(Math.Min(length, buffer.Length - bufferOffset), byteData.Length);
+                Array.Copy(byteData, 0, buffer, bufferOffset, bytesToCopy);
+                return bytesToCopy;
             }
 
             // Values that are not byte arrays are serialized with BinaryFormatter, and the caller
@@ -378,7 +379,7 @@ namespace Melnolia.Data.Internal.ADO.Net
                 return charData.Length;
             }
 
-            int charsToRead = Math.Min(charData.Length, buffer.Length);
+            int charsToRead = Math.Min(charData.Length, Math.Min(length, buffer.Length - bufferOffset));
             charData.ToCharArray(0, charsToRead).CopyTo(buffer, bufferOffset);
 
             return charsToRead;
@@ -554,7 +555,7 @@ namespace Melnolia.Data.Internal.ADO.Net
             }
 
             // Cache hits are tried first. On a miss, columns are scanned in order and cached under
-            // their Name as the scan passes them, but the match itself is made on Label. The cache
+            // their Label as the scan passes them, and the match itself is made on Label. The cache
             // is cleared whenever NextResult moves to a new result.
             int ordinal = 0;
             if (m_NameOrdinalMapping.TryGetValue(name, out ordinal))
@@ -564,7 +565,7 @@ namespace Melnolia.Data.Internal.ADO.Net
 
             foreach (IColumn column in CurrentResultSet.SelectColumns)
             {
-                m_NameOrdinalMapping[column.Name] = ordinal;
+                m_NameOrdinalMapping[column.Label] = ordinal;
 
                 if (column.Label.Equals(name))
                 {
@@ -636,9 +637,9 @@ namespace Melnolia.Data.Internal.ADO.Net
             if (SLog.IsEnabled) SLog.LogFunctionEntrance(values);
 
             int valuesToRead;
-            // Fills exactly values.Length entries. If the array is longer than FieldCount, the
-            // column check throws partway through, and earlier entries are already written.
-            for (valuesToRead = 0; valuesToRead < values.Length; ++valuesToRead)
+            // Fills the smaller of values.Length and FieldCount entries. Any entries beyond
+            // FieldCount are left as they are.
+            for (valuesToRead = 0; valuesToRead < Math.Min(values.Length, FieldCount); ++valuesToRead)
             {
                 values[valuesToRead] = this[valuesToRead];
             }
