@@ -126,10 +126,13 @@ namespace Melnolia.Data.Internal.ADO.Net
             }
             set
             {
-                // Unlike the integer indexer, this setter neither flags the new value as in a
-                // collection nor clears the flag on the one it replaces.
+                // Like the integer indexer, this setter clears the flag on the parameter it
+                // replaces and flags the new value as in a collection.
+                int index = IndexOf(parameterName);
                 value.Changed += ParameterChanged;
-                m_Parameters[IndexOf(parameterName)] = value;
+                (m_Parameters[index] as SParameter).IsInCollection = false;
+                value.IsInCollection = true;
+                m_Parameters[index] = value;
 
                 OnChanged(EventArgs.Empty);
             }
