@@ -14,7 +14,7 @@ namespace Melnolia.Data.Internal.ADO.Net
     {
         /// <summary>
         /// Builds the table returned by a data reader's GetSchemaTable, one row per result column,
-        /// with 1-based ordinals. The 18 columns added below must stay in the same order as the row
+        /// with 0-based ordinals. The 18 columns added below must stay in the same order as the row
         /// array indexes filled in the loop, because rows are added positionally.
         /// </summary>
         internal static DataTable GetResultSchema(Internal.DotNetDSI.IConnection connection,
@@ -43,9 +43,9 @@ namespace Melnolia.Data.Internal.ADO.Net
             schemaTable.Columns.Add(SchemaTableColumn.BaseTableName, typeof(string));
             schemaTable.Columns.Add(SchemaTableColumn.BaseColumnName, typeof(string));
 
-            // Ordinals start at 1, which matches ColumnOrdinal as emitted here, not the 0-based
-            // indexes used by GetData.
-            int ordinal = 1;
+            // Ordinals start at 0, matching the 0-based column indexes used by readers and by
+            // GetData.
+            int ordinal = 0;
 
             foreach (Internal.DotNetDSI.DataEngine.IColumn column in columns)
             {
