@@ -321,7 +321,9 @@ namespace Melnolia.Data.Internal.ADO.Net
                     sourceSpan.Hour * TimeSpan.TicksPerHour +
                     sourceSpan.Minute * TimeSpan.TicksPerMinute +
                     sourceSpan.Second * TimeSpan.TicksPerSecond +
-                    sourceSpan.Fraction * subSecondUnitAdjustment);
+                    (metadata.Precision > 7
+                        ? sourceSpan.Fraction / (long)(.1 + Math.Pow(10, metadata.Precision - 7))
+                        : sourceSpan.Fraction * subSecondUnitAdjustment));
 
                 // The parts are all unsigned magnitudes, so the sign is applied once to the total.
                 if (sourceSpan.IsNegative)
