@@ -347,12 +347,13 @@ namespace Melnolia.Data.Internal.Core
                 }
 
                 // The SDK-side value is stored only after the server statement succeeded. A
-                // DSIException from the server skips this line and is swallowed, so the old value
-                // stays and the caller sees no error.
+                // DSIException from the server skips this line and is passed on to the caller, so
+                // the old value stays.
                 base.SetProperty(propKey, propValue);
             }
             catch (DSIException)
             {
+                throw;
             }
         }
 
