@@ -657,13 +657,14 @@ namespace Melnolia.Data.Internal.DataEngine
                 ++m_totalRowsIterated;
 
                 long maxRows = m_statement.MaxRows;
-                // Reaching MaxRows closes the cursor once; the flag stops the check from closing
+                // Moving past MaxRows closes the cursor once; the flag stops the check from closing
                 // it again on later calls.
-                if (m_enforceMaxRows && maxRows > 0 && m_totalRowsIterated >= maxRows)
+                if (m_enforceMaxRows && maxRows > 0 && m_totalRowsIterated > maxRows)
                 {
                     LogUtilities.LogInfo(m_log, "This result's maxRows limit (" + maxRows + ") has been reached");
                     m_enforceMaxRows = false;
                     CloseCursor();
+                    return false;
                 }
                 return hasOldRows;
             }
