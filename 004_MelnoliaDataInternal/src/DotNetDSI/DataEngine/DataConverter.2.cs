@@ -643,7 +643,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             DSITimeSpan src = (DSITimeSpan)source;
             // The minute field exists in the target, so this conversion is lossless and posts no
             // warning.
-            DSITimeSpan target = new DSITimeSpan(src.Hour / 24, src.Hour % 24, src.Minute, 0) { IsNegative = src.IsNegative };
+            DSITimeSpan target = new DSITimeSpan(src.Hour / 24, src.Hour % 24, src.Minute, 0, 0) { IsNegative = src.IsNegative };
 
             return target;
         }
@@ -819,7 +819,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         {
             DSITimeSpan src = (DSITimeSpan)source;
             // The target keeps minutes, so only seconds and fraction can be lost.
-            DSITimeSpan target = new DSITimeSpan(src.Hour / 24, src.Hour % 24, src.Minute, 0) { IsNegative = src.IsNegative };
+            DSITimeSpan target = new DSITimeSpan(src.Hour / 24, src.Hour % 24, src.Minute, 0, 0) { IsNegative = src.IsNegative };
 
             if ((src.Second != 0) || (src.Fraction != 0))
             {
