@@ -852,6 +852,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
                 if (sourceNumber != targetNumber)
                 {
                     if ((0 == targetNumber && 1 < sourceNumber) ||
+                        UInt32.MaxValue <= sourceNumber ||
                         0 > sourceNumber ||
                         double.IsNaN(sourceNumber) ||
                         double.IsPositiveInfinity(sourceNumber) ||
