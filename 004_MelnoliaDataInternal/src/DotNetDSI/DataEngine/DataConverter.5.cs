@@ -252,10 +252,15 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         if (!Double.TryParse(srcString, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out srcValue))
           throw;
 
+        // (double)UInt64.MaxValue rounds up to 2^64, which does not fit in a ulong, so the upper
+        // bound is tested with >= before the cast.
+        if (srcValue >= UInt64.MaxValue)
+          throw;
+
         // The cast truncates toward zero. For example, "42.9" gives 42 and then goes on to the
         // truncation warning below.
         ulong trunc = (ulong)srcValue;
-        // The range checks run only when the cast changed the value. A negative fraction such as
+        // The remaining range checks run only when the cast changed the value. A negative fraction such as
         // "-0.5" is rejected here because it is below zero. A large value whose cast result is
         // zero, when the source is above one, is also treated as not fitting.
         if (srcValue != trunc)
