@@ -109,15 +109,23 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 						// Alter the representation so that 0.[#, -exponent zeros][remaining numbers]
 						while (0 > exponent++)
 						{
+							int start = ('-' == tempString[0] || '+' == tempString[0]) ? 1 : 0;
 							expChar = tempString.ToString().IndexOf('.');
 							if (-1 == expChar)
-								tempString.Insert(0, "0.0");
-							else if ('0' == tempString[0])
+							{
+								expChar = tempString.Length;
+								tempString.Append('.');
+							}
+							if (expChar == start)
+								tempString.Insert(expChar + 1, '0');
+							else if (expChar == start + 1 && '0' == tempString[start])
 								tempString.Insert(expChar + 1, '0');
 							else
 							{
-								tempString.Remove(1, 1);
-								tempString.Insert(0, "0.");
+								tempString.Remove(expChar, 1);
+								tempString.Insert(expChar - 1, '.');
+								if (expChar - 1 == start)
+									tempString.Insert(start, '0');
 							}
 						}
 					}
