@@ -48,9 +48,8 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             }
             string[] formats = { dtFormatShort.ToString(), dtFormatShortUS.ToString(), tFormatShort.ToString(),
                 "MM/dd/yyyy", "yyyy-MM-dd" };
-            // A null provider means the current culture, so the slashes and colons in these
-            // formats follow its separators.
-            DateTime value = DateTime.ParseExact(dateTimeStr, formats, null, DateTimeStyles.None);
+            // The invariant culture keeps the slashes and colons in these formats literal.
+            DateTime value = DateTime.ParseExact(dateTimeStr, formats, CultureInfo.InvariantCulture, DateTimeStyles.None);
 
             // we need to return warning if it is lossy convert
             if (tempFraction != 0)
@@ -74,9 +73,9 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             StringBuilder dtFormatSecondUS = new StringBuilder("MM/dd/yyyy HH:mm:ss");
             if (targetMetadata.Precision != 0)
             {
-                // The fraction width is not capped here, unlike in TrimDateTimeString, and more
+                // The fraction width is capped at seven, as in TrimDateTimeString, since more
                 // than seven 'F' specifiers makes ParseExact reject the format.
-                string fraction = "." + new string('F', targetMetadata.Precision);
+                string fraction = "." + new string('F', targetMetadata.Precision >= 7 ? 7 : targetMetadata.Precision);
                 dtFormatSecond.Append(fraction);
                 dtFormatSecondUS.Append(fraction);
             }
@@ -85,7 +84,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             string[] formats = { dtFormatSecond.ToString(), dtFormatSecond + " zz", dtFormatSecond + " zzz",
                 dtFormatSecondUS.ToString(), dtFormatSecondUS + " zz", dtFormatSecondUS + " zzz" };
 
-            return DateTimeOffset.ParseExact(s, formats, null, DateTimeStyles.None);
+            return DateTimeOffset.ParseExact(s, formats, CultureInfo.InvariantCulture, DateTimeStyles.None);
 
         }
 
