@@ -81,19 +81,21 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine.Filters
         private string ConvertToRegexString(string value, string escapeChar)
         {
             string regexStr = Regex.Escape(value);
+            string escapedValue = regexStr;
             //replace all undercores with regex "."
-            regexStr = value.Replace('_', '.');
+            regexStr = regexStr.Replace('_', '.');
             //replace all % with regex "(.)*"
             regexStr = regexStr.Replace("%", "(.)*");
 
             //if the string has not changed there was no filter pattern.
-            HasPatternFilter = !regexStr.Equals(value);
+            HasPatternFilter = !regexStr.Equals(escapedValue);
+            string escapedEscapeChar = Regex.Escape(escapeChar ?? string.Empty);
 
             //Restore escaped "."
-            regexStr = regexStr.Replace(escapeChar + ".", "_");
+            regexStr = regexStr.Replace(escapedEscapeChar + ".", "_");
 
             //Restore escaped "(.)*"
-            regexStr = regexStr.Replace(escapeChar + "(.)*", "%");
+            regexStr = regexStr.Replace(escapedEscapeChar + "(.)*", "%");
 
             //Add carat and ending operator.
             regexStr = "^" + regexStr + "$";
