@@ -569,7 +569,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
     public int GetSizeInBytes(int type)
     {
       // Gives buffer sizes, not display widths. Character and binary types are not listed here and
-      // throw, as do custom types; GetCustomSizeInBytes is never consulted.
+      // are passed to GetCustomSizeInBytes, which throws unless a subclass sizes them.
       switch(type)
       {
         case (int)SqlType.BigInt:
@@ -619,7 +619,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
           return 16;
 
         default:
-          throw ExceptionBuilder.CreateException(String.Format(Resources.INVALID_SQL_TYPE, type));
+          return GetCustomSizeInBytes(type);
       }
     }
 
