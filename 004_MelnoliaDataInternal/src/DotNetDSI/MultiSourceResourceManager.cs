@@ -122,8 +122,11 @@ namespace Melnolia.Data.Internal.DotNetDSI
       ResourceSet sourceResourceSet;
       // Results are cached per culture regardless of the createIfNotExists and tryParents flags
       // used on the first call.
-      if (m_resourceSets.TryGetValue(culture, out sourceResourceSet))
-        return sourceResourceSet;
+      lock (m_resourceSets)
+      {
+        if (m_resourceSets.TryGetValue(culture, out sourceResourceSet))
+          return sourceResourceSet;
+      }
 
       // The first source that yields a set wins; later sources and the default one are not
       // consulted for this culture.
@@ -136,9 +139,10 @@ namespace Melnolia.Data.Internal.DotNetDSI
           sourceResourceSet = fallback.GetResourceSet(culture, createIfNotExists, tryParents);
           if (sourceResourceSet != null)
           {
-            // Add would throw on a duplicate culture key; the early TryGetValue return makes that
-            // impossible on this path.
-            m_resourceSets.Add(culture, sourceResourceSet);
+            // Another thread may have cached this culture meanwhile; the indexer overwrites it
+            // instead of throwing.
+            lock (m_resourceSets)
+              m_resourceSets[culture] = sourceResourceSet;
             return sourceResourceSet;
           }
             
@@ -153,7 +157,10 @@ namespace Melnolia.Data.Internal.DotNetDSI
       ResourceSet resourceSet = base.InternalGetResourceSet(culture, createIfNotExists, tryParents);
       // A null result is not cached, so a missing culture is looked up again on every call.
       if (resourceSet != null)
-        m_resourceSets.Add(culture, resourceSet);
+      {
+        lock (m_resourceSets)
+          m_resourceSets[culture] = resourceSet;
+      }
 
       return resourceSet;
     }
