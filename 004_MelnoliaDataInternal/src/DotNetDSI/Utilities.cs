@@ -19,8 +19,8 @@ namespace Melnolia.Data.Internal.DotNetDSI
         private static string s_BrandedServerRegistryKey;
         private static string s_BrandedServerRegistryKey32;
         /// <summary>
-        /// The registry key fields stay null until SetConfigurationBranding is called, even though
-        /// this name has a default.
+        /// The registry key fields are built from this default on first lookup if
+        /// SetConfigurationBranding has not been called.
         /// </summary>
         private static string s_Branding = "Renbevia";
         private static bool s_IsServer = false;
@@ -96,6 +96,10 @@ namespace Melnolia.Data.Internal.DotNetDSI
             RegistryKey key = null;
             // Tries the native registry path first and then the Wow6432Node path, for the driver
             // or the server key as selected.
+            if (null == s_BrandedRegistryKey)
+            {
+                SetConfigurationBranding(s_Branding);
+            }
             if (!s_IsServer)
             {
                 key = Registry.LocalMachine.OpenSubKey(s_BrandedRegistryKey);
