@@ -78,7 +78,7 @@ namespace Melnolia.Data.Internal.IO {
       // The total is kept in a long so that the sum cannot wrap before this check, which caps it
       // at half of Int32.MaxValue.
       if (length > Int32.MaxValue/2) {
-        ExceptionBuilder.CreateException(String.Format(Properties.Resources.ERROR_BIND_TOO_LONG, length));
+        throw ExceptionBuilder.CreateException(String.Format(Properties.Resources.ERROR_BIND_TOO_LONG, length));
       }
 
       vStream.SendChar(66);
