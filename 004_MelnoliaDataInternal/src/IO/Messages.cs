@@ -330,14 +330,14 @@ namespace Melnolia.Data.Internal.IO
                     {
                         throw new System.NotSupportedException("Numeric types may not be accessed in binary transfer mode with this version of the server. Please upgrade to version 11.1 or greater, or turn off binary transfer mode.");
                     }
-                    // A column whose description cannot be built is skipped, so RowDescription can
-                    // hold fewer entries than m_numColumns.
+                    // A column whose description cannot be built passes its error to the caller, so
+                    // RowDescription never holds fewer entries than m_numColumns.
                     try
                     {
                         m_rowDescription.Add(new Melnolia.Data.Internal.DataEngine.ColumnDescription(colName, schemaName, tableName, m_conn.Database,
                                 type.getBaseTypeOid(), typePrec, typeScale, typeMod, formatCode, type.getTypeName(typeMod)));
                     }
-                    catch (Exception) { }
+                    catch (Exception) { throw; }
                 }                
             }
         }
