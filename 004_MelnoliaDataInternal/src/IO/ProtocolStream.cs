@@ -412,7 +412,7 @@ namespace Melnolia.Data.Internal.IO
                 if (m_log.IsEnabled && m.Type != MessageType.ClientCopyData)
                 {
                     string[] dbginfo = (from obj in m.DebugInfo select obj.ToString()).ToArray();
-                    LogUtilities.LogDebug(m_log, string.Format("FE => " + string.Join(", ", dbginfo)));
+                    LogUtilities.LogDebug(m_log, "FE => " + string.Join(", ", dbginfo));
                 }
             }
             catch (IOException e)
@@ -680,7 +680,7 @@ namespace Melnolia.Data.Internal.IO
                 if (m_log.IsEnabled && type != 'D')
                 {
                     string[] dbginfo = (from obj in curResponse.DebugInfo select obj.ToString()).ToArray();
-                    LogUtilities.LogDebug(m_log, string.Format("BE <= " + string.Join(", ", dbginfo)));
+                    LogUtilities.LogDebug(m_log, "BE <= " + string.Join(", ", dbginfo));
                 }
                 switch (curResponse.Type)
                 {
