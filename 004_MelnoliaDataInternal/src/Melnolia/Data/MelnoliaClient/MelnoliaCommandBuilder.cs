@@ -198,6 +198,8 @@ namespace Melnolia.Data.MelnoliaClient
                 // backslashes and never removes anything.
                 builder.Append(c);
             }
+            if (skipChar) // A trailing backslash must not escape the closing quote
+                builder.Append('\\');
             // Prefix and suffix are both a double quote, which is the character the loop escapes.
             // If they changed, the escaping would no longer match them.
             return QuotePrefix + builder.ToString() + QuoteSuffix;
