@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using Melnolia.Data.Internal.ADO.Net;
-using System.Threading;
 
 namespace Melnolia.Data.MelnoliaClient {
 public sealed class MelnoliaTransaction : STransaction {
@@ -41,9 +40,9 @@ public sealed class MelnoliaTransaction : STransaction {
 
     protected override void Dispose(bool disposing) {
         try {
-            // The automatic rollback happens only when the thread is being aborted, the
-            // transaction was never finished, and the connection is still open.
-            if ((Thread.CurrentThread.ThreadState & (ThreadState.AbortRequested | ThreadState.Aborted)) != 0 && !used && Connection != null && Connection.State == ConnectionState.Open) {
+            // The automatic rollback happens when the transaction was never finished
+            // and the connection is still open.
+            if (!used && Connection != null && Connection.State == ConnectionState.Open) {
                 Rollback();
             }
         } catch (Exception) {
