@@ -94,14 +94,14 @@ namespace Melnolia.Data.Internal.Parser
 			get
 			{
 				// A quoted identifier needs only non-empty text; unquoted text may contain only
-				// letters, digits and hyphens.
+				// letters, digits and underscores.
 				if (m_wrappingQuotes.type == Quote.QUOTED_IDENT)
 				{
 					return m_tokenText != "";
 				}
 				else if (m_wrappingQuotes.type == Quote.STATEMENT)
 				{
-					return m_tokenText.All(c => char.IsLetterOrDigit(c) || c == '-');
+					return m_tokenText.All(c => char.IsLetterOrDigit(c) || c == '_');
 				}
 				return false;
 			}
