@@ -348,6 +348,10 @@ namespace GardeLix
 							}
 						}));
 				}
+				else
+				{
+					Plan(Model.LaunchInAction);
+				}
 			}
 			else
 			{
