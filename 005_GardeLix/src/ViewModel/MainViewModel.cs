@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using GardeLix.Command;
@@ -1270,12 +1271,21 @@ namespace GardeLix.ViewModel
 
                             // The dialog is shown through the view's dispatcher because engine
                             // callbacks do not run on the UI thread. Invoke blocks this engine
-                            // callback until the user closes the box.
-                            VBA.View.Dispatcher.Invoke(
+                            // callback until the user closes the box. The lock is released while
+                            // the box is shown, so the UI thread can still take it.
+                            Monitor.Exit(this);
+                            try
+                            {
+                                VBA.View.Dispatcher.Invoke(
                                        new Action(() =>
                                        {
                                            result = MessageBox.Show(VBA.View, e.ErrorMessage, "Melnolia Client", msgbox, MessageBoxImage.Hand);
                                        }));
+                            }
+                            finally
+                            {
+                                Monitor.Enter(this);
+                            }
                         }
                     }
 
