@@ -406,7 +406,7 @@ namespace Solvalix.Gemini.ActiveDirectory
                     // project group.
                     group.Value.First.ForEach((m) =>
                     {
-                        group.Value.Second.RemoveAll(n => n.Entity.Username.ToLowerInvariant().Contains((m.DomainName + "\\" + m.UserName).ToLowerInvariant()));
+                        group.Value.Second.RemoveAll(n => n.Entity.Username.ToLowerInvariant().Equals((m.DomainName + "\\" + m.UserName).ToLowerInvariant()));
                     });
 
                     foreach (var user in group.Value.Second.Distinct())
@@ -425,7 +425,7 @@ namespace Solvalix.Gemini.ActiveDirectory
                 var adGroups = _issueManager.GeminiContext.ActiveDirectory.GetAll();
                 foreach (var adgroup in adGroups)
                 {
-                    if (!_allADGroups.Exists(c => c.Trim().Equals(adgroup.Name, StringComparison.InvariantCultureIgnoreCase)))
+                    if (!_allADGroups.Exists(c => c.Trim().Equals(adgroup.Name.Trim(), StringComparison.InvariantCultureIgnoreCase)))
                     {
                         _issueManager.GeminiContext.ActiveDirectory.Delete(adgroup.Id);
                     }
