@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
-using System.DirectoryServices.AccountManagement;
 using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Principal;
 using System.Text;
 using Solvalix.Foundation.Commons.Extensions;
 using Solvalix.Gemini.Commons.Dto;
@@ -162,8 +162,8 @@ namespace Solvalix.Gemini.ActiveDirectory
         }
 
         /// <summary>
-        /// Accepts the server certificate only when a chain can be built for it; a missing
-        /// certificate is refused.
+        /// Accepts the server certificate only when a chain can be built for it and it is issued
+        /// for the server connected to; a missing certificate is refused.
         /// </summary>
         public bool SSLCallback(LdapConnection connection, X509Certificate cer)
         {
@@ -174,8 +174,113 @@ namespace Solvalix.Gemini.ActiveDirectory
 
             using (var chain = new X509Chain())
             {
-                return chain.Build(new X509Certificate2(cer));
+                var certificate = new X509Certificate2(cer);
+                return chain.Build(certificate) && CertificateMatchesHost(connection, certificate);
             }
+        }
+
+        /// <summary>
+        /// True when the server named in the connection, without its port, matches a DNS name in
+        /// the certificate's subject alternative names, or its common name when there are none. A
+        /// leading "*." stands for one label.
+        /// </summary>
+        private static bool CertificateMatchesHost(LdapConnection connection, X509Certificate2 certificate)
+        {
+            var identifier = connection.Directory as LdapDirectoryIdentifier;
+            if (identifier == null || identifier.Servers == null || identifier.Servers.Length == 0 || string.IsNullOrEmpty(identifier.Servers[0]))
+            {
+                return false;
+            }
+
+            var host = identifier.Servers[0];
+            if (host.Contains(':'))
+            {
+                host = host.Substring(0, host.IndexOf(':'));
+            }
+
+            var names = new List<string>();
+            foreach (X509Extension extension in certificate.Extensions)
+            {
+                if (extension.Oid == null || extension.Oid.Value != "2.5.29.17")
+                {
+                    continue;
+                }
+                var raw = extension.RawData;
+                int pos = 1;
+                if (raw == null || raw.Length < 2 || raw[0] != 0x30 || ReadDerLength(raw, ref pos) < 0)
+                {
+                    continue;
+                }
+                while (pos < raw.Length)
+                {
+                    byte tag = raw[pos++];
+                    int length = ReadDerLength(raw, ref pos);
+                    if (length < 0 || pos + length > raw.Length)
+                    {
+                        break;
+                    }
+                    // dNSName is context tag [2].
+                    if (tag == 0x82)
+                    {
+                        names.Add(Encoding.ASCII.GetString(raw, pos, length));
+                    }
+                    pos += length;
+                }
+            }
+
+            if (names.Count == 0)
+            {
+                names.Add(certificate.GetNameInfo(X509NameType.SimpleName, false));
+            }
+
+            foreach (var name in names)
+            {
+                if (string.IsNullOrEmpty(name))
+                {
+                    continue;
+                }
+                if (name.StartsWith("*."))
+                {
+                    var dot = host.IndexOf('.');
+                    if (dot > 0 && string.Equals(host.Substring(dot + 1), name.Substring(2), StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+                else if (string.Equals(host, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static int ReadDerLength(byte[] raw, ref int pos)
+        {
+            if (pos >= raw.Length)
+            {
+                return -1;
+            }
+            int length = raw[pos++];
+            if (length < 0x80)
+            {
+                return length;
+            }
+            int count = length & 0x7f;
+            if (count == 0 || count > 3)
+            {
+                return -1;
+            }
+            length = 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (pos >= raw.Length)
+                {
+                    return -1;
+                }
+                length = (length << 8) | raw[pos++];
+            }
+            return length;
         }
 
         private LdapConnection GetLdapConnection(string connectionString, string username, string password)
@@ -433,9 +538,6 @@ namespace Solvalix.Gemini.ActiveDirectory
                         rangeSearcher.PropertiesToLoad.Clear();
                         rangeSearcher.PropertiesToLoad.Add(currentRange);
                         SearchResult rangeResult = rangeSearcher.FindOne();
-                        // The searcher is disposed after every FindOne yet used again on the next
-                        // pass.
-                        rangeSearcher.Dispose();
 
                         if (rangeResult.Properties.Contains(currentRange))
                         {
@@ -476,6 +578,7 @@ namespace Solvalix.Gemini.ActiveDirectory
                         }
                     }
                     while (!isLastQuery);
+                    rangeSearcher.Dispose();
                 }
 
                 entry.Close();
@@ -564,13 +667,9 @@ namespace Solvalix.Gemini.ActiveDirectory
                 ad.Surname = GetProperty(child, "sn");
                 ad.Guid = child.Guid.ToString();
 
-                // The SID comes from the current machine's domain rather than the configured
-                // connection and credentials.
-                var ctx = new PrincipalContext(ContextType.Domain);
-
-                var up = UserPrincipal.FindByIdentity(ctx, ad.UserName);
-
-                ad.SID = up.Sid.ToString();
+                // The SID is read from the entry's objectSid over the configured connection and
+                // credentials.
+                ad.SID = new SecurityIdentifier((byte[])child.Properties["objectSid"].Value, 0).ToString();
 
                 // Variable userAccountControl contains information about which AD
                 // account is enabled. AD account is enabled if 
