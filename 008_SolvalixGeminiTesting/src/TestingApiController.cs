@@ -187,6 +187,7 @@ namespace Solvalix.Gemini.Testing
 
         }
 
+        [AuthorizeApi]
         public List<TestRunStep> UpdateRunSteps(List<TestRunStep> steps)
         {
             TestingManager manager = new TestingManager(Cache, UserContext, GeminiContext);
@@ -198,6 +199,7 @@ namespace Solvalix.Gemini.Testing
             return steps;
         }
 
+        [AuthorizeApi]
         public TestRunStep UpdateRunStep(TestRunStep step)
         {
             TestingManager manager = new TestingManager(Cache, UserContext, GeminiContext);
