@@ -126,11 +126,14 @@ namespace Solvalix.Gemini.Testing
 
                 foreach (var testRunCase in dto.Entity.Cases)
                 {
-                    // This throws if the case issue can no longer be loaded, because CaseGet
-                    // returns null for a missing issue.
+                    // A case whose issue can no longer be loaded is left out of TestCases, because
+                    // CaseGet returns null for a missing issue.
                     var dtoTestCase = CaseGet(testRunCase.TestCaseId, false);
-                    dtoTestCase.Steps = CaseStepGetAll(dtoTestCase.Id);
-                    dto.TestCases.Add(dtoTestCase);
+                    if (dtoTestCase != null)
+                    {
+                        dtoTestCase.Steps = CaseStepGetAll(dtoTestCase.Id);
+                        dto.TestCases.Add(dtoTestCase);
+                    }
                     // Run steps get their case order from the run case here, not from the value
                     // stored when the step was created. They follow the case's current Order.
                     var steps = dto.Entity.Steps.FindAll(c => c.TestCaseId == testRunCase.TestCaseId);
