@@ -223,8 +223,9 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
             string value = (string)source;
 
             string[] formats = { "yyyy-MM-dd", "MM/dd/yyyy" };
-            // Only these two patterns are accepted; any other form throws FormatException.
-            return DateTime.ParseExact(value, formats, null, DateTimeStyles.None);
+            // Only these two patterns are accepted; any other form throws FormatException. The
+            // invariant culture keeps the slashes literal.
+            return DateTime.ParseExact(value, formats, CultureInfo.InvariantCulture, DateTimeStyles.None);
         }
 
 		private static object DecimalToString(object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener)
