@@ -224,6 +224,9 @@ namespace Gemini.Tests
             reply.To = string.Empty;
             reply.From[0].Email = "support@shop.test";
             Assert.Equal(HttpStatusCode.InternalServerError, ((HttpResponseMessage)Api("POST", "api/breezereply/reply/1", reply)).StatusCode);
+            reply.To = "carol@client.test";
+            m_Host.Context.AlertTemplates.RemoveAll(a => a.AlertType == AlertTemplateType.Breeze);
+            Assert.Equal(HttpStatusCode.InternalServerError, ((HttpResponseMessage)Api("POST", "api/breezereply/reply/1", reply)).StatusCode);
             Assert.Single(m_Host.Context.IssueComments.GetByIssue(1));
             Assert.Empty(MailOutbox.Sent);
             Assert.Throws<ArgumentException>(() => Api("GET", "api/breezereply/reply/1"));

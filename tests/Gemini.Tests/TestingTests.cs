@@ -191,6 +191,11 @@ namespace Gemini.Tests
             var status = m_Host.Context.CustomFields.GetData(5).Single().Data;
             Assert.Equal(new[] { "0", "1", "1" }, Regex.Matches(status, @">(\d+)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Contains("DarkGreen !important; color:Yellow", status);
+
+            // A run plays on after one of its cases is deleted.
+            var third = NewRun("Third");
+            m_Host.DeleteIssue(7);
+            Assert.Contains("data-step=\"2\" data-state=\"0\" class=\"current\"", Player("runner/pass", "planId=5", $"runId={third}", "stepId=1", "actual=ok"));
         }
 
         [Fact]

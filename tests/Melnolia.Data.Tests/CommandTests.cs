@@ -337,6 +337,17 @@ namespace Melnolia.Data.Tests
 				Assert.Throws<ArgumentOutOfRangeException>(() => c.BeginTransaction(IsolationLevel.RepeatableRead));
 				Assert.Throws<ArgumentOutOfRangeException>(() => c.BeginTransaction(IsolationLevel.Snapshot));
 
+				// A transaction disposed without a commit is rolled back, and one left open by Close
+				// is gone when the connection opens again.
+				using (c.BeginTransaction())
+				{
+					NonQuery(c, "insert into cmd_tx values (4)");
+				}
+				c.BeginTransaction();
+				c.Close();
+				c.Open();
+				c.BeginTransaction().Commit();
+
 				// Autocommit is back on: a plain insert is seen at once.
 				NonQuery(c, "insert into cmd_tx values (3)");
 				Assert.Equal(2L, Scalar(other, "select count(*) from cmd_tx"));
