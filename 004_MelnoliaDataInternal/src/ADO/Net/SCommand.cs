@@ -911,7 +911,7 @@ namespace Melnolia.Data.Internal.ADO.Net
             m_IsPrepared = false;
             // The parameters are cloned so the copy and the source can change their parameters
             // independently. The copy also starts unprepared, with no statement.
-            m_Parameters = (SParameterCollection)source.m_Parameters.Clone();
+            m_Parameters = source.m_Parameters.Clone();
             m_Parameters.Changed += new ChangedEventHandler(ParameterCollectionChanged);
             m_CommandType = source.CommandType;
             DesignTimeVisible = source.DesignTimeVisible;
