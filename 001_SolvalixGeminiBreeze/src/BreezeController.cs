@@ -417,7 +417,7 @@ namespace Solvalix.Gemini.Breeze
                 if (items.Length > 1)
                 {
                     var name = items.Last();
-                    var email = model.ToEmail.Replace(name, "").TrimEnd('|');
+                    var email = name.Length > 0 ? model.ToEmail.Replace(name, "").TrimEnd('|') : model.ToEmail.TrimEnd('|');
                     model.ToEmail = name;
                     model.ToFullname = email;
                 }
@@ -561,7 +561,7 @@ namespace Solvalix.Gemini.Breeze
                 if (items.Length > 1)
                 {
                     var tempName = items.Last();
-                    var tempEmail = firstCc.Replace(tempName, "").TrimEnd('|');
+                    var tempEmail = tempName.Length > 0 ? firstCc.Replace(tempName, "").TrimEnd('|') : firstCc.TrimEnd('|');
                     firstCc = tempName;
                     name = tempEmail;
                 }
