@@ -313,48 +313,41 @@ namespace Melnolia.Data.Internal.Core
             // which runs before m_isConnected becomes true.
             if (!m_isConnected) return;
 
-            try
+            if (propKey == ConnectionPropertyKey.DSI_CONN_AUTOCOMMIT)
             {
-                if (propKey == ConnectionPropertyKey.DSI_CONN_AUTOCOMMIT)
-                {
-                    // The autocommit change uses the transaction-statement path so it is marked as
-                    // a transaction API call. Values other than ON and OFF send nothing but are
-                    // still stored below.
-                    if ((uint)propValue == (uint)OnOffMode.ON)
-                        ExecuteTransactionStatement("set session autocommit to on");
-                    else if ((uint)propValue == (uint)OnOffMode.OFF)
-                        ExecuteTransactionStatement("set session autocommit to off");
-                }
-                else if (propKey == ConnectionPropertyKey.DSI_CONN_TRANSACTION_ISOLATION)
-                {
-                    // Isolation values that match none of the four levels send nothing to the
-                    // server but are still recorded in the base map.
-                    if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_READ_UNCOMMITTED)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level read uncommitted");
-                    else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_READ_COMMITTED)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level read committed");
-                    else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_REPEATABLE_READ)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level repeatable read");
-                    else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_SERIALIZABLE)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level serializable");
-                }
-                else if (propKey == ConnectionPropertyKey.DSI_CONN_ACCESS_MODE)
-                {
-                    if ((uint)propValue == (uint)ReadOnlyMode.ReadOnly)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction read only");
-                    else if ((uint)propValue == (uint)ReadOnlyMode.ReadWrite)
-                        m_simpleQueryExecutor.Execute("set session characteristics as transaction read write");
-                }
+                // The autocommit change uses the transaction-statement path so it is marked as
+                // a transaction API call. Values other than ON and OFF send nothing but are
+                // still stored below.
+                if ((uint)propValue == (uint)OnOffMode.ON)
+                    ExecuteTransactionStatement("set session autocommit to on");
+                else if ((uint)propValue == (uint)OnOffMode.OFF)
+                    ExecuteTransactionStatement("set session autocommit to off");
+            }
+            else if (propKey == ConnectionPropertyKey.DSI_CONN_TRANSACTION_ISOLATION)
+            {
+                // Isolation values that match none of the four levels send nothing to the
+                // server but are still recorded in the base map.
+                if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_READ_UNCOMMITTED)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level read uncommitted");
+                else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_READ_COMMITTED)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level read committed");
+                else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_REPEATABLE_READ)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level repeatable read");
+                else if ((uint)propValue == (uint)TransactionIsolationLevel.TXN_SERIALIZABLE)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction isolation level serializable");
+            }
+            else if (propKey == ConnectionPropertyKey.DSI_CONN_ACCESS_MODE)
+            {
+                if ((uint)propValue == (uint)ReadOnlyMode.ReadOnly)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction read only");
+                else if ((uint)propValue == (uint)ReadOnlyMode.ReadWrite)
+                    m_simpleQueryExecutor.Execute("set session characteristics as transaction read write");
+            }
 
-                // The SDK-side value is stored only after the server statement succeeded. A
-                // DSIException from the server skips this line and is passed on to the caller, so
-                // the old value stays.
-                base.SetProperty(propKey, propValue);
-            }
-            catch (DSIException)
-            {
-                throw;
-            }
+            // The SDK-side value is stored only after the server statement succeeded. A
+            // DSIException from the server skips this line and is passed on to the caller, so
+            // the old value stays.
+            base.SetProperty(propKey, propValue);
         }
 
         /// Set the property value on the SDK side only

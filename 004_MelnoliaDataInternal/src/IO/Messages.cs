@@ -332,12 +332,8 @@ namespace Melnolia.Data.Internal.IO
                     }
                     // A column whose description cannot be built passes its error to the caller, so
                     // RowDescription never holds fewer entries than m_numColumns.
-                    try
-                    {
-                        m_rowDescription.Add(new Melnolia.Data.Internal.DataEngine.ColumnDescription(colName, schemaName, tableName, m_conn.Database,
-                                type.getBaseTypeOid(), typePrec, typeScale, typeMod, formatCode, type.getTypeName(typeMod)));
-                    }
-                    catch (Exception) { throw; }
+                    m_rowDescription.Add(new Melnolia.Data.Internal.DataEngine.ColumnDescription(colName, schemaName, tableName, m_conn.Database,
+                            type.getBaseTypeOid(), typePrec, typeScale, typeMod, formatCode, type.getTypeName(typeMod)));
                 }                
             }
         }
