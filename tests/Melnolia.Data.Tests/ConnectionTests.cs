@@ -173,6 +173,8 @@ namespace Melnolia.Data.Tests
 			};
 			object first = session();
 			Assert.Equal(first, session());
+			// The pooled session is not handed to a connection that gives another password.
+			Assert.Throws<MelnoliaException>(() => new MelnoliaConnection(pooled + ";Password=wrong").Open());
 			using (MelnoliaConnection connection = new MelnoliaConnection(pooled))
 			{
 				connection.ClearPool();

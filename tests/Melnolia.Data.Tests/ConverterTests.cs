@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
+using System.Threading;
 using Melnolia.Data.Internal.Core;
 using Melnolia.Data.Internal.DotNetDSI;
 using Melnolia.Data.Internal.DotNetDSI.DataEngine;
@@ -146,6 +148,41 @@ namespace Melnolia.Data.Tests
 			var bind = Assert.ThrowsAny<DSIException>(() => Convert("12.7", App(SqlType.VarChar), Wire(SqlType.BigInt)));
 			Assert.Equal(ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, bind.ErrorCode);
 			Assert.ThrowsAny<DSIException>(() => Convert("3.25", App(SqlType.VarChar), Wire(SqlType.Decimal)));
+
+			// Interval text with more fraction digits than the precision (6): nonzero ones are lost.
+			foreach (var interval in new[] { Tuple.Create(SqlType.Interval_Day_To_Second, "1 02:03:04."), Tuple.Create(SqlType.Interval_Hour_To_Second, "02:03:04."),
+				Tuple.Create(SqlType.Interval_Minute_To_Second, "03:04."), Tuple.Create(SqlType.Interval_Second, "4.") })
+			{
+				warnings.Messages.Clear();
+				Convert(interval.Item2 + "12345600", Wire(SqlType.VarChar), App(interval.Item1), warnings);
+				Assert.Empty(warnings.Messages);
+				Convert(interval.Item2 + "1234567", Wire(SqlType.VarChar), App(interval.Item1), warnings);
+				Assert.Single(warnings.Messages);
+				Assert.ThrowsAny<DSIException>(() => Convert(interval.Item2 + "1234567", App(SqlType.VarChar), Wire(interval.Item1)));
+			}
+		}
+
+		[Fact]
+		public void NumbersAsTextUseThePointWhateverTheCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("1.5", Convert(1.5, Wire(SqlType.Double), App(SqlType.VarChar)));
+				Assert.Equal("2.5", Convert(2.5f, Wire(SqlType.Real), App(SqlType.VarChar)));
+				TypeMetadata numeric = Wire(SqlType.Decimal);
+				numeric.Precision = 10;
+				numeric.Scale = 2;
+				Assert.Equal("3.25", Convert(3.25m, numeric, App(SqlType.VarChar)));
+				Assert.Equal(3.25m, Convert("3.25", App(SqlType.VarChar), numeric));
+				Assert.Equal(4.5, Convert("4.5", App(SqlType.VarChar), Wire(SqlType.Double)));
+				Assert.Equal(4.5f, Convert("4.5", App(SqlType.VarChar), Wire(SqlType.Real)));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

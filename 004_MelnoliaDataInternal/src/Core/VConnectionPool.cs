@@ -16,9 +16,9 @@ namespace Melnolia.Data.Internal.Core {
     #region VConnectionPool Class
 
     /// <summary>
-    /// Process-wide pool of server streams, one queue per key built from server, port, user and SSL
-    /// flag. Every method that touches the queues locks this instance, and the timer handler takes
-    /// the same lock.
+    /// Process-wide pool of server streams, one queue per key built from server, port, user, SSL
+    /// flag and password. Every method that touches the queues locks this instance, and the timer
+    /// handler takes the same lock.
     /// </summary>
     internal class VConnectionPool {
         // Instance is used internally to responsibly pool connections. We may
@@ -373,15 +373,16 @@ namespace Melnolia.Data.Internal.Core {
         }
 
         /// <summary>
-        /// Concatenated without separators and lower-cased. Different field splits can produce the
-        /// same key, and host or user names that differ only by case share a pool.
+        /// The fields are joined with a separator and lower-cased, so host or user names that differ
+        /// only by case share a pool. The password is added as it is: a stream logged in with one
+        /// password is never handed to a connection that gives another.
         /// </summary>
         internal static void MakePoolKey(VConnection conn, out String key) {
             String poolkeystring = conn.Server;
-            poolkeystring += conn.Port;
-            poolkeystring += conn.User;
-            poolkeystring += conn.UseSSL.ToString();
-            key = poolkeystring.ToLower();
+            poolkeystring += "\0" + conn.Port;
+            poolkeystring += "\0" + conn.User;
+            poolkeystring += "\0" + conn.UseSSL.ToString();
+            key = poolkeystring.ToLower() + "\0" + conn.Password;
         }
 
         /// <summary>

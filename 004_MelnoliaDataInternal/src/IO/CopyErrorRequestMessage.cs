@@ -44,8 +44,8 @@ namespace Melnolia.Data.Internal.IO {
       vStream.SendInteger4(length);
 
       vStream.Send(fileUTF8);
-      vStream.SendInteger4(lineno);
       vStream.SendChar(0);
+      vStream.SendInteger4(lineno);
       vStream.Send(funcUTF8);
       vStream.SendChar(0);
       vStream.Send(messageUTF8);

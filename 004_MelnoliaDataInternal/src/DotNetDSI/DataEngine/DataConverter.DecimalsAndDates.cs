@@ -41,7 +41,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 			{
 				// This parse fails on values beyond the decimal range, which the catch below
 				// handles.
-				result = decimal.Parse(value, NumberStyles.Float | NumberStyles.AllowThousands);
+				result = decimal.Parse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
 				uint scale = (uint)((decimal.GetBits(result)[3] >> 16) & 0x1F);
 				bool truncated = false;
 				if (targetMetadata.Scale < scale)
@@ -296,7 +296,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					format.Append("");
 					// The format pads or rounds to exactly the metadata scale. Example: 1.5 at
 					// scale 3 gives "1.500".
-					return value.ToString(format.ToString());
+					return value.ToString(format.ToString(), CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -305,7 +305,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 
 					format.Append(new string('0', (int)sourceMetadata.Scale));
 					format.Append("");
-					string result = value.ToString(format.ToString());
+					string result = value.ToString(format.ToString(), CultureInfo.InvariantCulture);
 					return string.IsNullOrEmpty(result) ? "0" : result;
 				}
 			}

@@ -770,7 +770,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       IWarningListener warningListener)
     {
       // Upper-casing lets the special tokens match in any letter case, such as "inf" or "NaN". Any
-      // other text goes to Convert.ToSingle, which parses with the current culture.
+      // other text goes to Convert.ToSingle, which parses with the invariant culture.
       System.String convertedData = ((System.String)source).ToUpper();
       if ((0 == convertedData.CompareTo("INF")) ||
        (0 == convertedData.CompareTo("+INF")) ||
@@ -792,7 +792,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       {
         // Text that is not a number throws FormatException, and out-of-range text throws
         // OverflowException. Neither is caught here.
-        return System.Convert.ToSingle(convertedData);
+        return System.Convert.ToSingle(convertedData, CultureInfo.InvariantCulture);
       }
     }
 
@@ -826,7 +826,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       IWarningListener warningListener)
     {
       // This accepts the same special tokens as StringToSingle. Other text is parsed as a double
-      // with the current culture.
+      // with the invariant culture.
       System.String convertedData = ((System.String)source).ToUpper();
 
       if ((0 == convertedData.CompareTo("INF")) ||
@@ -847,7 +847,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
       }
       else
       {
-        return System.Convert.ToDouble(convertedData);
+        return System.Convert.ToDouble(convertedData, CultureInfo.InvariantCulture);
       }
     }
 

@@ -28,14 +28,14 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 		private static Object SingleToString(Object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener)
 		{
 			// The "R" round-trip format keeps enough digits for the text to parse back to the same
-			// Single.
-			return ((Single)source).ToString("R");
+			// Single, with the invariant culture's point.
+			return ((Single)source).ToString("R", CultureInfo.InvariantCulture);
 		}
 		private static Object DoubleToString(Object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener)
 		{
 			// The "R" round-trip format keeps enough digits for the text to parse back to the same
-			// Double.
-			return ((Double)source).ToString("R");
+			// Double, with the invariant culture's point.
+			return ((Double)source).ToString("R", CultureInfo.InvariantCulture);
 		}
 		private static Object StringToBit(Object source, TypeMetadata sourceMetadata, TypeMetadata targetMetadata, IWarningListener warningListener)
 		{
@@ -204,12 +204,12 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 					throw ExceptionBuilder.CreateException(Resources.INVALID_SECOND_INTERVAL_FORMAT, source_str);
 				}
 
-				// Extra fraction digits are only inspected for the warning path. They never round
-				// the stored fraction.
+				// Extra fraction digits only decide the warning: nonzero ones post it. They never
+				// round the stored fraction.
 				if (0 < str3.Length)
 				{
 					int v;
-					if (!Int32.TryParse(str3, out v))
+					if (!Int32.TryParse(str3, out v) || 0 != v)
 					{
 						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
@@ -315,7 +315,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				if (0 < str3.Length)
 				{
 					int v;
-					if (!Int32.TryParse(str3, out v))
+					if (!Int32.TryParse(str3, out v) || 0 != v)
 					{
 						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
@@ -391,7 +391,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				if (0 < str3.Length)
 				{
 					int v;
-					if (!Int32.TryParse(str3, out v))
+					if (!Int32.TryParse(str3, out v) || 0 != v)
 					{
 						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, source_str, Resources.TYPE_SECOND);
 					}
@@ -451,7 +451,7 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
 				if (0 < str3.Length)
 				{
 					int v;
-					if (!Int32.TryParse(str3, out v))
+					if (!Int32.TryParse(str3, out v) || 0 != v)
 					{
 						PostWarningOrError(WarningCode.FRACTIONAL_TRUNC, ErrorCode.DIAG_STR_RIGHT_TRUNC_ERR, sourceMetadata, targetMetadata, warningListener, Resources.FRACTIONAL_TRUNC, str, Resources.TYPE_SECOND);
 					}

@@ -196,12 +196,13 @@ namespace Melnolia.Data.Internal.DotNetDSI.DataEngine
         {
             List<MetadataSourceColumnTag> columnList = new List<MetadataSourceColumnTag>();
 
-            // Matches the columns list except for PROCEDURE_NAME, so shared tag positions line up
-            // between the two.
+            // Matches the columns list except for PROCEDURE_NAME and the PROCEDURE_COLUMN_TYPE
+            // after COLUMN_NAME, as in the procedure columns result set.
             columnList.Add(MetadataSourceColumnTag.CATALOG_NAME);
             columnList.Add(MetadataSourceColumnTag.SCHEMA_NAME);
             columnList.Add(MetadataSourceColumnTag.PROCEDURE_NAME);
             columnList.Add(MetadataSourceColumnTag.COLUMN_NAME);
+            columnList.Add(MetadataSourceColumnTag.PROCEDURE_COLUMN_TYPE);
             columnList.Add(MetadataSourceColumnTag.DATA_TYPE);
             columnList.Add(MetadataSourceColumnTag.DATA_TYPE_NAME);
             columnList.Add(MetadataSourceColumnTag.COLUMN_SIZE);

@@ -360,10 +360,11 @@ namespace Melnolia.Data.MelnoliaClient
                     // A pool key is only built when pooling is on and both host and user are
                     // non-empty.
                     if (ConnectionSettings.Pooling && ConnectionSettings.Host.Length > 0 && ConnectionSettings.User.Length > 0) {
-                        // The key is host, port, user and SSL concatenated with no separator, then
-                        // lowercased. Two strings differing only in case map to the same pool.
-                        PoolKey = ConnectionSettings.Host + ConnectionSettings.Port + ConnectionSettings.User + ConnectionSettings.SSL;
-                        PoolKey = PoolKey.ToLower();
+                        // The key is host, port, user and SSL joined by a separator and lowercased,
+                        // then the password as it is, as VConnectionPool.MakePoolKey builds it. Two
+                        // strings differing only in the case of the first four map to the same pool.
+                        PoolKey = ConnectionSettings.Host + "\0" + ConnectionSettings.Port + "\0" + ConnectionSettings.User + "\0" + ConnectionSettings.SSL;
+                        PoolKey = PoolKey.ToLower() + "\0" + ConnectionSettings.Password;
                     }
                 }
                 catch (Exception)
@@ -387,12 +388,15 @@ namespace Melnolia.Data.MelnoliaClient
             // The port and SSL defaults are lowercased text so they match values taken from the
             // lowercased string.
             string ssl = MelnoliaConnectionStringBuilder.DefaultSSL.ToString().ToLower();
+            string password = "";
 
             char[] delimiters = new char[] { '=', ';' };
             // The split assumes strict key=value;key=value pairs. Example:
             // "host=h;user=u;pooling=true" gives host,h,user,u,pooling,true, and keys sit at even
             // indexes.
             tokens = conn.Split(delimiters);
+            // The password keeps its case, so it is taken from the same split of the raw text.
+            string[] values = connectionString.Split(delimiters);
 
             // Stepping by two and stopping at Length-1 guarantees that tokens[i+1] exists. A
             // trailing unpaired token is ignored.
@@ -411,12 +415,15 @@ namespace Melnolia.Data.MelnoliaClient
                 else if (tokens[i].Equals("ssl")) {
                     ssl = tokens[i + 1];
                 }
+                else if (tokens[i].Equals("password") || tokens[i].Equals("pwd")) {
+                    password = values[i + 1];
+                }
             }
 
             // Without both host and user, PoolKey keeps its previous value, which starts as empty.
             // ClearPool then skips the key-based clearing.
             if (host != null && user != null) {
-                PoolKey = host + port + user + ssl;
+                PoolKey = host + "\0" + port + "\0" + user + "\0" + ssl + "\0" + password;
             }
         }
 
