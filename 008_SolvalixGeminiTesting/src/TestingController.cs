@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -38,7 +39,11 @@ namespace Solvalix.Gemini.Testing
     public class TestingController : BaseAppController, IWidgetImportField
     {
         private TestingManager _testingManager = null;
-        public static bool IsFailedRun = false;
+        /// <summary>
+        /// The runs copied from a failed run, which play its steps again. Kept by run, as the pass
+        /// and fail calls of each user's run read it after the call that made the copy.
+        /// </summary>
+        private static readonly ConcurrentDictionary<int, bool> _failedRuns = new ConcurrentDictionary<int, bool>();
         private List<int> PlanTypeId
         {
             get;
@@ -561,6 +566,11 @@ namespace Solvalix.Gemini.Testing
         public bool UpdateRunCaseStatus(int caseId)
         {
             IssueDto issue = IssueManager.Get(caseId, false);
+
+            if (issue == null) // the case could be deleted while its runs go on
+            {
+                return false;
+            }
             List<TestRunStep> steps= TestingManager.CaseRunGetAll(caseId);
 
             int pendingCountRun = 0;
@@ -668,13 +678,11 @@ namespace Solvalix.Gemini.Testing
                 if (cloneRun && run.Entity.HasPassed.HasValue && !run.Entity.HasPassed.Value)
                 {
                     run = CloneTestRun(run.Entity.Id, run.Entity);
-                    IsFailedRun = true;
+                    _failedRuns[run.Entity.Id] = true;
                 }
             }
             else
             {
-                IsFailedRun = false;
-
                 TestRun newrun = new TestRun { Summary = newname, TestPlanId = planId, ProjectId = plan.Item.Project.Id, CreatedBy = UserContext.User.Entity.Id };
                 run = TestingManager.TestRunCreate(newrun);
 
@@ -686,11 +694,12 @@ namespace Solvalix.Gemini.Testing
             }
 
             int runId = run.Entity.Id;
+            bool isFailedRun = _failedRuns.ContainsKey(runId);
             List<TestCase> cases = run.TestCases;
 
-            int testCase = caseId.HasValue 
+            int testCase = caseId.GetValueOrDefault() > 0 
                             ? cases.Single(c => c.Id == caseId.Value).Id
-                            : IsFailedRun 
+                            : isFailedRun 
                                 ? run.Entity.Steps.Where(s => !s.HasPassed.HasValue || s.HasPassed.Value == false).OrderBy("TestCaseOrder asc").Select(s => s.TestCaseId).FirstOrDefault()
                                 : run.Entity.Steps.Where(s => !s.HasPassed.HasValue).OrderBy("TestCaseOrder asc").Select(s => s.TestCaseId).FirstOrDefault();
                 
@@ -772,7 +781,7 @@ namespace Solvalix.Gemini.Testing
 
                 if (seen)
                 {
-                    if (IsFailedRun)
+                    if (_failedRuns.ContainsKey(runDto.Entity.Id))
                     {
                         if (isEqualStep)
                         {
@@ -842,6 +851,7 @@ namespace Solvalix.Gemini.Testing
             List<TestRunStep> steps = run.Entity.Steps;
 
             TestCase currentTestCase = run.TestCases.Last();
+            bool isFailedRun = _failedRuns.ContainsKey(runId);
 
             if (steps.All(s => s.HasPassed.HasValue && s.HasPassed.Value))
             {
@@ -853,7 +863,7 @@ namespace Solvalix.Gemini.Testing
 
                 return JsonSuccess("refresh");
             }
-            else if ((steps.All(s => s.HasPassed.HasValue) && !IsFailedRun) || (IsFailedRun && currentTestCase.Steps.ToList().Last().Id == stepId))
+            else if ((steps.All(s => s.HasPassed.HasValue) && !isFailedRun) || (isFailedRun && currentTestCase.Steps.ToList().Last().Id == stepId))
             {
                 run.Entity.HasPassed = false;
                 TestingManager.RunUpdate(run.Entity);
@@ -870,6 +880,7 @@ namespace Solvalix.Gemini.Testing
             {
                 UpdateRunCaseStatus(currentcase.Id);
 
+                currentCase = 0;
                 int currentIndex = run.TestCases.IndexOf(currentcase);
                 int nextIndex = 0;
 
@@ -930,7 +941,8 @@ namespace Solvalix.Gemini.Testing
             List<TestRunStep> steps = run.Entity.Steps;
 
             TestCase currentTestCase = run.TestCases.Last();
-            if ((steps.All(s => s.HasPassed.HasValue) && !IsFailedRun) || (IsFailedRun && currentTestCase.Steps.ToList().Last().Id == stepId))
+            bool isFailedRun = _failedRuns.ContainsKey(runId);
+            if ((steps.All(s => s.HasPassed.HasValue) && !isFailedRun) || (isFailedRun && currentTestCase.Steps.ToList().Last().Id == stepId))
             {
                 run.Entity.HasPassed = false;
                 TestingManager.RunUpdate(run.Entity);

@@ -196,6 +196,8 @@ namespace Gemini.Tests
             var third = NewRun("Third");
             m_Host.DeleteIssue(7);
             Assert.Contains("data-step=\"2\" data-state=\"0\" class=\"current\"", Player("runner/pass", "planId=5", $"runId={third}", "stepId=1", "actual=ok"));
+            Action("runner/pass", "planId=5", $"runId={third}", "stepId=2", "actual=ok");
+            Assert.Equal("refresh", (string)Action("runner/pass", "planId=5", $"runId={third}", "stepId=3", "actual=ok")["Result"]);
         }
 
         [Fact]
@@ -221,6 +223,19 @@ namespace Gemini.Tests
             var again = Tests.GetPlanRuns(5).Last();
             Assert.NotEqual(run, again.Id);
             Assert.Equal(new bool?[] { null, false, null }, again.Steps.Select(s => s.HasPassed));
+
+            // The copy stays a replay while another run starts: its last step ends it.
+            NewRun("Other");
+            Assert.Equal("refresh", (string)Action("runner/pass", "planId=5", $"runId={again.Id}", "stepId=3", "actual=ok")["Result"]);
+
+            // In a replay with every step played, failing the last step of the first case plays on.
+            var full = NewRun("Full");
+            for (var step = 1; step <= 3; step++)
+            {
+                Action("runner/fail", "planId=5", $"runId={full}", $"stepId={step}", "actual=No");
+            }
+            Player("runner/run", "planId=5", $"pendingRun={full}", "cloneRun=true");
+            Assert.Contains("class=\"testing-player\"", Player("runner/fail", "planId=5", $"runId={Tests.GetPlanRuns(5).Last().Id}", "stepId=2", "actual=No"));
 
             Assert.True((bool)Action("runner/cancel", "planId=5", $"runId={run}")["Success"]);
             Assert.Null(Tests.TestRunGet(run));
