@@ -571,6 +571,7 @@ namespace Solvalix.Gemini.Testing
             {
                 return false;
             }
+
             List<TestRunStep> steps= TestingManager.CaseRunGetAll(caseId);
 
             int pendingCountRun = 0;
