@@ -767,6 +767,7 @@ namespace Solvalix.Gemini.Testing
             int index = 0;
 
             bool isEqualStep = false;
+            bool isFailedRun = _failedRuns.ContainsKey(runDto.Entity.Id);
 
             foreach (var step in steps)
             {
@@ -782,7 +783,7 @@ namespace Solvalix.Gemini.Testing
 
                 if (seen)
                 {
-                    if (_failedRuns.ContainsKey(runDto.Entity.Id))
+                    if (isFailedRun)
                     {
                         if (isEqualStep)
                         {
